@@ -39,4 +39,8 @@ namespace UnityEngine.SceneManagement
     }
 }
 
-namespace UnityEngine.Assertions.Must { }
+namespace UnityEngine.Assertions.Must
+{
+    // The game's files import this namespace and use nothing of it.
+    internal static class MustExtensions { }
+}

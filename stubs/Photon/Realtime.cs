@@ -1,0 +1,188 @@
+// Stand-in for Photon.Realtime (the Photon matchmaking client): players, rooms, lobbies, room options, event options,
+// client states, the callback interfaces and the client object that raises EventReceived.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Photon.Pun;
+
+namespace Photon.Realtime
+{
+    public class Player
+    {
+        internal Player(int actorNumber, string nickName, bool isLocal) { ActorNumber = actorNumber; NickName = nickName; IsLocal = isLocal; }
+
+        public int ActorNumber { get; internal set; }
+        public string NickName { get; set; }
+        public string UserId { get; internal set; }
+        public bool IsLocal { get; }
+        public bool IsMasterClient => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.MasterClientId == ActorNumber;
+        public Hashtable CustomProperties { get; } = new Hashtable();
+
+        public bool SetCustomProperties(Hashtable propertiesToSet)
+        {
+            if (propertiesToSet == null) return false;
+            CustomProperties.Merge(propertiesToSet);
+            var room = PhotonNetwork.CurrentRoom;
+            if (room != null && room.Players.ContainsValue(this))
+                PhotonNetwork.InRoomAnswer(room, () => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnPlayerPropertiesUpdate(this, propertiesToSet)));
+            return true;
+        }
+
+        public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
+    }
+
+    public class RoomInfo
+    {
+        public string Name { get; internal set; }
+        public virtual int PlayerCount => 0;
+        public byte MaxPlayers { get; set; }
+        public bool IsOpen { get; set; } = true;
+        public bool IsVisible { get; set; } = true;
+        public Hashtable CustomProperties { get; } = new Hashtable();
+    }
+
+    public class Room : RoomInfo
+    {
+        public Dictionary<int, Player> Players { get; } = new Dictionary<int, Player>();
+        public override int PlayerCount => Players.Count;
+        public int MasterClientId { get; internal set; }
+        public int PlayerTtl { get; set; }
+        public int EmptyRoomTtl { get; set; }
+        internal int lastActor;
+
+        public Player GetPlayer(int id) => Players.TryGetValue(id, out var p) ? p : null;
+
+        public bool SetCustomProperties(Hashtable propertiesToSet)
+        {
+            if (propertiesToSet == null) return false;
+            CustomProperties.Merge(propertiesToSet);
+            PhotonNetwork.InRoomAnswer(this, () => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnRoomPropertiesUpdate(propertiesToSet)));
+            return true;
+        }
+    }
+
+    public class RoomOptions
+    {
+        public byte MaxPlayers;
+        public bool IsOpen = true;
+        public bool IsVisible = true;
+        public Hashtable CustomRoomProperties;
+        public string[] CustomRoomPropertiesForLobby = new string[0];
+        public int PlayerTtl;
+        public int EmptyRoomTtl;
+    }
+
+    public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
+
+    public class TypedLobby
+    {
+        public string Name;
+        public LobbyType Type;
+        public static readonly TypedLobby Default = new TypedLobby();
+        public TypedLobby() { Name = ""; }
+        public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
+    }
+
+    public class TypedLobbyInfo : TypedLobby
+    {
+        public int PlayerCount;
+        public int RoomCount;
+    }
+
+    public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }
+    public enum EventCaching : byte { DoNotCache = 0, AddToRoomCache = 4, AddToRoomCacheGlobal = 5, RemoveFromRoomCache = 6 }
+
+    public class WebFlags
+    {
+        public const byte HttpForwardConst = 0x01;
+        public byte WebhookFlags;
+        public WebFlags(byte webhookFlags) { WebhookFlags = webhookFlags; }
+    }
+
+    public class RaiseEventOptions
+    {
+        public static readonly RaiseEventOptions Default = new RaiseEventOptions();
+        public EventCaching CachingOption;
+        public byte InterestGroup;
+        public int[] TargetActors;
+        public ReceiverGroup Receivers;
+        public WebFlags Flags;
+
+        internal bool ReachesLocal()
+        {
+            if (TargetActors != null) return TargetActors.Contains(PhotonNetwork.LocalPlayer.ActorNumber);
+            return Receivers == ReceiverGroup.All || Receivers == ReceiverGroup.MasterClient && PhotonNetwork.IsMasterClient;
+        }
+    }
+
+    public class AuthenticationValues
+    {
+        public string UserId { get; set; }
+        public AuthenticationValues() { }
+        public AuthenticationValues(string userId) { UserId = userId; }
+    }
+
+    public enum ClientState
+    {
+        PeerCreated, ConnectingToMasterServer, ConnectedToMasterServer, JoiningLobby, JoinedLobby,
+        Joining, Joined, Leaving, Disconnecting, Disconnected
+    }
+
+    public enum DisconnectCause
+    {
+        None, ExceptionOnConnect, Exception, ServerTimeout, ClientTimeout, DisconnectByServerLogic,
+        DisconnectByServerReasonUnknown, InvalidAuthentication, MaxCcuReached, InvalidRegion, DisconnectByClientLogic
+    }
+
+    public interface IConnectionCallbacks
+    {
+        void OnConnected();
+        void OnConnectedToMaster();
+        void OnDisconnected(DisconnectCause cause);
+    }
+
+    public interface ILobbyCallbacks
+    {
+        void OnJoinedLobby();
+        void OnLeftLobby();
+        void OnRoomListUpdate(List<RoomInfo> roomList);
+        void OnLobbyStatisticsUpdate(List<TypedLobbyInfo> lobbyStatistics);
+    }
+
+    public interface IMatchmakingCallbacks
+    {
+        void OnCreatedRoom();
+        void OnCreateRoomFailed(short returnCode, string message);
+        void OnJoinedRoom();
+        void OnJoinRoomFailed(short returnCode, string message);
+        void OnJoinRandomFailed(short returnCode, string message);
+        void OnLeftRoom();
+    }
+
+    public interface IInRoomCallbacks
+    {
+        void OnPlayerEnteredRoom(Player newPlayer);
+        void OnPlayerLeftRoom(Player otherPlayer);
+        void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged);
+        void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps);
+        void OnMasterClientSwitched(Player newMasterClient);
+    }
+
+    public interface IOnEventCallback
+    {
+        void OnEvent(EventData photonEvent);
+    }
+
+    public class LoadBalancingClient
+    {
+        public event Action<EventData> EventReceived;
+
+        internal void Deliver(EventData ev)
+        {
+            if (EventReceived == null) return;
+            foreach (Action<EventData> h in EventReceived.GetInvocationList())
+                if (!(h.Target is UnityEngine.Object o) || o != null) UnityEngine.StandIn.Loop.Guard(() => h(ev));
+        }
+    }
+}
