@@ -79,9 +79,9 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     private void Awake() {
         base.Awake();
         
+        CreateGameModel();
         CleanUp();
         PhotonNetwork.AutomaticallySyncScene = true;
-        CreateGameModel();
         
         isDeathmatch = true;
         withBots = false;
@@ -102,6 +102,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
         SceneManager.sceneLoaded += OnSceneLoaded;
         PF_Bridge.OnPlayfabCallbackSuccess += HandleCallbackSuccess;
+        PF_Bridge.OnPlayfabCallbackError += HandleCallbackError;
 
         MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback += ManageBots;
         MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback += ManageBots;
@@ -116,6 +117,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
         SceneManager.sceneLoaded -= OnSceneLoaded;
         PF_Bridge.OnPlayfabCallbackSuccess -= HandleCallbackSuccess;
+        PF_Bridge.OnPlayfabCallbackError -= HandleCallbackError;
 
         MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback -= ManageBots;
         MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback -= ManageBots;
@@ -1292,7 +1294,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         int currentNumBots = bots.Count;
 
         if (wantedNumBots > currentNumBots) {
-            yield return FillRoomWithBots(wantedNumBots);
+            yield return FillRoomWithBots(wantedNumBots - currentNumBots);
         }
         else {
             for (int i = currentNumBots; i > wantedNumBots; i--) {

@@ -57,6 +57,7 @@ public class MainMenuDevInfoPanel : MonoBehaviourPunCallbacks
 
     public void Update()
     {
+        HandleInput();
     }
 
     private void HandleInput()
