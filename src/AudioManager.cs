@@ -140,9 +140,7 @@ public class AudioManager : Singleton<AudioManager>
         {
             if (button.transform.gameObject.name.Contains("SideButton"))
             {
-                // Returns, not continues: buttons found after the first SideButton are left
-                // unregistered too.
-                return;
+                continue;
             }
 
             this.UnregisterButton(button);

@@ -43,6 +43,9 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
         {
             moneyPanel.IncrementByOne();
         });
+
+        // Leaving the room (after an ad, or to rejoin) ends the end-of-round screen and its countdown.
+        MonoBehaviourPunSingleton<GameplayController>.Instance.leaveRoomEvent.AddListener(HideEndRoundUI);
     }
 
     public void ShowControls()
@@ -85,7 +88,8 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
 
     public void HideEndRoundUI()
     {
-        endRoundUI.Hide();
+        StopAllCoroutines(); // the end-round countdown
+        if (endRoundUI.gameObject.activeSelf) endRoundUI.Hide();
     }
 
     public void ShowTimer()

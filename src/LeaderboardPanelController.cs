@@ -35,6 +35,8 @@ public class LeaderboardPanelController : PopupWindow
 
     private int lastPosition = -1;
     private bool initialized = false;
+    private bool awaitingEntriesAroundUser;
+    private bool? pageToBottom;
 
     private int currentLeaderboardEntryImageIndex = 0;
 
@@ -102,11 +104,47 @@ public class LeaderboardPanelController : PopupWindow
         if(leaderboardEntryPanels.Count == 0)
         {
             // Both requests run only on the first show; later shows reuse the rows already built.
+            // The rows around the user come first; scrolling to either end asks for more.
+            PF_Bridge.OnPlayfabCallbackSuccess -= HandleLeaderboardData;
+            PF_Bridge.OnPlayfabCallbackSuccess += HandleLeaderboardData;
+            ReachedScrollerEnd -= RequestMoreEntries;
+            ReachedScrollerEnd += RequestMoreEntries;
+            awaitingEntriesAroundUser = true;
             PF_PlayerData.GetLeaderboard("RankPoints", recordsInLeaderboardLimit, 0);
             PF_PlayerData.GetUserLeaderboardPosition("RankPoints", recordsInLeaderboardLimit);
         }
 
         CurrentLeaderboardEntryImageIndex = 0;
+    }
+
+    private void OnDestroy()
+    {
+        PF_Bridge.OnPlayfabCallbackSuccess -= HandleLeaderboardData;
+    }
+
+    private void HandleLeaderboardData(string details, PlayFabAPIMethods method, MessageDisplayStyle displayStyle)
+    {
+        if (method == PlayFabAPIMethods.GetLeaderboardAroundCharacter && awaitingEntriesAroundUser)
+        {
+            awaitingEntriesAroundUser = false;
+            // With the user alone on the board only the position comes back; the top rows hold them.
+            LoadAroundUser(PF_PlayerData.leaderBoardAroundPlayer.Count > 0 ? PF_PlayerData.leaderBoardAroundPlayer : PF_PlayerData.leaderBoard,
+                PF_PlayerData.playerDisplayData.CurrentLeaderboardPosition);
+            ShowEntriesAroundUser();
+        }
+        else if (method == PlayFabAPIMethods.GetPlayerLeaderboard && pageToBottom != null)
+        {
+            ShowMoreEntries(PF_PlayerData.leaderBoard, pageToBottom.Value);
+            pageToBottom = null;
+        }
+    }
+
+    private void RequestMoreEntries(bool bottom, int startingPosition)
+    {
+        // Positions on the rows are one-based, the request's start is zero-based.
+        pageToBottom = bottom;
+        int start = bottom ? startingPosition : Mathf.Max(0, startingPosition - 1 - recordsInLeaderboardLimit);
+        PF_PlayerData.GetLeaderboard("RankPoints", bottom ? recordsInLeaderboardLimit : startingPosition - 1 - start, start);
     }
  
     public void LoadAroundUser(List<PlayerLeaderboardEntry> newEntries, int userPosition)

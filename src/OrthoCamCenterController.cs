@@ -82,13 +82,13 @@ public class OrthoCamCenterController : MonoBehaviour
     private void FindAveragePosition()
     {
         Vector3 averagePos = new Vector3();
-        int numTargets = 0;
+        float numTargets = 0;
 
         for (int i = 0; i < targets.Count; i++)
         {
 
             // Dead, inactive, destroyed or out-of-field players do not pull the camera.
-            if (targets[i] == null || targets[i].GetComponent<PlayerManager>().playerState == PlayerManager.PlayerState.isDead ||
+            if (targets[i] == null || targets[i].GetComponent<PlayerManager>()?.playerState == PlayerManager.PlayerState.isDead ||
                 !targets[i].gameObject.activeSelf || !terrainBounds.Contains(targets[i].position))
             {
                 continue;
@@ -96,9 +96,10 @@ public class OrthoCamCenterController : MonoBehaviour
 
             // Only the local player's position is multiplied by the weight; with weight 1 every
             // player counts once.
-            if (localPlayerCameraPositionWeight != 1 && targets[i] == PlayerManager.LocalPlayerInstance)
+            if (localPlayerCameraPositionWeight != 1 && targets[i] == PlayerManager.LocalPlayerInstance.transform)
             {
                 averagePos += targets[i].position * localPlayerCameraPositionWeight;
+                numTargets += localPlayerCameraPositionWeight - 1;
             }
             else
             {
@@ -110,9 +111,7 @@ public class OrthoCamCenterController : MonoBehaviour
 
         if (numTargets > 0)
         {
-            // The divisor adds the rounded-up weight to the count, not the weight minus one; with
-            // weight 3 and two players it is 2 + 3 = 5.
-            averagePos /= (numTargets + Mathf.Ceil(localPlayerCameraPositionWeight));
+            averagePos /= numTargets;
         }
 
         float cameraHeighOffset = averagePos.y;
@@ -166,7 +165,7 @@ public class OrthoCamCenterController : MonoBehaviour
         float size = 0f;
         for (int i = 0; i < targets.Count; i++)
         {
-            if (targets[i] == null || targets[i].GetComponent<PlayerManager>().playerState == PlayerManager.PlayerState.isDead ||
+            if (targets[i] == null || targets[i].GetComponent<PlayerManager>()?.playerState == PlayerManager.PlayerState.isDead ||
                 targets[i].gameObject.activeSelf == false || !terrainBounds.Contains(targets[i].position))
             {
                 continue;
