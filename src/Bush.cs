@@ -15,6 +15,9 @@ public class Bush : PlantController
         if (other.gameObject.tag == "Player")
         {
             other.GetComponent<PlayerManager>().InBush = true;
+            // Starts the local player's time in the bush for the "Getting lost" achievement.
+            if (other.GetComponent<PlayerManager>() == PlayerManager.LocalPlayerManagerInstance)
+                MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.BushPenetrated(Time.unscaledTime);
         }
     }
 

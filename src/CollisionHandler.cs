@@ -87,7 +87,7 @@ public class CollisionHandler : MonoBehaviourPun
     private void HandleDestroyableObjectCollision(Collision collision)
     {
         // Dashing or being dash-locked breaks the prop; otherwise the player just bounces off it.
-        if (dashCommandReceiver.isDashing || PlayerManager.LocalPlayerManagerInstance.isDashLocked)
+        if (dashCommandReceiver.isDashing || GetComponent<PlayerManager>().isDashLocked)
         {
             Instantiate(HitParticleSystem, collision.contacts[0].point, transform.rotation);
             PhotonView object_Photonview = collision.gameObject.GetPhotonView();

@@ -50,7 +50,7 @@ public class DeathTrigger : MonoBehaviour {
             PhotonNetwork.Destroy(other.gameObject);
         }
         else {
-            Destroy(other);
+            Destroy(other.gameObject);
         }
         
     }

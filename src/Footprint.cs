@@ -51,10 +51,9 @@ public class Footprint : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        // && binds tighter than ||, so the 0.2 s gap applies only to "Dash"; "ram_run" prints on
-        // every trigger enter.
-        if (animator.GetCurrentAnimatorStateInfo(0).IsName("ram_run") ||
-            animator.GetCurrentAnimatorStateInfo(0).IsName("Dash") && Time.time - lastFootprintTime > 0.2f)
+        // At most one print every 0.2 s, while running or dashing.
+        if ((animator.GetCurrentAnimatorStateInfo(0).IsName("ram_run") ||
+            animator.GetCurrentAnimatorStateInfo(0).IsName("Dash")) && Time.time - lastFootprintTime > 0.2f)
         {
             Transform terrain = GetTerrainBelow();
             if (terrain != null)

@@ -30,6 +30,7 @@ public class PickupTutorial : Lesson
         }
         else
         {
+            Coin.onCoinCollected.RemoveListener(HandleCoinCollection);
             HandlePassedTest();
         }
     }

@@ -133,7 +133,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
                 
         // If the other player was touched by a third player less than 0.5 seconds ago, credit goes
         // to that third player and the contact is flagged as ricocheted.
-        if (HasRecentlyCollided() && _collidingPlayerHandler.LastPlayerContact != null && _collidingPlayerHandler.LastPlayerContact != playerManager)
+        if (_collidingPlayerHandler.HasRecentlyCollided() && _collidingPlayerHandler.LastPlayerContact != null && _collidingPlayerHandler.LastPlayerContact != playerManager)
         {
             this.LastPlayerContact = _collidingPlayerHandler.LastPlayerContact;
             this.ricochetedContact = true;
@@ -182,7 +182,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
             _bounceForce *= collidingPlayer.dashCommandReceiver.chargeType.current.hitForceFactor;
             
             // Bots in single-player quick play are knocked back 1.7 times harder.
-            if (MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == Mode.SinglePlayerQuickPlay && playerManager.isBot)
+            if (MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == MatchMaker.GameMode.SinglePlayerQuickPlay && playerManager.isBot)
             {
                 _bounceForce *= 1.7f;
             }

@@ -34,8 +34,8 @@ public class RamAnimatorEvents : StateMachineBehaviour
     override public void OnStateUpdate(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
     {
         // A second step plays once after 65% of the cycle and is re-armed below 55%, so it cannot
-        // repeat within one cycle.
-        float normalized = animatorStateInfo.normalizedTime / animatorStateInfo.length;
+        // repeat within one cycle. normalizedTime counts the loops, so only its fraction is used.
+        float normalized = animatorStateInfo.normalizedTime % 1f;
         if (normalized > 0.65f && !wasSoundTriggered)
         {
             // The pitch rises with runSpeed; at runSpeed 1 it falls between 0.75 and 0.85.

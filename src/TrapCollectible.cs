@@ -45,14 +45,12 @@ public class TrapCollectible : Collectible
     protected override Tweener CollectedAnimation() 
     {
         Sequence leftWingSequence = DOTween.Sequence();
-        // localRotation.y and .z are quaternion parts, not euler angles, and are passed through
-        // unchanged.
-        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(-60.0f, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 2.0f).SetEase(Ease.OutElastic));
-        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(0.0f, LeftWing.transform.localRotation.y, LeftWing.transform.localRotation.z), 1.5f).SetEase(Ease.InElastic));
+        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(-60.0f, LeftWing.transform.localEulerAngles.y, LeftWing.transform.localEulerAngles.z), 2.0f).SetEase(Ease.OutElastic));
+        leftWingSequence.Append(LeftWing.transform.DOLocalRotate(new Vector3(0.0f, LeftWing.transform.localEulerAngles.y, LeftWing.transform.localEulerAngles.z), 1.5f).SetEase(Ease.InElastic));
         
         Sequence rightWingSequence = DOTween.Sequence();
-        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(60.0f, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 2.0f).SetEase(Ease.OutElastic));
-        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(0.0f, RightWing.transform.localRotation.y, RightWing.transform.localRotation.z), 1.5f).SetEase(Ease.InElastic));
+        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(60.0f, RightWing.transform.localEulerAngles.y, RightWing.transform.localEulerAngles.z), 2.0f).SetEase(Ease.OutElastic));
+        rightWingSequence.Append(RightWing.transform.DOLocalRotate(new Vector3(0.0f, RightWing.transform.localEulerAngles.y, RightWing.transform.localEulerAngles.z), 1.5f).SetEase(Ease.InElastic));
         
         return transform.DOScale(0.0f, 5.0f).SetEase(Ease.InExpo);
     }

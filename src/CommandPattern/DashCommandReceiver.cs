@@ -173,7 +173,7 @@ namespace CommandPattern
       public IEnumerator FinishDashAfterDelay(float time)
       {
          yield return new WaitForSeconds(time);
-         if (!PM.isOverTerrain)
+         if (!PM.IsOverTerrain)
             FinishDash(false, false);
       }
 

@@ -181,14 +181,14 @@ namespace CommandPattern
             leftAndRightButtonsPressed.Execute();
          }
 
-         // Without a W release, the branch below runs every frame no side button is held.
-         // FinishDash ignores it unless dashing.
+         // Without a W release, the branch below runs every frame neither W nor a side button is
+         // held. FinishDash ignores it unless dashing.
          if (Input.GetKeyUp(KeyCode.W))
          {
             leftOrRightButtonsReleased.Execute();
             isChargingDash = false;
          }
-         else if (!leftUIButton.isPressed && !rightUIButton.isPressed)
+         else if (!Input.GetKey(KeyCode.W) && !leftUIButton.isPressed && !rightUIButton.isPressed)
          {
             leftAndRightButtonsReleased.Execute();
          }
