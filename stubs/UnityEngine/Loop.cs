@@ -291,32 +291,39 @@ namespace UnityEngine.StandIn
         {
             if (obj is GameObject go)
             {
-                foreach (var child in go.transform.children.ToList()) if (child.gameObject.Alive) DestroyNow(child.gameObject);
-                foreach (var c in go.components.ToList()) DestroyComponent(c);
-                go.destroyed = true;
+                var tree = new List<GameObject>();
+                void Collect(GameObject g) { tree.Add(g); foreach (var ch in g.transform.children.ToList()) if (ch.gameObject.Alive) Collect(ch.gameObject); }
+                Collect(go);
+                var comps = tree.SelectMany(g => g.components).Where(c => !c.destroyed).ToList();
+                foreach (var c in comps) Disable(c);
+                foreach (var c in comps) if (!c.destroyed) SendOnDestroy(c);
+                foreach (var c in comps) c.destroyed = true;
+                foreach (var g in tree) { g.destroyed = true; Invokes.Cancel(g); }
                 go.transform.parentT?.children.Remove(go.transform);
-                Invokes.Cancel(go);
             }
             else if (obj is Transform t) { if (!t.gameObject.destroyed) DestroyNow(t.gameObject); }
             else if (obj is Component c)
             {
-                DestroyComponent(c);
+                if (c.destroyed) return;
+                Disable(c);
+                SendOnDestroy(c);
+                c.destroyed = true;
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
         }
 
-        static void DestroyComponent(Component c)
+        static void Disable(Component c)
         {
-            if (c.destroyed) return;
-            if (c is Behaviour b)
-            {
-                if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
-                if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb, null); }
-                if (b.awoken) Messages.Send(b, "OnDestroy");
-            }
-            else if (!c.gameObject.isAsset) Messages.Send(c, "OnDestroy");
-            c.destroyed = true;
+            if (!(c is Behaviour b)) return;
+            if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
+            if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb, null); }
+        }
+
+        static void SendOnDestroy(Component c)
+        {
+            if (c.gameObject.isAsset) return;
+            if (!(c is Behaviour b) || b.awoken) Messages.Send(c, "OnDestroy");
         }
 
         // ---------- scenes ----------
