@@ -35,7 +35,7 @@ public class DestroyableObjectsManager : MonoBehaviour
                 // If the ray hits nothing, the object stays in the list and is checked again.
                 if (succeeded && hit.transform.root.gameObject.tag != "Terrain")
                 {
-                    DestroyableObjects[i].Explode(Vector3.one, OnDetachExplosionForce);
+                    DestroyableObjects[i].Explode(DestroyableObjects[i].transform.position, OnDetachExplosionForce);
                     DestroyableObjects.RemoveAt(i);
                 }
                 yield return null;

@@ -69,9 +69,7 @@ public class LeverController : MonoBehaviour
 
     private void ChangePositionToReady()
     {
-        // The return to the resting angle uses a fixed 10 seconds; timeToReady does not control
-        // it.
-        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, 10.0f)
+        DOTween.To(() => currentXRotation, x => currentXRotation = x, readyRotation.x, timeToReady)
                 .SetEase(Ease.Linear)
                 .OnComplete(() => SetReady());
     }

@@ -165,6 +165,8 @@ public static class PF_PlayerData
             result =>
             {
                 virtualCurrency.Clear();
+                playerInventory.Clear();
+                playerInventory.AddRange(result.Inventory);
                 foreach (KeyValuePair<string, int> pair in result.VirtualCurrency)
                 {
                     virtualCurrency.Add(pair.Key, pair.Value);
