@@ -24,6 +24,8 @@ public class GameModel : MonoBehaviour
         {
             playersList.Remove(players[viewId]);
         }
+        // The local player of the last map went with it, and RemovePlayer leaves the local player's entry.
+        foreach (int gone in new List<int>(players.Keys)) if (players[gone] == null) players.Remove(gone);
         players[viewId] = player;
         playersList.Add(player);
     }

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Runs the main menu: scales the menu in, shows the player's gold, and Play scales it out and
+/// Runs the main menu: scales the menu in, loads the player's gold, statistics and profile, and Play scales it out and
 /// takes the player to the lobby, whose gameplay root starts matchmaking.
 /// </summary>
 public class MainMenuController : MonoBehaviour
@@ -24,6 +24,8 @@ public class MainMenuController : MonoBehaviour
         canvasController.playButton.onClick.AddListener(Play);
         canvasController.ShowMainCanvas();
         PF_PlayerData.GetUserInventory(false);
+        PF_PlayerData.GetUserStatistics();
+        PF_PlayerData.GetUserReadOnlyData();
     }
 
     private void HandleCallbackSuccess(string details, PlayFabAPIMethods method, MessageDisplayStyle style)

@@ -348,6 +348,7 @@ namespace UnityEngine.StandIn
             try { Guard(build); }
             finally { EndDefer(); }
             SceneManager.RaiseSceneLoaded(new Scene(name), LoadSceneMode.Single);
+            Broadcast("OnLevelWasLoaded", ActiveSceneIndex);
         }
 
         // ---------- Instantiate ----------

@@ -324,7 +324,7 @@ namespace UnityEngine
                     if (t1 > tmin) { tmin = t1; axis = i; }
                     tmax = Math.Min(tmax, t2);
                 }
-                if (tmin > tmax || tmin < 0 || axis < 0) continue;
+                if (tmin > tmax || tmin <= 0 || axis < 0) continue; // on its surface (or a box shrunk to a point there) counts as holding it
                 var n = Vector3.zero;
                 n[axis] = dir[axis] > 0 ? -1f : 1f;
                 best = tmin;
