@@ -149,6 +149,7 @@ namespace UnityEngine.StandIn
             sceneBuilders.Clear(); sceneOrder.Clear(); assetBuilders.Clear(); assets.Clear();
             ActiveScene = ""; ActiveSceneIndex = -1; QuitRequested = false; BuildingAsset = false;
             Coroutines.Clear(); Invokes.Clear(); Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll();
+            Object.nextId = 1;
             OnReset?.Invoke();
         }
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public class Object
     {
-        static int nextId = 1;
+        internal static int nextId = 1;
         internal readonly int id = nextId++;
         internal bool destroyed;
         string objectName = "";
