@@ -804,7 +804,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
                         {
                             PlayerDied();
                         }
-                        else if(!isDeathmatch)
+                        else if(!isDeathmatch && PhotonNetwork.InRoom) // not the bots going with a room left
                         {
                             OnEveryoneLeft();
                         }
@@ -1107,7 +1107,9 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     private void ShowAd() {
         AdvertisementController.Instance.ShowAd(false, ()=> {
             if (Coin.timesCollected > 0) {
-                PF_PlayerData.AddCurrency("GO", Coin.timesCollected);
+                // Sent with the unsynced coins: the success subtracts what was sent from that counter.
+                Coin.notSynchronizedAmount += Coin.timesCollected;
+                SynchronizeGold();
             }
         }, ()=> {
             DialogCanvasController.Instance.RequestInfoDialog("Coins gained", "You gained " + Coin.timesCollected * 2 + " coins!", true, true);
@@ -1269,7 +1271,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         }
         else
         {
-            time = (int)Time.time - gameStartedTimeStamp;
+            time = (int)(Time.time - gameStartedTimeStamp);
         }
 
         return GameController.Instance.FloatToTimeString(time);
