@@ -222,6 +222,9 @@ public class AchievementGiver : MonoBehaviour
 
     private void UpdateStats(int kills, int deaths)
     {
+        // Both values are in place before the first check, so kills are never tested against the
+        // previous match's deaths.
+        deathsProperty.value = deaths;
         killsProperty.SetValue(kills);
         deathsProperty.SetValue(deaths);
     }

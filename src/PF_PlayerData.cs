@@ -607,14 +607,13 @@ public static class PF_PlayerData
         req.VirtualCurrency = "GO";
 
         PlayFabClientAPI.PurchaseItem(req, PurchaseSuccess, PurchaseFailure);
-
-        PF_Bridge.RaiseCallbackSuccess(Item.ItemId, PlayFabAPIMethods.MakePurchase);
     }
 
     static void PurchaseSuccess(PurchaseItemResult result)
     {
         GetUserInventory(true);
         Debug.Log("Item bought!");
+        PF_Bridge.RaiseCallbackSuccess(result.Items[0].ItemId, PlayFabAPIMethods.MakePurchase);
     }
 
     static void PurchaseFailure(PlayFabError error)
