@@ -135,7 +135,7 @@ namespace Host
             g.totalKillerAchievement5 = AtLeast("Killer V", "500 kills", 500);
             g.totalKillerAchievement6 = AtLeast("Killer VI", "1000 kills", 1000);
             g.killerAchievement1 = AtLeast("Hat trick", "3 kills in a match", 3);
-            g.killerAchievement2 = AtLeast("Rampage", "5 kills in a match", 5);
+            g.killerAchievement2 = AtLeast("Killing spree", "5 kills in a match", 5);
             g.looserAchievement1 = AtLeast("Clumsy", "5 deaths in a match", 5);
             g.matchKillerAchievement1 = KillsNoDeaths("Untouchable I", 3);
             g.matchKillerAchievement2 = KillsNoDeaths("Untouchable II", 5);
@@ -164,7 +164,9 @@ namespace Host
             ui.goldText = Text("GoldText", panel);
             ui.playButton = Button("PlayButton", panel, "Play");
             var rewards = ui.rewardsPanel = Ui("RewardsPanel", canvas.transform).AddComponent<RewardsPanelController>();
+            (rewards.filledChestSlot, rewards.emptyChestSlot) = (new Sprite { name = "chest" }, new Sprite { name = "empty" });
             rewards.chestSlots = Enumerable.Range(1, 3).Select(i => Image("ChestSlot" + i, rewards.transform)).ToList();
+            rewards.chestSlots.ForEach(slot => slot.sprite = rewards.emptyChestSlot);
             rewards.openChestButton = Button("OpenChestButton", rewards.transform, "Open chest", rewards.InitiateChestOpening);
             rewards.openChestButton.interactable = false;
             Add<MainMenuController>("MainMenuController").canvasController = ui;
