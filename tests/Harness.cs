@@ -106,19 +106,19 @@ namespace Tests
         internal static void TakeSnapshot() => Reset();
 
         static readonly Assembly game = typeof(GameplayController).Assembly;
-        static List<(FieldInfo field, object value)> snapshot;
+        static List<(FieldInfo field, object value, bool empty)> snapshot;
 
         public static void Reset()
         {
             var fields = game.GetTypes().Where(t => !t.ContainsGenericParameters)
                 .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Where(f => !f.IsLiteral).ToList();
-            snapshot ??= fields.Select(f => (f, Copy(f.GetValue(null)))).ToList();
-            foreach (var (f, v) in snapshot)
+            snapshot ??= fields.Select(f => (f, Copy(f.GetValue(null)), (f.GetValue(null) as ICollection)?.Count == 0)).ToList();
+            foreach (var (f, v, empty) in snapshot)
             {
                 object cur = f.GetValue(null);
-                if (cur is IList list && !f.FieldType.IsArray && (v as IList)?.Count == 0) list.Clear();
-                else if (cur is IDictionary dict && (v as IDictionary)?.Count == 0) dict.Clear();
+                if (empty && cur is IList list && !f.FieldType.IsArray) list.Clear();
+                else if (empty && cur is IDictionary dict) dict.Clear();
                 else if (cur is UnityEventBase ev) ev.RemoveAllListeners();
                 else if (!f.IsInitOnly && (v == null || v.GetType().IsValueType || v is string || v is Delegate)) f.SetValue(null, v);
                 else if (!f.IsInitOnly && v != null && v.GetType().GetConstructor(Type.EmptyTypes) != null && v.GetType().Assembly == game)
