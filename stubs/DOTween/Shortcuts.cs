@@ -12,8 +12,6 @@ namespace DG.Tweening
             new ValueTweener<float>(target, get, set, end, duration, Mathf.LerpUnclamped, (a, b) => a + b);
         static Tweener V3(object target, DOGetter<Vector3> get, DOSetter<Vector3> set, Vector3 end, float duration) =>
             new ValueTweener<Vector3>(target, get, set, end, duration, Vector3.LerpUnclamped, (a, b) => a + b);
-        static Tweener V2(object target, DOGetter<Vector2> get, DOSetter<Vector2> set, Vector2 end, float duration) =>
-            new ValueTweener<Vector2>(target, get, set, end, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
         static Tweener Rotate(object target, DOGetter<Quaternion> get, DOSetter<Quaternion> set, Vector3 end, float duration, RotateMode mode) =>
             mode == RotateMode.Fast
                 ? new ValueTweener<Quaternion>(target, get, set, Quaternion.Euler(end), duration, Quaternion.SlerpUnclamped, (a, b) => a * b)
@@ -25,12 +23,7 @@ namespace DG.Tweening
         // Transform
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
             V3(t, () => t.position, v => t.position = Snap(v, snapping), endValue, duration);
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 0, false, endValue, duration, snapping);
         public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 1, false, endValue, duration, snapping);
-        public static Tweener DOMoveZ(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 2, false, endValue, duration, snapping);
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
-            V3(t, () => t.localPosition, v => t.localPosition = Snap(v, snapping), endValue, duration);
-        public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 0, true, endValue, duration, snapping);
         public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 1, true, endValue, duration, snapping);
         public static Tweener DOLocalMoveZ(this Transform t, float endValue, float duration, bool snapping = false) => MoveAxis(t, 2, true, endValue, duration, snapping);
         static Tweener MoveAxis(Transform t, int axis, bool local, float end, float duration, bool snapping) =>
@@ -52,8 +45,6 @@ namespace DG.Tweening
             {
                 endAtStartup = () => towards - t.position == Vector3.zero ? t.rotation : Quaternion.LookRotation(towards - t.position)
             };
-        public static Tweener DOShakePosition(this Transform t, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true) =>
-            new ShakeTweener(t, () => t.localPosition, v => t.localPosition = Snap(v, snapping), duration, strength, vibrato, fadeOut);
 
         // Camera
         public static Tweener DOShakePosition(this Camera c, float duration, float strength = 3f, int vibrato = 10, float randomness = 90f, bool fadeOut = true) =>

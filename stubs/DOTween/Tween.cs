@@ -18,7 +18,6 @@ namespace DG.Tweening.Core
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
 
     public enum Ease
     {
@@ -31,7 +30,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal object target, id;
+        internal object target;
         internal float delay, duration, clock, position;
         internal int loops = 1, doneLoops;
         internal LoopType loopType;
@@ -175,7 +174,6 @@ namespace DG.Tweening
         }
 
         public Sequence Append(Tween t) => Insert(duration, t);
-        public Sequence Join(Tween t) => Insert(lastStart, t);
         public Sequence Insert(float atPosition, Tween t)
         {
             TweenManager.tweens.Remove(t);
@@ -315,43 +313,12 @@ namespace DG.Tweening
         public static Sequence Sequence() => new Sequence();
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
             new ValueTweener<float>(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b);
-
-        // Kills the tweens with this target or id; returns how many.
-        public static int Kill(object targetOrId, bool complete = false)
-        {
-            var list = TweenManager.tweens.Where(t => t.active && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId))).ToList();
-            foreach (var t in list) t.Kill(complete);
-            return list.Count;
-        }
-        public static int KillAll(bool complete = false)
-        {
-            var list = TweenManager.tweens.Where(t => t.active).ToList();
-            foreach (var t in list) t.Kill(complete);
-            return list.Count;
-        }
     }
 
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
-        {
-            t.loops = loops == 0 ? 1 : loops;
-            t.loopType = loopType;
-            return t;
-        }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independentUpdate = isIndependentUpdate; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { t.onPlay = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
         // Jumps to the given value now and tweens back to the current one.
         public static T From<T>(this T t, bool isRelative = false) where T : Tweener { t.MakeFrom(isRelative); return t; }
     }
@@ -371,10 +338,7 @@ namespace DG.Tweening
             t.clock = t.delay + t.Full;
             t.MoveTo(t.clock);
         }
-        public static bool IsActive(this Tween t) => t != null && t.active;
-        public static bool IsPlaying(this Tween t) => t.active && !t.completed;
         public static bool IsComplete(this Tween t) => t.completed;
-        public static float Duration(this Tween t, bool includeLoops = true) => includeLoops ? t.Full : t.duration;
         public static YieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }
 }

@@ -44,7 +44,6 @@ namespace Photon.Pun
         public static LoadBalancingClient NetworkingClient { get; private set; }
         public static Player LocalPlayer { get; private set; }
         public static string NickName { get => LocalPlayer.NickName; set => LocalPlayer.NickName = value; }
-        public static ClientState NetworkClientState => state;
         public static double Time => UnityEngine.Time.unscaledClock;
 
         public static bool IsConnected => offline || state != ClientState.PeerCreated && state != ClientState.Disconnected && state != ClientState.ConnectingToMasterServer;
@@ -53,9 +52,6 @@ namespace Photon.Pun
         public static bool InRoom => state == ClientState.Joined;
         public static bool IsMasterClient => offline || room != null && room.MasterClientId == LocalPlayer.ActorNumber;
         public static Room CurrentRoom => room;
-        public static Player MasterClient => room?.GetPlayer(room.MasterClientId);
-        public static Player[] PlayerList => room == null ? new Player[0] : room.Players.Values.OrderBy(p => p.ActorNumber).ToArray();
-        public static Player[] PlayerListOthers => PlayerList.Where(p => !p.IsLocal).ToArray();
         // What the one server knows: this client and the room it is in (an offline client counts nowhere).
         public static int CountOfRooms => room != null && !offline ? 1 : 0;
         public static int CountOfPlayersInRooms => CountOfRooms == 1 ? room.PlayerCount : 0;
@@ -93,7 +89,6 @@ namespace Photon.Pun
 
         // ---------- connection ----------
         public static bool ConnectUsingSettings() => Connect("ConnectUsingSettings", "eu");
-        public static bool ConnectToBestCloudServer() => Connect("ConnectToBestCloudServer", "eu");
         public static bool ConnectToRegion(string region) => Connect("ConnectToRegion", region);
 
         static bool Connect(string op, string region)
@@ -131,9 +126,6 @@ namespace Photon.Pun
                 Call<IConnectionCallbacks>(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             });
         }
-
-        // ---------- lobby ----------
-        public static bool JoinLobby() => JoinLobby(TypedLobby.Default);
         public static bool JoinLobby(TypedLobby typedLobby)
         {
             if (state != ClientState.ConnectedToMasterServer)
@@ -153,17 +145,6 @@ namespace Photon.Pun
             return true;
         }
 
-        public static bool LeaveLobby()
-        {
-            if (state != ClientState.JoinedLobby) return false;
-            Answer(() =>
-            {
-                if (state == ClientState.JoinedLobby) state = ClientState.ConnectedToMasterServer;
-                Call<ILobbyCallbacks>(c => c.OnLeftLobby());
-            });
-            return true;
-        }
-
         // ---------- rooms ----------
         static bool CanMatch(string op)
         {
@@ -171,8 +152,6 @@ namespace Photon.Pun
             Debug.LogError($"{op} failed: matchmaking needs the client on the Master Server (connected, in no room). Current state: {state}");
             return false;
         }
-
-        public static bool JoinRandomRoom() => JoinRandomRoom(null, 0);
         public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
         {
             if (!CanMatch("JoinRandomRoom")) return false;
@@ -184,28 +163,6 @@ namespace Photon.Pun
         {
             if (!CanMatch("CreateRoom")) return false;
             Enter(roomName, roomOptions, true);
-            return true;
-        }
-
-        public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby = null)
-        {
-            if (!CanMatch("JoinOrCreateRoom")) return false;
-            Enter(roomName, roomOptions, true);
-            return true;
-        }
-
-        public static bool JoinRoom(string roomName)
-        {
-            if (!CanMatch("JoinRoom")) return false;
-            if (offline) { Enter(roomName, null, true); return true; }
-            // Only this client is in the cloud: no room of that name exists.
-            var before = state;
-            state = ClientState.Joining;
-            Answer(() =>
-            {
-                state = before;
-                Call<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(32758, "Game does not exist"));
-            });
             return true;
         }
 
@@ -263,7 +220,6 @@ namespace Photon.Pun
         }
 
         public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
-        public static void LoadLevel(int levelNumber) => SceneManager.LoadScene(levelNumber);
 
         // ---------- networked objects ----------
         public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null) =>

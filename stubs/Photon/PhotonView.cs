@@ -27,7 +27,6 @@ namespace Photon.Pun
     {
         readonly List<object> data;
         int read;
-        public PhotonStream(bool write, object[] incomingData) { IsWriting = write; data = new List<object>(incomingData ?? new object[0]); }
         public bool IsWriting { get; }
         public void SendNext(object obj) => data.Add(obj);
         public object ReceiveNext() => data[read++];
@@ -62,7 +61,6 @@ namespace Photon.Pun
         }
         public int OwnerActorNr => ownerActorNr;
         public Player Owner => PhotonNetwork.PlayerOf(ownerActorNr);
-        public Player Controller => Owner ?? PhotonNetwork.MasterClient;
         public bool IsMine => ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber || ownerActorNr == 0 && PhotonNetwork.IsMasterClient;
 
         internal void Setup(int id, int actor, byte group, object[] data)

@@ -16,18 +16,6 @@ namespace Photon.Realtime
         public string NickName { get; set; }
         public string UserId { get; internal set; }
         public bool IsLocal { get; }
-        public bool IsMasterClient => PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.MasterClientId == ActorNumber;
-        public Hashtable CustomProperties { get; } = new Hashtable();
-
-        public bool SetCustomProperties(Hashtable propertiesToSet)
-        {
-            if (propertiesToSet == null) return false;
-            CustomProperties.Merge(propertiesToSet);
-            var room = PhotonNetwork.CurrentRoom;
-            if (room != null && room.Players.ContainsValue(this))
-                PhotonNetwork.InRoomAnswer(room, () => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnPlayerPropertiesUpdate(this, propertiesToSet)));
-            return true;
-        }
 
         public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
     }
@@ -35,7 +23,6 @@ namespace Photon.Realtime
     public class RoomInfo
     {
         public string Name { get; internal set; }
-        public virtual int PlayerCount => 0;
         public byte MaxPlayers { get; set; }
         public bool IsOpen { get; set; } = true;
         public bool IsVisible { get; set; } = true;
@@ -45,21 +32,13 @@ namespace Photon.Realtime
     public class Room : RoomInfo
     {
         public Dictionary<int, Player> Players { get; } = new Dictionary<int, Player>();
-        public override int PlayerCount => Players.Count;
+        public int PlayerCount => Players.Count;
         public int MasterClientId { get; internal set; }
         public int PlayerTtl { get; set; }
         public int EmptyRoomTtl { get; set; }
         internal int lastActor;
 
         public Player GetPlayer(int id) => Players.TryGetValue(id, out var p) ? p : null;
-
-        public bool SetCustomProperties(Hashtable propertiesToSet)
-        {
-            if (propertiesToSet == null) return false;
-            CustomProperties.Merge(propertiesToSet);
-            PhotonNetwork.InRoomAnswer(this, () => PhotonNetwork.Call<IInRoomCallbacks>(c => c.OnRoomPropertiesUpdate(propertiesToSet)));
-            return true;
-        }
     }
 
     public class RoomOptions
@@ -103,8 +82,6 @@ namespace Photon.Realtime
     public class RaiseEventOptions
     {
         public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-        public EventCaching CachingOption;
-        public byte InterestGroup;
         public int[] TargetActors;
         public ReceiverGroup Receivers;
         public WebFlags Flags;
@@ -120,7 +97,6 @@ namespace Photon.Realtime
     {
         public string UserId { get; set; }
         public AuthenticationValues() { }
-        public AuthenticationValues(string userId) { UserId = userId; }
     }
 
     public enum ClientState

@@ -15,8 +15,8 @@ namespace PlayFab.ClientModels
     public class GetAccountInfoResult { public UserAccountInfo AccountInfo; }
     public class UserAccountInfo { public string PlayFabId, Username; public DateTime Created; public UserTitleInfo TitleInfo; public UserFacebookInfo FacebookInfo; public UserGoogleInfo GoogleInfo; }
     public class UserTitleInfo { public string DisplayName; public DateTime Created; public DateTime? LastLogin; }
-    public class UserFacebookInfo { public string FacebookId; }
-    public class UserGoogleInfo { public string GoogleId; }
+    public class UserFacebookInfo { }
+    public class UserGoogleInfo { }
 
     // ---------- user data ----------
     public enum UserDataPermission { Private, Public }
@@ -64,6 +64,5 @@ namespace PlayFab.ClientModels
     public class GetTitleDataRequest { public List<string> Keys; }
     public class GetTitleDataResult { public Dictionary<string, string> Data; }
     public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; public bool? GeneratePlayStreamEvent; }
-    public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; public ScriptExecutionError Error; }
-    public class ScriptExecutionError { public string Error, Message, StackTrace; }
+    public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; }
 }

@@ -26,7 +26,6 @@ namespace PlayFab
 
     public static class PlayFabClientAPI
     {
-        public static bool IsClientLoggedIn() => Title.Session != null;
 
         // ---------- sign-in ----------
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)

@@ -12,7 +12,6 @@ namespace RotaryHeart.Lib.SerializableDictionary
         Dictionary<TKey, TValue> entries = new Dictionary<TKey, TValue>();
 
         public TValue this[TKey key] { get => entries[key]; set => entries[key] = value; }
-        public void Add(TKey key, TValue value) => entries.Add(key, value);
         public bool ContainsKey(TKey key) => entries.ContainsKey(key);
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => entries.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => entries.GetEnumerator();

@@ -17,10 +17,7 @@ namespace TMPro
         public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36f;
         public FontStyles fontStyle { get; set; }
-        public bool enableAutoSizing { get; set; }
-        public float alpha { get => color.a; set { Color c = color; c.a = value; color = c; } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

@@ -81,7 +81,6 @@ namespace UnityEngine
         public void SetTrigger(int id) => bools[id] = true;
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => bools[id] = false;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => bools[id] = value;
         public bool GetBool(string name) => bools.TryGetValue(StringToHash(name), out bool v) && v;
         public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;
@@ -149,7 +148,6 @@ namespace UnityEngine
     {
         List<Keyframe> list = new List<Keyframe>();
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { foreach (var k in keys) AddKey(k.time, k.value); }
         public Keyframe[] keys => list.ToArray();
         public int length => list.Count;
 

@@ -40,13 +40,6 @@ namespace UnityEngine
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until;
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -77,14 +70,6 @@ namespace UnityEngine
         }
 
         internal static void Stop(Coroutine co) { co.done = true; running.Remove(co); }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in running.Where(c => c.owner == (object)owner && c.root == routine).ToList()) Stop(co);
-        }
-        internal static void StopNamed(MonoBehaviour owner, string method)
-        {
-            foreach (var co in running.Where(c => c.owner == (object)owner && c.root.GetType().Name.Contains("<" + method + ">")).ToList()) Stop(co);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var co in running.Where(c => ReferenceEquals(c.owner, owner)).ToList()) Stop(co);
@@ -154,8 +139,6 @@ namespace UnityEngine
         internal static void Cancel(MonoBehaviour target, string method) =>
             entries.RemoveAll(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
         internal static void Cancel(GameObject go) => entries.RemoveAll(e => ReferenceEquals(e.target.gameObject, go));
-        internal static bool IsInvoking(MonoBehaviour target, string method) =>
-            entries.Any(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
 
         internal static void Run()
         {

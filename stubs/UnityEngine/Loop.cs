@@ -47,12 +47,9 @@ namespace UnityEngine.StandIn
 
         // ---------- registration for hosts and tests ----------
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; if (!sceneOrder.Contains(name)) sceneOrder.Add(name); }
-        public static bool HasScene(string name) => sceneBuilders.ContainsKey(name);
         internal static int SceneIndex(string name) => sceneOrder.IndexOf(name);
-        internal static string SceneAt(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
         /// <summary>A prefab (or other asset) that Resources.Load and the network layer find by name; built once, on first use.</summary>
         public static void RegisterPrefab(string name, Func<GameObject> build) => assetBuilders[name] = build;
-        public static void RegisterAsset(string name, Func<Object> build) => assetBuilders[name] = build;
         public static void RegisterLayer(string name, int layer) => layers[name] = layer;
         internal static int LayerOf(string name) => layers.TryGetValue(name, out int l) ? l : -1;
 
@@ -81,7 +78,6 @@ namespace UnityEngine.StandIn
             assets[name] = a;
             return a;
         }
-        internal static IEnumerable<Object> LoadedAssets => assets.Values;
 
         // ---------- the clock ----------
         public static void Step()

@@ -23,7 +23,6 @@ namespace UnityEngine
             get => this is Component c ? (c.gameObject != null ? c.gameObject.name : "") : objectName;
             set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
         }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => id;
         internal virtual bool Alive => !destroyed;
 
@@ -45,7 +44,6 @@ namespace UnityEngine
             if (obj is null || !obj.Alive) return;
             Loop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj is not null && obj.Alive) Loop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -58,13 +56,10 @@ namespace UnityEngine
             (T)Loop.Clone(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Loop.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Loop.Clone(original, parent, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Loop.FindObjects(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Loop.FindObjects(typeof(T), false).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Loop.FindObjects(type, false).ToArray();
     }
 
     public class ScriptableObject : Object
@@ -114,7 +109,6 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform { get; private set; }
-        public Scene scene => new Scene(keptAcrossLoads || transform.root.gameObject.keptAcrossLoads ? "DontDestroyOnLoad" : sceneName);
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => Alive && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal override bool Alive => !destroyed;
@@ -158,11 +152,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => c.Alive && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.Alive && c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => c.Alive && c is T).Cast<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type t) => Descend(false).SelectMany(g => g.components).FirstOrDefault(c => c.Alive && t.IsInstanceOfType(c));
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Descend(includeInactive).SelectMany(g => g.components).Where(c => c.Alive && c is T).Cast<T>().ToArray();
         public T GetComponentInParent<T>()
@@ -175,12 +166,6 @@ namespace UnityEngine
                 }
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         internal IEnumerable<GameObject> Descend(bool includeInactive)
         {
@@ -190,10 +175,7 @@ namespace UnityEngine
             foreach (var child in transform.children.ToList())
                 foreach (var g in child.gameObject.Descend(includeInactive)) yield return g;
         }
-
-        public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
         public void SendMessage(string method, object value, SendMessageOptions options)
         {
             bool any = false;
@@ -201,10 +183,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && mb.Alive) any |= Messages.SendWithArg(mb, method, value);
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {method} has no receiver!");
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Descend(false).ToList()) g.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -222,8 +200,6 @@ namespace UnityEngine
             }
             return Loop.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Loop.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
@@ -240,18 +216,10 @@ namespace UnityEngine
 
         public bool CompareTag(string t) => gameObject.CompareTag(t);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type t) => gameObject.GetComponent(t);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string method) => gameObject.SendMessage(method);
-        public void SendMessage(string method, object value) => gameObject.SendMessage(method, value);
-        public void SendMessage(string method, object value, SendMessageOptions o) => gameObject.SendMessage(method, value, o);
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) =>
-            gameObject.BroadcastMessage(method, value, o);
     }
 
     public class Behaviour : Component
@@ -273,7 +241,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -285,23 +252,10 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine);
         }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            var m = Messages.Find(GetType(), methodName, value == null ? 0 : 1);
-            return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
-        public void StopCoroutine(IEnumerator routine) { if (routine != null) Coroutines.Stop(this, routine); }
-        public void StopCoroutine(string methodName) => Coroutines.StopNamed(this, methodName);
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Invokes.Cancel(this, null);
-        public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
-        public bool IsInvoking(string methodName) => Invokes.IsInvoking(this, methodName);
-        public bool IsInvoking() => Invokes.IsInvoking(this, null);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -350,11 +304,6 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? a : a / b;
 
         public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } else Loop.MoveRoot(gameObject, true); }
-        public void SetAsLastSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Add(this); } else Loop.MoveRoot(gameObject, false); }
-        public int GetSiblingIndex() => parentT != null ? parentT.children.IndexOf(this) : 0;
-        public void SetSiblingIndex(int i) { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(Math.Min(i, parentT.children.Count), this); } }
-        public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
@@ -390,22 +339,14 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
-
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
         public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Rotate(float x, float y, float z, Space s) => Rotate(new Vector3(x, y, z), s);
         public void Rotate(Vector3 euler, Space space)
         {
             var q = Quaternion.Euler(euler);
@@ -417,14 +358,7 @@ namespace UnityEngine
             var q = Quaternion.AngleAxis(angle, space == Space.Self ? TransformDirection(axis) : axis);
             rotation = q * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
         public void LookAt(Vector3 p) => LookAt(p, Vector3.up);
         public void LookAt(Vector3 p, Vector3 worldUp) { if (p != position) rotation = Quaternion.LookRotation(p - position, worldUp); }
     }
@@ -434,17 +368,11 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPos; set => localPosition = new Vector3(value.x, value.y, localPos.z); }
-        public Vector3 anchoredPosition3D { get => localPos; set => localPosition = value; }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin, offsetMax;
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y); else sizeDelta = new Vector2(sizeDelta.x, size);
-        }
         public enum Axis { Horizontal, Vertical }
     }
 }

@@ -61,8 +61,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get => ps.mainDuration; set => ps.mainDuration = value; }
-            public bool loop { get => ps.mainLoop; set => ps.mainLoop = value; }
             public MinMaxCurve startSize { get => ps.mainStartSize; set => ps.mainStartSize = value; }
             public MinMaxCurve startLifetime { get => ps.mainStartLifetime; set => ps.mainStartLifetime = value; }
         }
@@ -71,8 +69,6 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public int burstCount => ps.bursts.Count;
-            public Burst GetBurst(int index) => ps.bursts[index];
             public void SetBurst(int index, Burst burst)
             {
                 while (ps.bursts.Count <= index) ps.bursts.Add(default);

@@ -100,7 +100,6 @@ namespace UnityEngine
         public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class Projector : Behaviour

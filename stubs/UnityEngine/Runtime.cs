@@ -17,13 +17,10 @@ namespace UnityEngine
         internal static bool inFixedStep;
         public static float deltaTime { get => inFixedStep ? fixedDeltaTime : frameDelta; internal set => frameDelta = value; }
         public static float time => (float)(inFixedStep ? fixedClock : frameTime);
-        public static float fixedTime => (float)fixedClock;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float unscaledTime => (float)unscaledClock;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => (float)unscaledClock;
-        public static float timeSinceLevelLoad => (float)frameTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         internal static void Reset()
@@ -50,8 +47,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in hook for the host and tests: a key is held from now until released.</summary>
         public static void SetKey(KeyCode key, bool isHeld) { if (isHeld) held.Add(key); else held.Remove(key); }
-        /// <summary>Stand-in hook: sets a virtual axis ("Horizontal", "Vertical").</summary>
-        public static void SetAxis(string name, float value) => axes[name] = value;
 
         internal static void NewFrame()
         {
@@ -66,9 +61,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => GetKey(ToKey(name));
         public static bool GetKeyDown(string name) => GetKeyDown(ToKey(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(ToKey(name));
         static KeyCode ToKey(string name)
         {
             if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
@@ -81,34 +74,17 @@ namespace UnityEngine
             if (name == "Vertical") return (held.Contains(KeyCode.W) || held.Contains(KeyCode.UpArrow) ? 1 : 0) - (held.Contains(KeyCode.S) || held.Contains(KeyCode.DownArrow) ? 1 : 0);
             return 0;
         }
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
-        public static Vector3 mousePosition { get; set; }
-        public static int touchCount => 0;
-        public static bool anyKey => held.Count > 0;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Loop.Log(LogType.Log, Str(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Loop.Log(LogType.Warning, Str(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Loop.Log(LogType.Error, Str(message));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Loop.Log(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => LogError(string.Format(format, args));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c = default, float duration = 0) { }
-        public static void Assert(bool condition, object message = null) { if (!condition) Loop.Log(LogType.Assert, "Assertion failed: " + Str(message)); }
         static string Str(object o) => o == null ? "Null" : o.ToString();
     }
 
@@ -118,49 +94,25 @@ namespace UnityEngine
     public static class Application
     {
         public static void Quit() { Loop.QuitRequested = true; Loop.Report("app", "Quit"); }
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isFocused { get; internal set; } = true;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string version => "1.0";
-        public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath => System.IO.Path.GetTempPath();
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static void OpenURL(string url) => Loop.Report("app", "OpenURL " + url);
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier =>
             Environment.GetEnvironmentVariable("RAM_DEVICE_ID") is string id && id != "" ? id : "standin-device";
-        public static string deviceModel => "Stand-in device";
-        public static string deviceName => "standin";
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public static void SetInt(string key, int v) => values[key] = v;
-        public static void SetFloat(string key, float v) => values[key] = v;
-        public static void SetString(string key, string v) => values[key] = v;
-        public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out var v) && v is int i ? i : def;
-        public static float GetFloat(string key, float def = 0) => values.TryGetValue(key, out var v) && v is float f ? f : def;
-        public static string GetString(string key, string def = "") => values.TryGetValue(key, out var v) && v is string s ? s : def;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
 
     public static class Resources
     {
         public static Object Load(string path) => Loop.LoadAsset(path);
-        public static T Load<T>(string path) where T : Object => Loop.LoadAsset(path) as T;
         /// <summary>Every loaded object of the type, inactive ones and assets included.</summary>
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Loop.FindObjects(typeof(T), true).Cast<T>().Distinct().ToArray();
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class JsonUtility
@@ -194,35 +146,28 @@ namespace UnityEngine
         public static string ToJson(object obj, bool pretty) =>
             obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), new JsonSerializerOptions(options) { WriteIndented = pretty });
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
-        public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, options);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
-        public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
     }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string item) { } }
 }
 
 namespace UnityEngine.Serialization
 {
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+    // A game file imports this namespace and uses nothing of it.
+    internal static class SerializationNamespace { }
 }

@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(string name) { this.name = name; }
         public string name { get; }
-        public int buildIndex => Loop.SceneIndex(name);
-        public bool isLoaded => name == Loop.ActiveScene || name == "DontDestroyOnLoad";
-        public bool IsValid() => !string.IsNullOrEmpty(name);
         public static bool operator ==(Scene a, Scene b) => a.name == b.name;
         public static bool operator !=(Scene a, Scene b) => a.name != b.name;
         public override bool Equals(object o) => o is Scene s && s == this;
@@ -23,19 +20,15 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => Loop.SceneIndex(Loop.ActiveScene) + 1;
         public static Scene GetActiveScene() => new Scene(Loop.ActiveScene);
         /// <summary>Loads at the end of the frame, as the engine does.</summary>
         public static void LoadScene(string sceneName) => Loop.RequestScene(sceneName);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Loop.RequestScene(sceneName);
-        public static void LoadScene(int buildIndex) => Loop.RequestScene(Loop.SceneAt(buildIndex));
         internal static void RaiseSceneLoaded(Scene s, LoadSceneMode m)
         {
             if (sceneLoaded == null) return;
             foreach (UnityAction<Scene, LoadSceneMode> h in sceneLoaded.GetInvocationList())
                 if (!(h.Target is Object o) || o != null) Loop.Guard(() => h(s, m));
         }
-        internal static void ClearHandlers() => sceneLoaded = null;
     }
 }
 

@@ -67,9 +67,6 @@ namespace UnityEngine.AI
         bool hasTarget;
 
         public Vector3 destination { get => hasTarget ? target : transform.position; set { target = value; hasTarget = true; } }
-        public bool SetDestination(Vector3 target) { destination = target; return true; }
-        public float remainingDistance => hasTarget ? Vector3.Distance(transform.position, target) : 0f;
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; hasTarget = false; return true; }
 
         void Update()
         {

@@ -9,7 +9,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -18,8 +17,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { int i = listeners.FindLastIndex(x => x.Equals(d)); if (i >= 0) listeners.RemoveAt(i); }
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => 0;
-        internal int ListenerCount => listeners.Count;
         protected void Raise(params object[] args)
         {
             foreach (var d in listeners.ToList())
@@ -41,14 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 a0) => Raise(a0);
-    }
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-        public void Invoke(T0 a0, T1 a1) => Raise(a0, a1);
     }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
         internal Vector3? moveTarget;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         // Forces are gathered until the next physics step, as the engine does. Torque turns as if the inertia
         // equalled the mass.
@@ -151,7 +150,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; } = Array.Empty<ContactPoint>();
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
     }
 
     internal struct Box

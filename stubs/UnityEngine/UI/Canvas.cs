@@ -6,17 +6,13 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
         // Nothing is laid out or drawn, so there is nothing to bring up to date.
         public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
@@ -26,13 +25,12 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public Vector2 position, delta;
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public interface IEventSystemHandler { }

@@ -8,8 +8,6 @@ namespace UnityEngine.UI
     {
         Color tint = Color.white;
         public virtual Color color { get => tint; set => tint = value; }
-        public virtual bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -19,8 +17,6 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         float fill = 1f;
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
-        public bool preserveAspect { get; set; }
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
 
@@ -28,6 +24,5 @@ namespace UnityEngine.UI
     {
         public Text() => color = new Color(50 / 255f, 50 / 255f, 50 / 255f);
         public virtual string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine.UI
             }
             return true;
         }
-        protected bool IsPressed() => IsActive() && pointerDown;
         public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) pointerDown = true; }
         public virtual void OnPointerUp(PointerEventData eventData) => pointerDown = false;
         protected override void OnDisable() => pointerDown = false;
@@ -76,15 +75,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
-    }
-
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        float current;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float value { get => current; set { float v = Mathf.Clamp01(value); if (v == current) return; current = v; onValueChanged.Invoke(v); } }
     }
 
     // The normalized position comes from where the content lies in the viewport, as in the engine: (0,0) shows the
@@ -173,7 +163,6 @@ namespace UnityEngine.UI
         }
         // Focused only between the host's ActivateInputField and DeactivateInputField (or until disabled).
         public bool isFocused => focused && IsActive();
-        public void ActivateInputField() { if (IsActive() && IsInteractable()) focused = true; }
         public void DeactivateInputField() { if (!focused) return; focused = false; onEndEdit.Invoke(current); }
         protected override void OnDisable() { base.OnDisable(); DeactivateInputField(); }
     }
