@@ -26,7 +26,7 @@ namespace Tests
         }
 
         /// <summary>Puts the ram at the point, facing the way, at rest.</summary>
-        public static void Place(PlayerManager ram, Vector3 at, Vector3 facing)
+        internal static void Place(PlayerManager ram, Vector3 at, Vector3 facing)
         {
             ram.transform.position = at;
             ram.transform.rotation = Quaternion.LookRotation(facing);
