@@ -18,13 +18,9 @@ public class GameModel : MonoBehaviour
 
     public void AddPlayer(int viewId, PlayerManager player)
     {
-        // A view id comes back when a player spawns again after the room was left; the new
-        // player takes the old one's place.
-        if (players.ContainsKey(viewId))
-        {
-            playersList.Remove(players[viewId]);
-        }
-        // The local player of the last map went with it, and RemovePlayer leaves the local player's entry.
+        // Players gone with the last map leave their entries (RemovePlayer skips the local player);
+        // a view id that comes back after the room was left belongs to the new player.
+        playersList.RemoveAll(p => p == null);
         foreach (int gone in new List<int>(players.Keys)) if (players[gone] == null) players.Remove(gone);
         players[viewId] = player;
         playersList.Add(player);

@@ -28,6 +28,8 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
     public GameObject bottomUI;
     public GameObject helloText;
 
+    private Coroutine endRoundCountdown;
+
     void Start()
     {
         // Everything starts hidden; the game shows each panel when needed.
@@ -62,7 +64,7 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
     {
         // Passes the money panel's current value as the round's gold earned.
         endRoundUI.Show(winnerName, localPlayerPosition, moneyPanel.moneyValue, onWatchAdPressed);
-        StartCoroutine(UpdateEndRoundTime(time, onContinue));
+        endRoundCountdown = StartCoroutine(UpdateEndRoundTime(time, onContinue));
     }
 
     /// <summary>
@@ -88,7 +90,7 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
 
     public void HideEndRoundUI()
     {
-        StopAllCoroutines(); // the end-round countdown
+        if (endRoundCountdown != null) StopCoroutine(endRoundCountdown);
         if (endRoundUI.gameObject.activeSelf) endRoundUI.Hide();
     }
 

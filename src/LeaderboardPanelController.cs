@@ -92,7 +92,7 @@ public class LeaderboardPanelController : PopupWindow
         if (ReachedScrollerEnd != null)
         {
             ReachedScrollerEnd(bottom, lastPosition);
-            // Set only when a listener exists; with no subscriber the check repeats every frame.
+            // Set only when a listener exists.
             sentRequest = true;
         }
     }

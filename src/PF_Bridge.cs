@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayFab;
 using UnityEngine;
 
@@ -14,6 +15,13 @@ public static class PF_Bridge
     public static event PlayFabCallbackHandler OnPlayfabCallbackSuccess;
     public static event PlayFabCallbackHandler OnPlayfabCallbackError;
 
+    // Endpoints reported under another method's name.
+    static readonly Dictionary<string, PlayFabAPIMethods> endpointMethods = new Dictionary<string, PlayFabAPIMethods>
+    {
+        { "GetTitleData", PlayFabAPIMethods.GetTitleData_General },
+        { "ExecuteCloudScript", PlayFabAPIMethods.GetMatchRewards }
+    };
+
     public static void RaiseCallbackSuccess(string details, PlayFabAPIMethods method, MessageDisplayStyle style = MessageDisplayStyle.none)
     {
         OnPlayfabCallbackSuccess?.Invoke(details, method, style);
@@ -21,14 +29,14 @@ public static class PF_Bridge
 
     /// <summary>
     /// Logs the error and raises it for the method its endpoint names ("/Client/GetUserInventory");
-    /// an endpoint that names no PlayFabAPIMethods value is only logged.
+    /// an endpoint that names no method is only logged.
     /// </summary>
     public static void PlayFabErrorCallback(PlayFabError error)
     {
         Debug.LogError(error.GenerateErrorReport());
 
         string endpoint = error.ApiEndpoint.Substring(error.ApiEndpoint.LastIndexOf('/') + 1);
-        if (Enum.TryParse(endpoint, out PlayFabAPIMethods method))
+        if (endpointMethods.TryGetValue(endpoint, out PlayFabAPIMethods method) || Enum.TryParse(endpoint, out method))
         {
             OnPlayfabCallbackError?.Invoke(error.ErrorMessage, method, MessageDisplayStyle.none);
         }

@@ -96,10 +96,10 @@ public class PlayerManager : MonoBehaviourPun
         bool isLocalPlayer = photonView.IsMine && !isBot;
         if (isLocalPlayer)
         {
-            photonView.RPC("PropagateName", RpcTarget.AllBuffered, photonView.Owner.NickName);
-            photonView.RPC("SetPlayFabId", RpcTarget.AllBuffered, PF_PlayerData.playFabID);
+            photonView.RPC("PropagateName", RpcTarget.All, photonView.Owner.NickName);
+            photonView.RPC("SetPlayFabId", RpcTarget.All, PF_PlayerData.playFabID);
             modelSwitcher.SetModel(PF_PlayerData.currentFaceID, PF_PlayerData.currentHornsID, PF_PlayerData.currentPaletteID);
-            SendModelTo(RpcTarget.OthersBuffered);
+            SendModelTo(RpcTarget.Others);
         }
 
         GameplayController.Instance.AddPlayer(gameObject);

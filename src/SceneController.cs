@@ -28,7 +28,7 @@ public class SceneController : MonoBehaviourPunSingleton<SceneController>
     /// </summary>
     public GameScenes activeScene
     {
-        get { return (GameScenes)System.Enum.Parse(typeof(GameScenes), SceneManager.GetActiveScene().name); }
+        get { return System.Enum.Parse<GameScenes>(SceneManager.GetActiveScene().name); }
     }
 
     public void LoadMainMenu()
