@@ -66,8 +66,6 @@ namespace Host
             throw new MissingFieldException(target.GetType().Name, name);
         }
 
-        public static T Asset<T>(Func<T> make) where T : UnityEngine.Object => make();
-
         /// <summary>A blank box: a mesh of that size around the centre (the renderer's bounds) and a box collider.</summary>
         public static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, Vector3 center = default, bool trigger = false)
         {

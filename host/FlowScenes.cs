@@ -23,7 +23,7 @@ namespace Host
             "StaminaCollected Tick TickGo TileDetachment Trapped TreeHit PvpHit DeathSound1 DeathSound2 DeathSound3 DeathSound4 " +
             "DesertMapIntro WinterMapIntro BlockMap1Intro DesertMap WinterMap BlockMap1 TutorialMap").Split(' ');
 
-        static partial void RegisterFlow()
+        static void RegisterFlow()
         {
             Loop.RegisterScene("Launcher", Launcher);
             Loop.RegisterScene("SmallMainMenu_quavitia", Menu);
@@ -191,8 +191,8 @@ namespace Host
             var gc = Go("GameplayController", root);
             gc.AddComponent<PhotonView>();
             var gameplay = gc.AddComponent<GameplayController>();
-            gameplay.playerPrefab = (GameObject)Loop.LoadAsset("Player");
-            gameplay.botPrefab = (GameObject)Loop.LoadAsset("Bot");
+            gameplay.playerPrefab = Loop.LoadAsset("Player");
+            gameplay.botPrefab = Loop.LoadAsset("Bot");
             var listener = Go("PlayerAchievementListener", root);
             listener.AddComponent<PhotonView>();
             listener.AddComponent<PlayerAchievementListener>();

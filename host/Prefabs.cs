@@ -10,7 +10,7 @@ using static Host.Build;
 namespace Host
 {
     /// <summary>The prefab builders, one for each prefab the game instantiates or loads by name.</summary>
-    public static partial class Prefabs
+    public static class Prefabs
     {
         // The project's layers: floor colliders, rams, mud, feet, and broken pieces (13, by number in the code).
         public const int Terrain = 8, Player = 9, Mud = 10, Foot = 11, Pieces = 13;
@@ -107,8 +107,9 @@ namespace Host
             switcher.bodyRenderers = new List<Renderer> { look };
             var foot = Go("Foot", model.transform);
             foot.layer = Foot;
-            foot.AddComponent<SphereCollider>().isTrigger = true;
-            foot.GetComponent<SphereCollider>().radius = 0.1f;
+            var footCollider = foot.AddComponent<SphereCollider>();
+            footCollider.isTrigger = true;
+            footCollider.radius = 0.1f;
             var footprint = foot.AddComponent<Footprint>();
             footprint.footprintPrefab = Loop.BuildAsset(() => Go("Footprint").AddComponent<SpriteRenderer>().gameObject);
             footprint.layersToSpawnOn = LayerMask.GetMask("Terrain");
@@ -134,7 +135,7 @@ namespace Host
             var manager = ram.AddComponent<PlayerManager>();
             manager.isBot = bot;
             manager.arrowIndicator = arrow;
-            manager.HitParticleSystem = (GameObject)Loop.LoadAsset("RamHitParticleSystem");
+            manager.HitParticleSystem = Loop.LoadAsset("RamHitParticleSystem");
             var dash = ram.AddComponent<DashCommandReceiver>();
             dash.dustParticle = dust;
             dash.bubbleParticle = Add<ParticleSystem>("Bubbles", ram.transform);

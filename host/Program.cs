@@ -46,16 +46,11 @@ namespace Host
                 case "quit": return false;
                 case "wait": Loop.Run(F(1)); break;
                 case "hold":
+                case "press":
                     var key = Key(a[1]);
                     Input.SetKey(key, true);
-                    Loop.Run(F(2));
+                    if (a[0] == "hold") Loop.Run(F(2)); else Loop.Step();
                     Input.SetKey(key, false);
-                    Loop.Step();
-                    break;
-                case "press":
-                    Input.SetKey(Key(a[1]), true);
-                    Loop.Step();
-                    Input.SetKey(Key(a[1]), false);
                     Loop.Step();
                     break;
                 case "click":
@@ -111,12 +106,14 @@ namespace Host
         {
             var sb = new System.Text.StringBuilder();
             sb.AppendLine($"scene: {SceneManager.GetActiveScene().name}  time: {Time.time:F2}");
-            foreach (var t in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
-                if (t.isActiveAndEnabled && t.transform.lossyScale.x != 0 && !string.IsNullOrWhiteSpace(t.text) && t.GetComponentInParent<Button>() == null)
-                    sb.AppendLine($"text {t.name}: {t.text}");
-            foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>())
-                if (t.isActiveAndEnabled && t.transform.lossyScale.x != 0 && !string.IsNullOrWhiteSpace(t.text) && t.GetComponentInParent<Button>() == null)
-                    sb.AppendLine($"text {t.name}: {t.text}");
+            void Texts<T>(Func<T, string> text) where T : Graphic
+            {
+                foreach (var t in UnityEngine.Object.FindObjectsOfType<T>())
+                    if (t.isActiveAndEnabled && t.transform.lossyScale.x != 0 && !string.IsNullOrWhiteSpace(text(t)) && t.GetComponentInParent<Button>() == null)
+                        sb.AppendLine($"text {t.name}: {text(t)}");
+            }
+            Texts<TMP_Text>(t => t.text);
+            Texts<Text>(t => t.text);
             foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
             {
                 // A window shrunk to nothing (a popup before it pops in) is not seen.

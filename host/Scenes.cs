@@ -8,8 +8,5 @@ namespace Host
             RegisterFlow();
             RegisterWorld();
         }
-
-        static partial void RegisterFlow();
-        static partial void RegisterWorld();
     }
 }

@@ -26,7 +26,7 @@ namespace Host
             new Vector3(1, 0, 1), new Vector3(1, 0, -1), new Vector3(-1, 0, -1), new Vector3(-1, 0, 1)
         };
 
-        static partial void RegisterWorld()
+        static void RegisterWorld()
         {
             Loop.RegisterScene("DesertMap", DesertMap);
             Loop.RegisterScene("WinterMap", WinterMap);

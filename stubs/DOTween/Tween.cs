@@ -1,13 +1,11 @@
 // Stand-in for DOTween (DG.Tweening): tweens, sequences, eases, the DOTween entry points and the settings and
 // control extensions. Tweens advance once a frame on the engine's loop (after the Update messages), with
-// Time.deltaTime, or unscaled time after SetUpdate(true); a tween whose target Object was destroyed is killed silently.
+// Time.deltaTime; a tween whose target Object was destroyed is killed silently.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.StandIn;
-using Object = UnityEngine.Object;
 
 namespace DG.Tweening.Core
 {
@@ -25,70 +23,48 @@ namespace DG.Tweening
         InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc,
         InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce
     }
-    public enum LoopType { Restart, Yoyo }
-    public enum RotateMode { Fast, FastBeyond360 }
 
     public abstract class Tween
     {
         internal object target;
-        internal float delay, duration, clock, position;
-        internal int loops = 1, doneLoops;
-        internal LoopType loopType;
+        internal float duration, clock;
         internal Ease ease = Ease.OutQuad;
-        internal bool isRelative, autoKill = true, independentUpdate, active = true, started, completed;
+        internal bool active = true, started, completed;
         internal Sequence parent;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal TweenCallback onComplete;
 
         internal Tween() => TweenManager.tweens.Add(this);
-        internal float Full => loops < 0 ? float.PositiveInfinity : duration * loops;
         internal virtual void Startup() { }
-        internal abstract void Apply(float eased, int loop);
+        internal abstract void Apply(float eased);
 
-        // Moves to a time counted from the tween's creation (its delay included) and raises the callbacks passed.
+        // Moves to a time counted from the tween's creation; at the end raises OnComplete and (at the top) kills it.
         internal void MoveTo(float time)
         {
             if (!active) return;
-            if (target is Object o && o == null) { if (parent == null) DoKill(false); return; }
-            if (time < delay) return;
-            if (!started)
-            {
-                started = true;
-                Startup();
-                onStart?.Invoke();
-                onPlay?.Invoke();
-                if (!active) return;
-            }
-            position = Math.Min(time - delay, Full);
-            int passed = duration > 0 ? (int)Math.Min(position / duration, loops < 0 ? int.MaxValue : loops) : Math.Max(loops, 1), loop = passed;
-            float f = duration > 0 ? position / duration - loop : 1f;
-            if (loops >= 0 && loop >= loops) { loop = loops - 1; f = 1f; }
-            if (loopType == LoopType.Yoyo && loop % 2 == 1) f = 1f - f;
-            Apply(Eases.Evaluate(ease, f), loop);
-            if (!active) return;
-            onUpdate?.Invoke();
-            for (; doneLoops < passed && active; doneLoops++) onStepComplete?.Invoke();
-            if (position >= Full && !completed && active)
+            if (!Loop.Live(target)) { if (parent == null) DoKill(); return; }
+            if (time < 0) return;
+            if (!started) { started = true; Startup(); }
+            float position = Math.Min(time, duration);
+            Apply(Eases.Evaluate(ease, duration > 0 ? position / duration : 1f));
+            if (position >= duration && !completed && active)
             {
                 completed = true;
                 onComplete?.Invoke();
-                if (autoKill && parent == null) DoKill(true);
+                if (parent == null) DoKill();
             }
         }
 
-        internal virtual void ResetProgress() { position = 0; doneLoops = 0; completed = false; }
-
-        internal virtual void DoKill(bool withCallback)
+        internal virtual void DoKill()
         {
             if (!active) return;
             active = false;
             TweenManager.tweens.Remove(this);
-            if (withCallback) onKill?.Invoke();
         }
     }
 
     public abstract class Tweener : Tween
     {
-        internal abstract void MakeFrom(bool relative);
+        internal abstract void MakeFrom();
     }
 
     // A tween of one value through a getter and a setter.
@@ -97,58 +73,54 @@ namespace DG.Tweening
         readonly DOGetter<T> getter;
         readonly DOSetter<T> setter;
         readonly Func<T, T, float, T> lerp;
-        readonly Func<T, T, T> add;
         internal Func<T> endAtStartup;
         T from, to;
         bool isFrom;
 
-        internal ValueTweener(object target, DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
+        internal ValueTweener(object target, DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp)
         {
-            this.target = target; this.getter = getter; this.setter = setter; to = end; this.duration = duration; this.lerp = lerp; this.add = add;
+            this.target = target; this.getter = getter; this.setter = setter; to = end; this.duration = duration; this.lerp = lerp;
         }
         internal override void Startup()
         {
             if (isFrom) return;
             if (endAtStartup != null) to = endAtStartup();
             from = getter();
-            if (isRelative) to = add(from, to);
         }
-        internal override void MakeFrom(bool relative)
+        internal override void MakeFrom()
         {
             isFrom = true;
-            T current = getter();
-            from = relative ? add(current, to) : to;
-            to = current;
+            from = to;
+            to = getter();
             setter(from);
         }
-        internal override void Apply(float eased, int loop) => setter(lerp(from, to, eased));
+        internal override void Apply(float eased) => setter(lerp(from, to, eased));
     }
 
-    // A shake: random offsets vibrato times a second around the value at startup, back to it at the end.
+    // A shake: random offsets vibrato times a second around the value at startup, fading out, back to it at the end.
     internal sealed class ShakeTweener : Tweener
     {
         readonly DOGetter<Vector3> getter;
         readonly DOSetter<Vector3> setter;
         readonly float strength;
         readonly int vibrato;
-        readonly bool fadeOut;
         Vector3 origin;
         Vector3[] points;
 
-        internal ShakeTweener(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength, int vibrato, bool fadeOut)
+        internal ShakeTweener(object target, DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength, int vibrato)
         {
             this.target = target; this.getter = getter; this.setter = setter; this.duration = duration;
-            this.strength = strength; this.vibrato = vibrato; this.fadeOut = fadeOut; ease = Ease.Linear;
+            this.strength = strength; this.vibrato = vibrato; ease = Ease.Linear;
         }
         internal override void Startup()
         {
             origin = getter();
             int n = Math.Max(2, (int)(vibrato * duration));
             points = new Vector3[n + 1];
-            for (int i = 1; i < n; i++) points[i] = UnityEngine.Random.insideUnitSphere * strength * (fadeOut ? 1f - (float)i / n : 1f);
+            for (int i = 1; i < n; i++) points[i] = UnityEngine.Random.insideUnitSphere * strength * (1f - (float)i / n);
         }
-        internal override void MakeFrom(bool relative) { }
-        internal override void Apply(float eased, int loop)
+        internal override void MakeFrom() { }
+        internal override void Apply(float eased)
         {
             float x = Mathf.Clamp01(eased) * (points.Length - 1);
             int i = Math.Min((int)x, points.Length - 2);
@@ -160,8 +132,6 @@ namespace DG.Tweening
     {
         class Item { public float at; public Tween tween; public TweenCallback callback; public bool fired; }
         readonly List<Item> items = new List<Item>();
-        float lastStart;
-        int lastLoop;
 
         internal Sequence() => ease = Ease.Linear;
 
@@ -169,66 +139,46 @@ namespace DG.Tweening
         {
             int i = items.FindLastIndex(x => x.at <= item.at);
             items.Insert(i + 1, item);
-            float end = item.tween == null ? item.at : item.at + item.tween.delay + item.tween.Full;
+            float end = item.tween == null ? item.at : item.at + item.tween.duration;
             duration = Math.Max(duration, end);
         }
 
-        public Sequence Append(Tween t) => Insert(duration, t);
-        public Sequence Insert(float atPosition, Tween t)
+        public Sequence Append(Tween t)
         {
             TweenManager.tweens.Remove(t);
             t.parent = this;
-            if (t.loops < 0) t.loops = 1;
-            lastStart = atPosition;
-            Add(new Item { at = atPosition, tween = t });
+            Add(new Item { at = duration, tween = t });
             return this;
         }
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
         public Sequence PrependInterval(float interval)
         {
             foreach (var it in items) it.at += interval;
-            lastStart += interval;
             duration += interval;
             return this;
         }
-        public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
-        public Sequence InsertCallback(float atPosition, TweenCallback callback)
+        public Sequence AppendCallback(TweenCallback callback)
         {
-            Add(new Item { at = atPosition, callback = callback });
+            Add(new Item { at = duration, callback = callback });
             return this;
         }
 
-        internal override void Apply(float eased, int loop)
+        internal override void Apply(float eased)
         {
-            if (loop != lastLoop)
-            {
-                if (loopType == LoopType.Restart) { RenderAt(duration); ResetProgress(); }
-                lastLoop = loop;
-            }
-            RenderAt(Mathf.Clamp01(eased) * duration);
-        }
-
-        void RenderAt(float time)
-        {
+            float time = Mathf.Clamp01(eased) * duration;
             foreach (var it in items)
             {
                 if (!active) return;
-                if (it.tween != null) { if (!it.tween.completed || time < it.at + it.tween.delay + it.tween.Full) it.tween.MoveTo(time - it.at); }
+                if (it.tween != null) { if (!it.tween.completed || time < it.at + it.tween.duration) it.tween.MoveTo(time - it.at); }
                 else if (!it.fired && time >= it.at) { it.fired = true; it.callback?.Invoke(); }
             }
         }
 
-        internal override void ResetProgress()
-        {
-            if (parent != null) base.ResetProgress();
-            foreach (var it in items) { it.fired = false; it.tween?.ResetProgress(); }
-        }
-
-        internal override void DoKill(bool withCallback)
+        internal override void DoKill()
         {
             if (!active) return;
-            foreach (var it in items) it.tween?.DoKill(false);
-            base.DoKill(withCallback);
+            foreach (var it in items) it.tween?.DoKill();
+            base.DoKill();
         }
     }
 
@@ -286,16 +236,15 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 if (!t.active || t.parent != null) continue;
-                if (t.completed) continue;
                 try
                 {
-                    t.clock += t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime;
+                    t.clock += Time.deltaTime;
                     t.MoveTo(t.clock);
                 }
                 catch (Exception e)
                 {
                     Debug.LogException(e);
-                    t.DoKill(false);
+                    t.DoKill();
                 }
             }
         }
@@ -312,7 +261,7 @@ namespace DG.Tweening
     {
         public static Sequence Sequence() => new Sequence();
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            new ValueTweener<float>(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, (a, b) => a + b);
+            ShortcutExtensions.F(null, getter, setter, endValue, duration);
     }
 
     public static class TweenSettingsExtensions
@@ -320,24 +269,12 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         // Jumps to the given value now and tweens back to the current one.
-        public static T From<T>(this T t, bool isRelative = false) where T : Tweener { t.MakeFrom(isRelative); return t; }
+        public static T From<T>(this T t) where T : Tweener { t.MakeFrom(); return t; }
     }
 
     public static class TweenExtensions
     {
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || !t.active) return;
-            if (complete) t.Complete();
-            t.DoKill(true);
-        }
-        // Jumps to the end (of a finite tween), raising what is passed on the way and OnComplete.
-        public static void Complete(this Tween t)
-        {
-            if (t == null || !t.active || t.completed || t.loops < 0 || t.parent != null) return;
-            t.clock = t.delay + t.Full;
-            t.MoveTo(t.clock);
-        }
+        public static void Kill(this Tween t) => t?.DoKill();
         public static bool IsComplete(this Tween t) => t.completed;
         public static YieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
     }

@@ -24,7 +24,6 @@ namespace ExitGames.Client.Photon
     {
         public byte Code;
         public object CustomData;
-        public int Sender;
     }
 
     public struct SendOptions

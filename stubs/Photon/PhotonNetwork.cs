@@ -30,21 +30,18 @@ namespace Photon.Pun
             targets.Clear(); views.Clear();
             LocalPlayer = new Player(-1, "", true);
             NetworkingClient = new LoadBalancingClient();
-            AuthValues = null; GameVersion = null; CloudRegion = null; AutomaticallySyncScene = false;
+            CloudRegion = null; AutomaticallySyncScene = false;
             SendRate = 30; SerializationRate = 10;
         }
 
         // ---------- settings and state ----------
-        public static string GameVersion { get; set; }
         public static bool AutomaticallySyncScene { get; set; }
         public static int SendRate { get; set; }
         public static int SerializationRate { get; set; }
-        public static AuthenticationValues AuthValues { get; set; }
         public static string CloudRegion { get; private set; }
         public static LoadBalancingClient NetworkingClient { get; private set; }
         public static Player LocalPlayer { get; private set; }
         public static string NickName { get => LocalPlayer.NickName; set => LocalPlayer.NickName = value; }
-        public static double Time => UnityEngine.Time.unscaledClock;
 
         public static bool IsConnected => offline || state != ClientState.PeerCreated && state != ClientState.Disconnected && state != ClientState.ConnectingToMasterServer;
         public static bool IsConnectedAndReady => offline || state == ClientState.ConnectedToMasterServer || state == ClientState.JoinedLobby || state == ClientState.Joined;
@@ -81,7 +78,7 @@ namespace Photon.Pun
         internal static void Call<T>(Action<T> call) where T : class
         {
             foreach (var t in targets.ToArray())
-                if (t is T c && (!(t is UnityEngine.Object o) || o != null)) Loop.Guard(() => call(c));
+                if (t is T c && Loop.Live(t)) Loop.Guard(() => call(c));
         }
 
         public static void AddCallbackTarget(object target) { if (!targets.Contains(target)) targets.Add(target); }
@@ -104,7 +101,6 @@ namespace Photon.Pun
             {
                 state = ClientState.ConnectedToMasterServer;
                 CloudRegion = region;
-                LocalPlayer.UserId = AuthValues?.UserId ?? Guid.NewGuid().ToString();
                 Call<IConnectionCallbacks>(c => c.OnConnected());
                 Call<IConnectionCallbacks>(c => c.OnConnectedToMaster());
             });
@@ -175,8 +171,7 @@ namespace Photon.Pun
                 room = new Room
                 {
                     Name = name ?? (offline ? "offline room" : Guid.NewGuid().ToString()), MaxPlayers = options.MaxPlayers,
-                    IsOpen = options.IsOpen, IsVisible = options.IsVisible, PlayerTtl = options.PlayerTtl,
-                    EmptyRoomTtl = options.EmptyRoomTtl, MasterClientId = 1, lastActor = 1
+                    MasterClientId = 1, lastActor = 1
                 };
                 room.CustomProperties.Merge(options.CustomRoomProperties);
                 LocalPlayer.ActorNumber = 1;
@@ -221,47 +216,44 @@ namespace Photon.Pun
 
         public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
 
-        // ---------- networked objects ----------
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null) =>
-            Spawn("Instantiate", prefabName, position, rotation, group, data, LocalPlayer.ActorNumber);
+        // ---------- networked objects (the interest group only matters to other clients) ----------
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group) =>
+            Spawn("Instantiate", prefabName, position, rotation, LocalPlayer.ActorNumber);
 
-        public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null) =>
-            InstantiateRoomObject(prefabName, position, rotation, group, data);
-
-        public static GameObject InstantiateRoomObject(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
+        public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group)
         {
-            if (IsMasterClient) return Spawn("InstantiateRoomObject", prefabName, position, rotation, group, data, 0);
+            if (IsMasterClient) return Spawn("InstantiateRoomObject", prefabName, position, rotation, 0);
             Debug.LogError($"Failed to InstantiateRoomObject prefab: {prefabName}. Client is not the MasterClient.");
             return null;
         }
 
-        static GameObject Spawn(string op, string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, int actor)
+        static GameObject Spawn(string op, string prefabName, Vector3 position, Quaternion rotation, int actor)
         {
             if (!InRoom)
             {
                 Debug.LogError($"Failed to {op} prefab: {prefabName}. Client should be in a room. Current state: {state}");
                 return null;
             }
-            var prefab = Loop.LoadAsset(prefabName) as GameObject;
+            var prefab = Loop.LoadAsset(prefabName);
             if (prefab == null || prefab.GetComponent<PhotonView>() == null)
             {
                 Debug.LogError($"Failed to {op} prefab: {prefabName}. " + (prefab == null ? "No prefab of that name is registered." : "It has no PhotonView."));
                 return null;
             }
-            // Cloned inactive, so the views know their ids and owner before any Awake runs.
-            bool active = prefab.activeSelf;
-            prefab.SetActive(false);
-            GameObject go;
-            try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
-            finally { prefab.SetActive(active); }
-            foreach (var v in go.GetComponentsInChildren<PhotonView>(true))
+            // Awake waits until the views know their ids and owner.
+            Loop.BeginDefer();
+            try
             {
-                int id = actor == 0 ? NextFreeId(1) : NextFreeId(actor * 1000 + ++lastSubId);
-                if (actor != 0) lastSubId = id - actor * 1000;
-                v.Setup(id, actor, group, data);
+                var go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+                foreach (var v in go.GetComponentsInChildren<PhotonView>(true))
+                {
+                    int id = actor == 0 ? NextFreeId(1) : NextFreeId(actor * 1000 + ++lastSubId);
+                    if (actor != 0) lastSubId = id - actor * 1000;
+                    v.Setup(id, actor);
+                }
+                return go;
             }
-            go.SetActive(active);
-            return go;
+            finally { Loop.EndDefer(); }
         }
 
         internal static int NextFreeId(int from)
@@ -310,7 +302,7 @@ namespace Photon.Pun
             }
             if ((raiseEventOptions ?? RaiseEventOptions.Default).ReachesLocal())
             {
-                var ev = new EventData { Code = eventCode, CustomData = eventContent, Sender = LocalPlayer.ActorNumber };
+                var ev = new EventData { Code = eventCode, CustomData = eventContent };
                 InRoomAnswer(room, () =>
                 {
                     NetworkingClient.Deliver(ev);
@@ -330,7 +322,7 @@ namespace Photon.Pun
                 Debug.LogWarning($"{nickName} can't join room {room.Name}: it is {(room.IsOpen ? "full" : "closed")}.");
                 return null;
             }
-            var p = new Player(++room.lastActor, nickName, false) { UserId = Guid.NewGuid().ToString() };
+            var p = new Player(++room.lastActor, nickName, false);
             room.Players[p.ActorNumber] = p;
             Call<IInRoomCallbacks>(c => c.OnPlayerEnteredRoom(p));
             return p;

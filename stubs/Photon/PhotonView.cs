@@ -2,7 +2,6 @@
 // methods on its GameObject), MonoBehaviourPun, MonoBehaviourPunCallbacks, the observation types and the
 // synchronising components (plain components here: there is no remote client to synchronise with).
 using System;
-using IEnumerator = System.Collections.IEnumerator;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -23,21 +22,19 @@ namespace Photon.Pun
         void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info);
     }
 
+    // No stream is built: there is no remote client to observe.
     public class PhotonStream
     {
-        readonly List<object> data;
-        int read;
+        readonly Queue<object> data = new Queue<object>();
         public bool IsWriting { get; }
-        public void SendNext(object obj) => data.Add(obj);
-        public object ReceiveNext() => data[read++];
+        public void SendNext(object obj) => data.Enqueue(obj);
+        public object ReceiveNext() => data.Dequeue();
     }
 
     public struct PhotonMessageInfo
     {
-        public readonly Player Sender;
         public readonly PhotonView photonView;
-        public double SentServerTime { get; }
-        internal PhotonMessageInfo(Player sender, PhotonView view) { Sender = sender; photonView = view; SentServerTime = PhotonNetwork.Time; }
+        internal PhotonMessageInfo(PhotonView view) { photonView = view; }
     }
 
     public class PhotonView : MonoBehaviour
@@ -45,8 +42,6 @@ namespace Photon.Pun
         int viewId;
         internal int ownerActorNr;
         internal bool instantiated;
-        public byte Group;
-        public object[] InstantiationData { get; internal set; }
 
         public int ViewID
         {
@@ -63,12 +58,10 @@ namespace Photon.Pun
         public Player Owner => PhotonNetwork.PlayerOf(ownerActorNr);
         public bool IsMine => ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber || ownerActorNr == 0 && PhotonNetwork.IsMasterClient;
 
-        internal void Setup(int id, int actor, byte group, object[] data)
+        internal void Setup(int id, int actor)
         {
             ViewID = id;
             ownerActorNr = actor;
-            Group = group;
-            InstantiationData = data;
             instantiated = true;
         }
 
@@ -122,7 +115,7 @@ namespace Photon.Pun
         void Execute(string methodName, object[] args)
         {
             args = args ?? new object[0];
-            var info = new PhotonMessageInfo(PhotonNetwork.LocalPlayer, this);
+            var info = new PhotonMessageInfo(this);
             bool named = false, called = false;
             foreach (var mb in GetComponents<MonoBehaviour>())
                 foreach (var m in RpcMethods(mb.GetType(), methodName))
@@ -131,13 +124,14 @@ namespace Photon.Pun
                     var call = Bind(m, args, info);
                     if (call == null) continue;
                     called = true;
-                    Loop.Guard(() => { if (m.Invoke(mb, call) is IEnumerator e) mb.StartCoroutine(e); });
+                    Messages.Invoke(mb, m, call);
                     break;
                 }
+            if (called) return;
             string types = string.Join(", ", args.Select(a => a?.GetType().Name ?? "null"));
             if (!named)
                 Debug.LogError($"RPC method '{methodName}({types})' not found on object with PhotonView {viewId}. Implement as non-static. Apply [PunRPC]. Components on children are not found.");
-            else if (!called)
+            else
                 Debug.LogError($"PhotonView with ID {viewId} has no matching method \"{methodName}\" that takes {args.Length} argument(s): {types}");
         }
 

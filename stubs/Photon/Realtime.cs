@@ -2,7 +2,6 @@
 // client states, the callback interfaces and the client object that raises EventReceived.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using ExitGames.Client.Photon;
 using Photon.Pun;
 
@@ -14,7 +13,6 @@ namespace Photon.Realtime
 
         public int ActorNumber { get; internal set; }
         public string NickName { get; set; }
-        public string UserId { get; internal set; }
         public bool IsLocal { get; }
 
         public override string ToString() => $"#{ActorNumber:00} '{NickName}'";
@@ -25,7 +23,6 @@ namespace Photon.Realtime
         public string Name { get; internal set; }
         public byte MaxPlayers { get; set; }
         public bool IsOpen { get; set; } = true;
-        public bool IsVisible { get; set; } = true;
         public Hashtable CustomProperties { get; } = new Hashtable();
     }
 
@@ -34,8 +31,6 @@ namespace Photon.Realtime
         public Dictionary<int, Player> Players { get; } = new Dictionary<int, Player>();
         public int PlayerCount => Players.Count;
         public int MasterClientId { get; internal set; }
-        public int PlayerTtl { get; set; }
-        public int EmptyRoomTtl { get; set; }
         internal int lastActor;
 
         public Player GetPlayer(int id) => Players.TryGetValue(id, out var p) ? p : null;
@@ -44,12 +39,8 @@ namespace Photon.Realtime
     public class RoomOptions
     {
         public byte MaxPlayers;
-        public bool IsOpen = true;
-        public bool IsVisible = true;
         public Hashtable CustomRoomProperties;
         public string[] CustomRoomPropertiesForLobby = new string[0];
-        public int PlayerTtl;
-        public int EmptyRoomTtl;
     }
 
     public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
@@ -70,7 +61,6 @@ namespace Photon.Realtime
     }
 
     public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }
-    public enum EventCaching : byte { DoNotCache = 0, AddToRoomCache = 4, AddToRoomCacheGlobal = 5, RemoveFromRoomCache = 6 }
 
     public class WebFlags
     {
@@ -82,21 +72,10 @@ namespace Photon.Realtime
     public class RaiseEventOptions
     {
         public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-        public int[] TargetActors;
         public ReceiverGroup Receivers;
         public WebFlags Flags;
 
-        internal bool ReachesLocal()
-        {
-            if (TargetActors != null) return TargetActors.Contains(PhotonNetwork.LocalPlayer.ActorNumber);
-            return Receivers == ReceiverGroup.All || Receivers == ReceiverGroup.MasterClient && PhotonNetwork.IsMasterClient;
-        }
-    }
-
-    public class AuthenticationValues
-    {
-        public string UserId { get; set; }
-        public AuthenticationValues() { }
+        internal bool ReachesLocal() => Receivers == ReceiverGroup.All || Receivers == ReceiverGroup.MasterClient && PhotonNetwork.IsMasterClient;
     }
 
     public enum ClientState
@@ -158,7 +137,7 @@ namespace Photon.Realtime
         {
             if (EventReceived == null) return;
             foreach (Action<EventData> h in EventReceived.GetInvocationList())
-                if (!(h.Target is UnityEngine.Object o) || o != null) UnityEngine.StandIn.Loop.Guard(() => h(ev));
+                if (UnityEngine.StandIn.Loop.Live(h.Target)) UnityEngine.StandIn.Loop.Guard(() => h(ev));
         }
     }
 }

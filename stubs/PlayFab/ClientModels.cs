@@ -6,7 +6,7 @@ namespace PlayFab.ClientModels
 {
     // ---------- sign-in ----------
     public class LoginWithCustomIDRequest { public string CustomId; public bool? CreateAccount; }
-    public class LoginResult { public string PlayFabId, SessionTicket; public bool NewlyCreated; }
+    public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
 

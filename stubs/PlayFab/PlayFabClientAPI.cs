@@ -37,7 +37,7 @@ namespace PlayFab
                 acc = Title.SignIn("CustomId:" + request.CustomId, request.CreateAccount == true, out bool created);
                 acc.LastLogin = DateTime.UtcNow;
                 Title.Save();
-                return new LoginResult { PlayFabId = acc.PlayFabId, NewlyCreated = created, SessionTicket = acc.PlayFabId + "-" + Guid.NewGuid().ToString("N") };
+                return new LoginResult { PlayFabId = acc.PlayFabId, NewlyCreated = created };
             }, () => Title.Session = acc);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro (TMPro): TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_FontAsset and FontStyles.
+// Stand-in for TextMeshPro (TMPro): TMP_Text, TextMeshProUGUI, TMP_FontAsset and FontStyles.
 // Text state only; nothing is drawn.
 using System;
 using UnityEngine;

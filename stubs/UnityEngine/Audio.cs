@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's audio: AudioClip (a name and a length, made with AudioClip.Create) and
 // AudioSource. Nothing is heard: every clip started is reported as Loop.Report("sound", clip name), and the
-// source counts as playing until the clip's length has run out at its pitch (for ever when looping), in real time.
+// source counts as playing until the clip's length has run out at its pitch, in real time.
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -8,25 +8,21 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = (float)lengthSamples / frequency };
+            new AudioClip { name = name, length = (float)lengthSamples / frequency };
     }
 
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f;
-        public bool loop;
         float clipStart = -1f, oneShotsEnd = -1f;
 
         static float Now => Time.unscaledTime;
         float Seconds(AudioClip c) => c.length / Mathf.Abs(pitch);
 
-        public bool isPlaying => clipStart >= 0f && (loop || Now < clipStart + Seconds(clip)) || Now < oneShotsEnd;
+        public bool isPlaying => clipStart >= 0f && Now < clipStart + Seconds(clip) || Now < oneShotsEnd;
 
         public void Play()
         {

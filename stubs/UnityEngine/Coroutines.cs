@@ -45,7 +45,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal IEnumerator root;
         internal object waitFor;
         internal float waitUntilTime;
         internal int resumeFrame;
@@ -62,7 +61,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             running.Add(co);
             Advance(co);
@@ -79,14 +78,14 @@ namespace UnityEngine
         {
             while (!co.done)
             {
-                if (co.stack.Count == 0) { co.done = true; running.Remove(co); return; }
+                if (co.stack.Count == 0) { Stop(co); return; }
                 var top = co.stack.Peek();
                 bool more;
                 try { more = top.MoveNext(); }
                 catch (Exception e)
                 {
                     Debug.LogException(e);
-                    co.done = true; running.Remove(co); return;
+                    Stop(co); return;
                 }
                 if (co.done) return;
                 if (!more) { co.stack.Pop(); continue; }
@@ -130,22 +129,20 @@ namespace UnityEngine
 
     internal static class Invokes
     {
-        class Entry { public MonoBehaviour target; public string method; public float due, repeat; }
+        class Entry { public MonoBehaviour target; public string method; public float due; }
         static readonly List<Entry> entries = new List<Entry>();
 
         internal static void Clear() => entries.Clear();
-        internal static void Add(MonoBehaviour target, string method, float delay, float repeat) =>
-            entries.Add(new Entry { target = target, method = method, due = Time.time + delay, repeat = repeat });
-        internal static void Cancel(MonoBehaviour target, string method) =>
-            entries.RemoveAll(e => ReferenceEquals(e.target, target) && (method == null || e.method == method));
-        internal static void Cancel(GameObject go) => entries.RemoveAll(e => ReferenceEquals(e.target.gameObject, go));
+        internal static void Add(MonoBehaviour target, string method, float delay) =>
+            entries.Add(new Entry { target = target, method = method, due = Time.time + delay });
+        internal static void Cancel(MonoBehaviour target) => entries.RemoveAll(e => ReferenceEquals(e.target, target));
 
         internal static void Run()
         {
             foreach (var e in entries.Where(e => e.due <= Time.time + 1e-5f).ToList())
             {
-                if (!e.target.Alive) { entries.Remove(e); continue; }
-                if (e.repeat > 0) e.due += e.repeat; else entries.Remove(e);
+                entries.Remove(e);
+                if (!e.target.Alive) continue;
                 if (!Messages.Send(e.target, e.method))
                     Debug.LogError($"Trying to Invoke method: {e.target.GetType().Name}.{e.method} couldn't be called.");
             }

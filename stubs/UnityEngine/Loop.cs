@@ -30,8 +30,8 @@ namespace UnityEngine.StandIn
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Component> components = new List<Component>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>();
-        static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Func<GameObject>> assetBuilders = new Dictionary<string, Func<GameObject>>();
+        static readonly Dictionary<string, GameObject> assets = new Dictionary<string, GameObject>();
         static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly List<(Object obj, float time)> timedDestroy = new List<(Object, float)>();
         static List<Action> nextFrame = new List<Action>();
@@ -48,7 +48,7 @@ namespace UnityEngine.StandIn
         // ---------- registration for hosts and tests ----------
         public static void RegisterScene(string name, Action build) { sceneBuilders[name] = build; if (!sceneOrder.Contains(name)) sceneOrder.Add(name); }
         internal static int SceneIndex(string name) => sceneOrder.IndexOf(name);
-        /// <summary>A prefab (or other asset) that Resources.Load and the network layer find by name; built once, on first use.</summary>
+        /// <summary>A prefab that Resources.Load and the network layer find by name; built once, on first use.</summary>
         public static void RegisterPrefab(string name, Func<GameObject> build) => assetBuilders[name] = build;
         public static void RegisterLayer(string name, int layer) => layers[name] = layer;
         internal static int LayerOf(string name) => layers.TryGetValue(name, out int l) ? l : -1;
@@ -62,21 +62,13 @@ namespace UnityEngine.StandIn
             finally { BuildingAsset = was; }
         }
 
-        public static Object LoadAsset(string name)
+        public static GameObject LoadAsset(string name)
         {
             if (assets.TryGetValue(name, out var a)) return a;
             if (!assetBuilders.TryGetValue(name, out var build)) return null;
-            bool was = BuildingAsset;
-            BuildingAsset = true;
-            try
-            {
-                a = build();
-                if (a is GameObject go) { go.isAsset = true; go.name = name; }
-                else if (a != null && string.IsNullOrEmpty(a.name)) a.name = name;
-            }
-            finally { BuildingAsset = was; }
-            assets[name] = a;
-            return a;
+            a = BuildAsset(build);
+            a.name = name;
+            return assets[name] = a;
         }
 
         // ---------- the clock ----------
@@ -144,7 +136,7 @@ namespace UnityEngine.StandIn
             pendingAwake.Clear(); deferDepth = 0; pendingScene = null;
             sceneBuilders.Clear(); sceneOrder.Clear(); assetBuilders.Clear(); assets.Clear();
             ActiveScene = ""; ActiveSceneIndex = -1; QuitRequested = false; BuildingAsset = false;
-            Coroutines.Clear(); Invokes.Clear(); Time.Reset(); Input.Reset(); PlayerPrefs.DeleteAll();
+            Coroutines.Clear(); Invokes.Clear(); Time.Reset(); Input.Reset();
             Object.nextId = 1;
             OnReset?.Invoke();
         }
@@ -161,6 +153,8 @@ namespace UnityEngine.StandIn
             Reported?.Invoke(kind, text);
             Output?.WriteLine($"[{kind}] {text}");
         }
+        /// <summary>A handler's target: false for a destroyed Object, whose handlers are skipped.</summary>
+        internal static bool Live(object target) => !(target is Object o) || o != null;
         internal static void Guard(Action a)
         {
             try { a(); }
@@ -172,18 +166,14 @@ namespace UnityEngine.StandIn
         internal static void Register(Component c) { if (!c.gameObject.isAsset) components.Add(c); }
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => g.Alive && !g.isAsset).ToList();
         internal static IEnumerable<GameObject> Roots() => LiveObjects().Where(g => g.transform.parent == null);
-        internal static void MoveRoot(GameObject go, bool first)
-        {
-            if (!objects.Remove(go)) return;
-            if (first) objects.Insert(0, go); else objects.Add(go);
-        }
+        internal static void MoveRootFirst(GameObject go) { if (objects.Remove(go)) objects.Insert(0, go); }
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactiveAndAssets)
         {
             if (typeof(GameObject).IsAssignableFrom(type))
                 return LiveObjects().Where(g => includeInactiveAndAssets || g.activeInHierarchy).Cast<Object>().ToList();
             var found = components.Where(c => c.Alive && type.IsInstanceOfType(c) && (includeInactiveAndAssets || c.gameObject.activeInHierarchy)).Cast<Object>().ToList();
             if (includeInactiveAndAssets)
-                foreach (var a in assets.Values.OfType<GameObject>())
+                foreach (var a in assets.Values)
                     found.AddRange(a.GetComponentsInChildren<Component>(true).Where(type.IsInstanceOfType));
             return found;
         }
@@ -207,7 +197,6 @@ namespace UnityEngine.StandIn
             else Messages.Send(c, "Awake");
         }
 
-        internal static void ApplySerializerDefaults(object o) => Serializer.ApplyDefaults(o);
         internal static void BeginDefer() => deferDepth++;
         internal static void EndDefer()
         {
@@ -236,7 +225,7 @@ namespace UnityEngine.StandIn
                     foreach (var c in g.components.ToList())
                         if (c is Behaviour b)
                         {
-                            if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
+                            SendDisable(b);
                             if (b is MonoBehaviour mb) Coroutines.StopAll(mb);
                         }
         }
@@ -245,8 +234,10 @@ namespace UnityEngine.StandIn
         {
             if (deferDepth > 0) { if (value) pendingAwake.Add(b); return; }
             if (value) Awaken(b);
-            else if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
+            else SendDisable(b);
         }
+
+        static void SendDisable(Behaviour b) { if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); } }
 
         static void StartPending()
         {
@@ -279,8 +270,7 @@ namespace UnityEngine.StandIn
                 pendingDestroy.Clear();
                 foreach (var o in list) if (o.Alive) DestroyNow(o);
             }
-            objects.RemoveAll(g => !g.Alive);
-            components.RemoveAll(c => !c.Alive);
+            Prune();
             if (pendingScene != null) { var s = pendingScene; pendingScene = null; LoadSceneNow(s); }
         }
 
@@ -295,7 +285,7 @@ namespace UnityEngine.StandIn
                 foreach (var c in comps) Disable(c);
                 foreach (var c in comps) if (!c.destroyed) SendOnDestroy(c);
                 foreach (var c in comps) c.destroyed = true;
-                foreach (var g in tree) { g.destroyed = true; Invokes.Cancel(g); }
+                foreach (var g in tree) g.destroyed = true;
                 go.transform.parentT?.children.Remove(go.transform);
             }
             else if (obj is Transform t) { if (!t.gameObject.destroyed) DestroyNow(t.gameObject); }
@@ -313,9 +303,11 @@ namespace UnityEngine.StandIn
         static void Disable(Component c)
         {
             if (!(c is Behaviour b)) return;
-            if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
-            if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb, null); }
+            SendDisable(b);
+            if (b is MonoBehaviour mb) { Coroutines.StopAll(mb); Invokes.Cancel(mb); }
         }
+
+        static void Prune() { objects.RemoveAll(g => !g.Alive); components.RemoveAll(c => !c.Alive); }
 
         static void SendOnDestroy(Component c)
         {
@@ -336,8 +328,7 @@ namespace UnityEngine.StandIn
             }
             foreach (var root in Roots().Where(g => !g.keptAcrossLoads).ToList()) DestroyNow(root);
             pendingDestroy.RemoveAll(o => !o.Alive);
-            objects.RemoveAll(g => !g.Alive);
-            components.RemoveAll(c => !c.Alive);
+            Prune();
             ActiveScene = name;
             ActiveSceneIndex = SceneIndex(name);
             Report("scene", name);
@@ -432,12 +423,13 @@ namespace UnityEngine.StandIn
         public static bool SendWithArg(Object target, string name, object arg)
         {
             var m = Find(target.GetType(), name, 1);
-            if (m != null && (arg == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)))
+            Type p = m?.GetParameters()[0].ParameterType;
+            if (m != null && (arg == null ? !p.IsValueType : p.IsInstanceOfType(arg)))
                 return Invoke(target, m, new[] { arg });
             return Invoke(target, Find(target.GetType(), name, 0), null);
         }
 
-        static bool Invoke(Object target, MethodInfo m, object[] args)
+        internal static bool Invoke(Object target, MethodInfo m, object[] args)
         {
             if (m == null) return false;
             try

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's math types (Vector2/3/4, Quaternion, Mathf, Color, Bounds, Rect, Random, LayerMask).
+// Stand-in for the Unity engine's math types (Vector2/3, Quaternion, Mathf, Color, Bounds, Rect, Random, LayerMask).
 // Own implementation of the members the game's scripts call.
 using System;
 

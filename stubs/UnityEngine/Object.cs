@@ -9,8 +9,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52 }
-
     public class Object
     {
         internal static int nextId = 1;
@@ -68,7 +66,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type t)
         {
             var so = (ScriptableObject)Activator.CreateInstance(t, true);
-            Loop.ApplySerializerDefaults(so);
+            Serializer.ApplyDefaults(so);
             so.name = t.Name;
             Messages.Send(so, "Awake");
             Messages.Send(so, "OnEnable");
@@ -111,7 +109,6 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => Alive && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        internal override bool Alive => !destroyed;
 
         public void SetActive(bool value)
         {
@@ -128,8 +125,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             if (type == typeof(RectTransform))
             {
                 if (transform is RectTransform rt0) return rt0;
@@ -144,7 +140,7 @@ namespace UnityEngine
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
-            Loop.ApplySerializerDefaults(c);
+            Serializer.ApplyDefaults(c);
             Attach(c);
             Loop.ComponentAdded(c);
             return c;
@@ -255,7 +251,7 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
+        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
     }
 
     public class Transform : Component, IEnumerable
@@ -274,7 +270,6 @@ namespace UnityEngine
             if (parentT != null) { int i = parentT.children.IndexOf(o); if (i >= 0) parentT.children[i] = this; }
         }
 
-        public bool hasChanged { get; set; }
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
@@ -297,13 +292,12 @@ namespace UnityEngine
                 Vector3 ps = p != null ? p.lossyScale : Vector3.one;
                 localScl = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             }
-            hasChanged = true;
             bool nowActive = gameObject.activeInHierarchy;
             if (wasActive != nowActive) Loop.ActiveChanged(gameObject, nowActive);
         }
         static float Div(float a, float b) => b == 0 ? a : a / b;
 
-        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } else Loop.MoveRoot(gameObject, true); }
+        public void SetAsFirstSibling() { if (parentT != null) { parentT.children.Remove(this); parentT.children.Insert(0, this); } else Loop.MoveRootFirst(gameObject); }
 
         public Transform Find(string n)
         {
@@ -316,9 +310,9 @@ namespace UnityEngine
             return cur;
         }
 
-        public Vector3 localPosition { get => localPos; set { localPos = value; hasChanged = true; } }
-        public Quaternion localRotation { get => localRot; set { localRot = value.normalized; hasChanged = true; } }
-        public Vector3 localScale { get => localScl; set { localScl = value; hasChanged = true; } }
+        public Vector3 localPosition { get => localPos; set => localPos = value; }
+        public Quaternion localRotation { get => localRot; set => localRot = value.normalized; }
+        public Vector3 localScale { get => localScl; set => localScl = value; }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
@@ -373,6 +367,5 @@ namespace UnityEngine
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-        public enum Axis { Horizontal, Vertical }
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for the Unity engine's ParticleSystem: the modules the code sets (main, emission, shape) write through
-// to the system; Play/Stop keep isPlaying (a system plays for its duration and its particles' lifetime, or until
-// stopped when looping). No particles are simulated.
-using System.Collections.Generic;
+// Stand-in for the Unity engine's ParticleSystem: the main and shape modules write through to the system, the
+// emission module's bursts are dropped; Play/Stop keep isPlaying (every system loops: it plays until stopped, then
+// for its particles' lifetime). No particles are simulated.
 
 namespace UnityEngine
 {
@@ -13,10 +12,7 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        float mainDuration = 5f;
-        bool mainLoop = true;
         MinMaxCurve mainStartSize = 1f, mainStartLifetime = 5f;
-        readonly List<Burst> bursts = new List<Burst>();
         float shapeRadius = 1f;
         ParticleSystemShapeType shapeShapeType = ParticleSystemShapeType.Cone;
         ParticleSystemMeshShapeType shapeMeshShapeType;
@@ -26,13 +22,13 @@ namespace UnityEngine
 
         public bool isPlaying => Time.time < playingUntil;
         public MainModule main => new MainModule(this);
-        public EmissionModule emission => new EmissionModule(this);
+        public EmissionModule emission => new EmissionModule();
         public ShapeModule shape => new ShapeModule(this);
 
         public void Play(bool withChildren = true)
         {
             foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this })
-                ps.playingUntil = ps.mainLoop ? float.PositiveInfinity : Time.time + ps.mainDuration + ps.mainStartLifetime.constantMax;
+                ps.playingUntil = float.PositiveInfinity;
         }
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
         {
@@ -52,9 +48,7 @@ namespace UnityEngine
 
         public struct Burst
         {
-            public float time;
-            public MinMaxCurve count;
-            public Burst(float time, MinMaxCurve count) { this.time = time; this.count = count; }
+            public Burst(float time, MinMaxCurve count) { }
         }
 
         public struct MainModule
@@ -67,13 +61,7 @@ namespace UnityEngine
 
         public struct EmissionModule
         {
-            readonly ParticleSystem ps;
-            internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public void SetBurst(int index, Burst burst)
-            {
-                while (ps.bursts.Count <= index) ps.bursts.Add(default);
-                ps.bursts[index] = burst;
-            }
+            public void SetBurst(int index, Burst burst) { }
         }
 
         public struct ShapeModule

@@ -25,7 +25,7 @@ namespace UnityEngine
         public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
     }
 
-    public static partial class Physics
+    public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = -1;
         // Skin: how near two solid boxes count as touching (triggers need a real overlap); Eps: overlap ignored when

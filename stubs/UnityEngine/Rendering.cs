@@ -92,14 +92,12 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer { }
 
+    // Nothing reads a line back, so its colours, widths and points are not kept.
     public class LineRenderer : Renderer
     {
-        Vector3[] positions = new Vector3[2];
-        public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f;
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetPosition(int index, Vector3 position) => positions[index] = position;
+        public void SetColors(Color start, Color end) { }
+        public void SetWidth(float start, float end) { }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public class Projector : Behaviour
@@ -119,9 +117,20 @@ namespace UnityEngine
         public float orthographicSize = 5f, fieldOfView = 60f;
         public float aspect = (float)Screen.width / Screen.height;
 
+        // Every camera made, in order (kept here so Camera.main does not scan all components); assets are not in a scene.
+        static readonly List<Camera> all = new List<Camera>();
+        static Camera() => Loop.OnReset += all.Clear;
+        public Camera() => all.Add(this);
+
         /// <summary>The first enabled, active camera tagged "MainCamera".</summary>
-        public static Camera main =>
-            Loop.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+        public static Camera main
+        {
+            get
+            {
+                all.RemoveAll(c => !c.Alive);
+                return all.FirstOrDefault(c => c.enabled && !c.gameObject.isAsset && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
+            }
+        }
 
         public Ray ScreenPointToRay(Vector3 position)
         {

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's runtime statics: Time, Input, Debug, Application, SystemInfo, PlayerPrefs,
-// Resources, JsonUtility and the script attributes. Input is set by the host; Debug prints through StandIn.Loop.
+// Stand-in for the Unity engine's runtime statics: Time, Input, Debug, Application, SystemInfo, Resources,
+// JsonUtility and the script attributes. Input is set by the host; Debug prints through StandIn.Loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +43,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), lastFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         /// <summary>Stand-in hook for the host and tests: a key is held from now until released.</summary>
         public static void SetKey(KeyCode key, bool isHeld) { if (isHeld) held.Add(key); else held.Remove(key); }
@@ -56,7 +55,7 @@ namespace UnityEngine
             lastFrame.Clear();
             foreach (var k in held) lastFrame.Add(k);
         }
-        internal static void Reset() { held.Clear(); lastFrame.Clear(); down.Clear(); up.Clear(); axes.Clear(); }
+        internal static void Reset() { held.Clear(); lastFrame.Clear(); down.Clear(); up.Clear(); }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -69,7 +68,6 @@ namespace UnityEngine
         }
         public static float GetAxis(string name)
         {
-            if (axes.TryGetValue(name, out float v) && v != 0) return v;
             if (name == "Horizontal") return (held.Contains(KeyCode.D) || held.Contains(KeyCode.RightArrow) ? 1 : 0) - (held.Contains(KeyCode.A) || held.Contains(KeyCode.LeftArrow) ? 1 : 0);
             if (name == "Vertical") return (held.Contains(KeyCode.W) || held.Contains(KeyCode.UpArrow) ? 1 : 0) - (held.Contains(KeyCode.S) || held.Contains(KeyCode.DownArrow) ? 1 : 0);
             return 0;
@@ -88,9 +86,6 @@ namespace UnityEngine
         static string Str(object o) => o == null ? "Null" : o.ToString();
     }
 
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, Android, IPhonePlayer, WindowsEditor }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
     public static class Application
     {
         public static void Quit() { Loop.QuitRequested = true; Loop.Report("app", "Quit"); }
@@ -102,17 +97,11 @@ namespace UnityEngine
             Environment.GetEnvironmentVariable("RAM_DEVICE_ID") is string id && id != "" ? id : "standin-device";
     }
 
-    public static class PlayerPrefs
-    {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public static void DeleteAll() => values.Clear();
-    }
-
     public static class Resources
     {
         public static Object Load(string path) => Loop.LoadAsset(path);
         /// <summary>Every loaded object of the type, inactive ones and assets included.</summary>
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Loop.FindObjects(typeof(T), true).Cast<T>().Distinct().ToArray();
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Loop.FindObjects(typeof(T), true).Cast<T>().ToArray();
     }
 
     public static class JsonUtility
@@ -161,7 +150,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
     }
 }

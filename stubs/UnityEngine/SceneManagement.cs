@@ -27,7 +27,7 @@ namespace UnityEngine.SceneManagement
         {
             if (sceneLoaded == null) return;
             foreach (UnityAction<Scene, LoadSceneMode> h in sceneLoaded.GetInvocationList())
-                if (!(h.Target is Object o) || o != null) Loop.Guard(() => h(s, m));
+                if (Loop.Live(h.Target)) Loop.Guard(() => h(s, m));
         }
     }
 }

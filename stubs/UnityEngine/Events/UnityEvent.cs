@@ -20,10 +20,7 @@ namespace UnityEngine.Events
         protected void Raise(params object[] args)
         {
             foreach (var d in listeners.ToList())
-            {
-                if (d.Target is Object o && o == null) continue;
-                d.DynamicInvoke(args);
-            }
+                if (Loop.Live(d.Target)) d.DynamicInvoke(args);
         }
     }
 

@@ -29,7 +29,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position, delta;
+        public Vector2 position;
         public PointerEventData(EventSystem eventSystem) { }
     }
 
