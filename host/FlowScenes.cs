@@ -44,10 +44,17 @@ namespace Host
             Add<AdvertisementController>("AdvertisementController");
             Audio(Add<AudioManager>("AudioManager"));
 
+            // The intro: the ram runs at the camera, hits it and cracks the screen, then the logo drops in.
+            Add<Camera>("IntroCamera").tag = "MainCamera";
             var canvas = Add<Canvas>("IntroCanvas").transform;
             var intro = Ui("IntroPanel", canvas).AddComponent<IntroPanel>();
             intro.RampageLogo = (RectTransform)Image("Logo", intro.transform).transform;
             intro.Copyright = (RectTransform)Image("Copyright", intro.transform).transform;
+            intro.ScreenCrack = Image("ScreenCrack", intro.transform).gameObject;
+            intro.ScreenCrack.SetActive(false);
+            intro.IntroRam = Add<Animator>("IntroRam", null, new Vector3(0, 0, 2)).gameObject;
+            intro.IntroRam.SetActive(false);
+            intro.HitPrefab = Loop.LoadAsset("RamHitParticleSystem");
             Add<Launcher>("Launcher").introPanel = intro;
         }
 

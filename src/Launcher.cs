@@ -123,7 +123,7 @@ public class Launcher : MonoBehaviourPunCallbacks
     #region PunCallbacks
     public override void OnConnectedToMaster()
     {
-        MoveToGame();
+        StartCoroutine(MoveToGameAfterIntro());
     }
     #endregion
 

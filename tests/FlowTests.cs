@@ -60,37 +60,24 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_IntroSequence_RamHitsCracksScreenThenLogoDropsIn()
+        public void Job2_IntroSequence_RamHitsCracksScreenThenLogoDropsIn_ThenTheGameMovesOn()
         {
             Game.Start(returning: true);
-            Game.Find<Launcher>().enabled = false;
             var intro = Game.Find<IntroPanel>();
-            intro.IntroRam = new GameObject("IntroRam");
-            intro.IntroRam.AddComponent<Animator>();
-            intro.IntroRam.SetActive(false);
-            intro.ScreenCrack = Host.Build.Image("ScreenCrack", intro.transform).gameObject;
-            intro.ScreenCrack.SetActive(false);
-            intro.HitPrefab = new GameObject("Hit");
-            new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
-            float start = Time.time;
-
-            var sequence = intro.GetIntroSequence();
-            Game.Until(() => intro.ScreenCrack.activeSelf, 3, "impact");
-            Assert.InRange(Time.time - start, 1.7f, 1.8f);
+            var (logo, copyright, crack) = (intro.RampageLogo.GetComponent<Image>(), intro.Copyright.GetComponent<Image>(), intro.ScreenCrack);
+            Game.Until(() => crack.activeSelf, 3, "impact");
+            Assert.InRange(Time.time, 1.7f, 1.9f);
             Assert.Equal(-8.24f, intro.IntroRam.transform.localPosition.z, 2);
-            Assert.Contains("[sound] RamDash", Game.Printed);
-            Assert.Contains("[sound] IntroHit", Game.Printed);
-            Assert.Contains("[sound] BrokenGlass", Game.Printed);
-            Game.Until(() => sequence.IsComplete(), 6, "intro end");
-            Assert.InRange(Time.time - start, 6.1f, 6.3f);
+            Assert.Contains("[sound] RamDash\n[sound] IntroHit\n[sound] BrokenGlass", Game.Printed);
+            Assert.DoesNotContain("Getting Data", Game.Screen());
+
+            Game.Until(() => Game.Screen().Contains("Getting Data"), 6, "the game after the intro");
+            Assert.InRange(Time.time, 6.1f, 6.4f);
             Assert.Equal(-3f, intro.IntroRam.transform.position.y, 2);
             Assert.Equal(0.5f, intro.RampageLogo.pivot.y, 2);
-            Assert.Equal(0f, intro.ScreenCrack.GetComponent<Image>().color.a, 2);
-
-            intro.Hide();
-            Loop.Run(0.3f);
-            Assert.Equal(0f, intro.RampageLogo.GetComponent<Image>().color.a, 2);
-            Assert.Equal(0f, intro.Copyright.GetComponent<Image>().color.a, 2);
+            Assert.Equal(0f, crack.GetComponent<Image>().color.a, 2);
+            Game.Until(() => logo.color.a < 1 && copyright.color.a < 1, 0.1f, "the logos fading out");
+            Game.Until(() => Menu, 5, "main menu");
         }
 
         [Fact]

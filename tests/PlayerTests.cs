@@ -246,7 +246,7 @@ namespace Tests
         [Fact]
         public void KillCredit_GoesToTheRammerForAFallWithin6s_ThenExpires()
         {
-            Match();
+            Match(map: Map.WinterMap);
             var me = Game.Local;
             var (a, b) = (Bots[0], Bots[1]);
             me.LockMovement();

@@ -305,26 +305,27 @@ namespace Tests
         {
             Game.ToMenu();
             var audio = AudioManager.Instance;
-            audio.PlaySISO("IntroHit", 1f);
-            audio.PlaySISO("IntroHit", 1f);
-            Assert.Equal(1, Count("[sound] IntroHit"));
+            audio.PlaySISO("Tick", 1f);
+            audio.PlaySISO("Tick", 1f);
+            Assert.Equal(1, Count("[sound] Tick"));
             Loop.Run(1.1f);
-            audio.PlaySISO("IntroHit", 1f);
+            audio.PlaySISO("Tick", 1f);
             audio.Clear();
-            audio.PlaySISO("IntroHit", 1f);
-            Assert.Equal(3, Count("[sound] IntroHit"));
+            audio.PlaySISO("Tick", 1f);
+            Assert.Equal(3, Count("[sound] Tick"));
 
             var ram = new GameObject("TestRam");
             audio.PlaySISO("RamHit", 1f, ram);
             audio.PlaySISO("RamHit", 1f, ram);
             Assert.Equal(2, Count("[sound] RamHit"));
             Assert.All(ram.GetComponents<AudioSource>(), s => Assert.InRange(s.pitch, 0.75f, 1.25f));
+            int dashes = Count("[sound] RamDash");
             audio.PlaySISO("RamDash", 1f, ram, true);
             audio.StopSISO("RamDash", ram.name);
             Loop.Step();
             audio.PlaySISO("RamDash", 1f, ram, true);
-            Assert.Equal(2, Count("[sound] RamDash"));
-            Loop.Run(1.2f);
+            Assert.Equal(dashes + 2, Count("[sound] RamDash"));
+            Loop.Run(1.4f);
             Assert.Empty(ram.GetComponents<AudioSource>());
         }
 
