@@ -176,7 +176,11 @@ namespace Host
             rewards.chestSlots.ForEach(slot => slot.sprite = rewards.emptyChestSlot);
             rewards.openChestButton = Button("OpenChestButton", rewards.transform, "Open chest", rewards.InitiateChestOpening);
             rewards.openChestButton.interactable = false;
-            Add<MainMenuController>("MainMenuController").canvasController = ui;
+            var bar = Ui("ExperienceBar", canvas.transform).AddComponent<ExperienceBarController>();
+            Ui("Level", bar.transform).AddComponent<Text>();
+            bar.displaySlider = Image("ExperienceFill", bar.transform);
+            var menu = Add<MainMenuController>("MainMenuController");
+            (menu.canvasController, menu.experienceBar) = (ui, bar);
             Add<MainMenuDevInfoPanel>("DevInfoPanel").info = Ui("DevInfo", canvas.transform).AddComponent<Text>();
             Add<GlobalLobbyController>("GlobalLobbyController");
             Add<PlayfabItemMapper>("PlayfabItemMapper");

@@ -114,6 +114,10 @@ namespace Host
             }
             Texts<TMP_Text>(t => t.text);
             Texts<Text>(t => t.text);
+            // Images show their sprite, and a bar how far it is filled.
+            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>())
+                if (i.isActiveAndEnabled && i.transform.lossyScale.x != 0 && (i.sprite != null || i.fillAmount < 1))
+                    sb.AppendLine($"image {i.name}:{(i.sprite != null ? " " + i.sprite.name : "")}{(i.fillAmount < 1 ? $" filled {i.fillAmount:F2}" : "")}");
             foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
             {
                 // A window shrunk to nothing (a popup before it pops in) is not seen.

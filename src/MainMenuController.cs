@@ -2,12 +2,18 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Runs the main menu: scales the menu in, loads the player's gold, statistics and profile, and Play scales it out and
-/// takes the player to the lobby, whose gameplay root starts matchmaking.
+/// Runs the main menu: scales the menu in, loads the player's gold, statistics and profile, shows the owned chests and
+/// fills the experience bar by the last match's experience, and Play scales it out and takes the player to the lobby,
+/// whose gameplay root starts matchmaking.
 /// </summary>
 public class MainMenuController : MonoBehaviour
 {
     public MainMenuCanvasController canvasController;
+    public ExperienceBarController experienceBar;
+
+    // Once per menu load each: the rewards panel adds its callback on every Initialize, and later loads of the same
+    // data (after a purchase) would fill the bar again.
+    private bool rewardsPanelInitialized, experienceBarActivated;
 
     private void OnEnable()
     {
@@ -33,6 +39,16 @@ public class MainMenuController : MonoBehaviour
         if (method == PlayFabAPIMethods.GetUserInventory)
         {
             canvasController.UpdateGoldDisplay();
+            if (!rewardsPanelInitialized)
+            {
+                rewardsPanelInitialized = true;
+                canvasController.InitializeRewardsPanel(PF_PlayerData.GetOwnedChestCount(), null);
+            }
+        }
+        else if (method == PlayFabAPIMethods.GetUserData && details == "readonly" && !experienceBarActivated)
+        {
+            experienceBarActivated = true;
+            experienceBar.Activate(PF_PlayerData.playerDisplayData.ExperienceGainedLastMatch, null, null);
         }
     }
 

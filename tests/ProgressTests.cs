@@ -37,7 +37,7 @@ namespace Tests
         }
 
         /// <summary>The title server writes the signed-in player's read-only data (as its own functions would).</summary>
-        static void SetReadOnly(string key, string value)
+        internal static void SetReadOnly(string key, string value)
         {
             object acc = typeof(Title).GetField("Session", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var data = (Dictionary<string, UserDataRecord>)acc.GetType().GetField("ReadOnlyData").GetValue(acc);

@@ -77,22 +77,32 @@ namespace Tests
         }
 
         [Fact]
-        public void Job32_RewardsPanel_ShowsOwnedChests_OpeningEmptiesThemOneByOne()
+        public void Job32_Menu_OwnedChestsOpenOneByOne_ExperienceBarFillsByTheLastMatchAndLevelsUp()
         {
-            Game.ToMenu();
-            var rewards = Game.Find<RewardsPanelController>();
-            int opened = 0;
-            Game.Find<MainMenuCanvasController>().InitializeRewardsPanel(2, () => opened++);
-            string Slots() => string.Join(",", rewards.chestSlots.Select(s => s.sprite.name));
-            Assert.Equal("chest,chest,empty", Slots());
+            Game.Start(returning: true);
+            PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = "GO", Amount = 500 }, null, null);
+            for (int i = 0; i < 2; i++)
+                PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest { ItemId = "chest", VirtualCurrency = "GO", Price = 250 }, null, null);
+            ProgressTests.SetReadOnly("experienceOfCurrentLevel", "25");
+            ProgressTests.SetReadOnly("experienceGainedLastMatch", "100");
+            Game.Until(() => Game.Scene == "SmallMainMenu_quavitia", 20, "main menu");
+            Loop.Run(1f);
+            Assert.Contains("image ChestSlot1: chest\nimage ChestSlot2: chest\nimage ChestSlot3: empty", Game.Screen());
+            Game.Do("click OpenChestButton");
+            Assert.Contains("image ChestSlot1: chest\nimage ChestSlot2: empty", Game.Screen());
+            Game.Do("click OpenChestButton");
+            Assert.Contains("image ChestSlot1: empty", Game.Screen());
+            Assert.Contains("button OpenChestButton: Open chest (disabled)", Game.Screen());
 
-            Game.Do("click OpenChestButton");
-            Assert.Equal("chest,empty,empty", Slots());
-            Assert.True(rewards.openChestButton.interactable);
-            Game.Do("click OpenChestButton");
-            Assert.Equal("empty,empty,empty", Slots());
-            Assert.False(rewards.openChestButton.interactable);
-            Assert.Equal(2, opened);
+            // 25 of 100 to start with, 100 more at 10 a second: past the end of the bar into the next level.
+            var fill = Game.Find<ExperienceBarController>().displaySlider;
+            Assert.InRange(fill.fillAmount, 0.3f, 0.4f);
+            Loop.Run(8f);
+            Assert.InRange(fill.fillAmount, 0.1f, 0.2f);
+            Loop.Run(3f);
+            Assert.Equal(0.25f, fill.fillAmount, 2);
+            Loop.Run(2f);
+            Assert.Equal(0.25f, fill.fillAmount, 2);
         }
 
         [Fact]
