@@ -33,6 +33,8 @@ namespace Host
         static void Launcher()
         {
             var game = Add<GameController>("GameController");
+            // The Inspector's dev mode: RAM_DEV_MODE=1 turns it on (the dev info panel, R respawns, no tutorial).
+            game.devModeEnabled = Environment.GetEnvironmentVariable("RAM_DEV_MODE") == "1";
             Achievements(Add<AchievementGiver>("AchievementGiver", game.transform));
             Dialogs();
             Add<SceneController>("SceneController");

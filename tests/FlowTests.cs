@@ -267,9 +267,8 @@ namespace Tests
         {
             Game.ToMenu();
             Assert.True(Game.Find<MainMenuDevInfoPanel>() == null);
-            GameController.Instance.devModeEnabled = true;
-            SceneController.Instance.LoadMainMenu();
-            Loop.Run(1.5f);
+            Game.ToMenu(devMode: true);
+            Loop.Run(0.5f);
             var panel = Game.Find<MainMenuDevInfoPanel>();
             Assert.Contains("Region: eu", panel.info.text);
             Game.Do("press Alpha0", "wait 1");

@@ -26,8 +26,9 @@ namespace Tests
         public static string Printed => output.ToString();
 
         /// <summary>A fresh engine and backend; the Launcher is loaded. A returning player has done the tutorial.</summary>
-        public static void Start(bool returning = false, MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen)
+        public static void Start(bool returning = false, MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen, bool devMode = false)
         {
+            Environment.SetEnvironmentVariable("RAM_DEV_MODE", devMode ? "1" : null);
             Environment.SetEnvironmentVariable("PLAYFAB_STANDIN_FILE", null);
             Environment.SetEnvironmentVariable("RAM_DEVICE_ID", "test-device");
             Environment.SetEnvironmentVariable("RAM_GAME_MODE", mode.ToString());
@@ -70,9 +71,9 @@ namespace Tests
         public static string Tail(int chars = 3000) => Printed.Length > chars ? Printed.Substring(Printed.Length - chars) : Printed;
 
         /// <summary>A returning player in the main menu.</summary>
-        public static void ToMenu(MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen)
+        public static void ToMenu(MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen, bool devMode = false)
         {
-            Start(true, mode);
+            Start(true, mode, devMode);
             Until(() => Scene == "SmallMainMenu_quavitia", 20, "main menu");
             Loop.Run(1f);
         }
