@@ -1,4 +1,4 @@
-using System.Collections;
+using DG.Tweening;
 using TMPro;
 using UnityEngine;
 
@@ -24,20 +24,12 @@ public class MoneyPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts the shown value up by the given amount, one coin every 0.05 s.
+    /// Counts the shown value up by the given amount, one coin every 0.05 s. A tween, not a coroutine: the end screen
+    /// counts while its window is still inactive.
     /// </summary>
     public void ChangeMoneyAmount(int amount)
     {
-        StartCoroutine(CountUp(moneyValue + amount));
-    }
-
-    private IEnumerator CountUp(int target)
-    {
-        while (moneyValue < target)
-        {
-            SetValue(moneyValue + 1);
-            yield return new WaitForSeconds(0.05f);
-        }
+        DOTween.To(() => moneyValue, value => SetValue((int)value), moneyValue + amount, amount * 0.05f).SetEase(Ease.Linear);
     }
 
     private void SetValue(int value)

@@ -184,6 +184,7 @@ namespace Tests
             string screen = Game.Screen();
             Assert.Contains("text EndRoundTitle: Round over", screen);
             Assert.Contains("text NextMapTimer: 10", screen);
+            Assert.Contains("text RoundGoldText: 0", screen);
             Assert.DoesNotContain("WatchAdButton", screen);
             Game.Until(() => Bots.Count == 0, 1, "bots cleaned up");
             Assert.Equal(2, Stat("Kills"));
@@ -192,6 +193,10 @@ namespace Tests
             Game.Until(() => Game.Printed.Contains("[sound] TickGo"), 11, "countdown end");
             Game.Until(() => gc.gameState == State.InLobby, 5, "next map's lobby");
             Assert.Equal(0, Game.Local.kills);
+            // The next end screen counts this round's gold.
+            Game.Until(() => gc.gameState == State.GameRunning, 30, "next match");
+            Game.Do("press C", "press C", "press H", "wait 1");
+            Assert.Contains("text RoundGoldText: 2", Game.Screen());
         }
 
         [Fact]
