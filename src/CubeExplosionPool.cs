@@ -70,8 +70,7 @@ public class CubeExplosionPool : MonoBehaviour
         }
         // When every piece is in use the pool grows by one rather than returning null.
         primitivesPool.Add(CreatePiece());
-        primitivesPool[primitivesPool.Count - 1].SetActive(true);
-        return primitivesPool[primitivesPool.Count - 1];
+        return GetPrimitive(size);
     }
 
 }
