@@ -64,6 +64,8 @@ public static class PF_PlayerData
 
         public int PreviousLeaderboardPosition;
         private int _CurrentLeaderboardPosition;
+        // Positions start at 0 (first place), so whether there is an earlier one is kept apart.
+        private bool _HasLeaderboardPosition;
         public int  CurrentLeaderboardPosition {
             get
             {
@@ -72,7 +74,7 @@ public static class PF_PlayerData
 
             set
             {
-                if (_CurrentLeaderboardPosition != 0)
+                if (_HasLeaderboardPosition)
                 {
                     PreviousLeaderboardPosition = _CurrentLeaderboardPosition;
                 }
@@ -81,6 +83,7 @@ public static class PF_PlayerData
                     PreviousLeaderboardPosition = value;
                 }
 
+                _HasLeaderboardPosition = true;
                 _CurrentLeaderboardPosition = value;
             }
         }

@@ -247,6 +247,12 @@ namespace Tests
             Assert.Equal(3, PF_PlayerData.leaderBoardAroundPlayer.Count);
             Assert.Equal(0, PF_PlayerData.playerDisplayData.CurrentLeaderboardPosition);
             Assert.Equal(2, PF_PlayerData.playerDisplayData.PreviousLeaderboardPosition);
+
+            // A fall from first place.
+            SetStat("RankPoints", 10);
+            Call(() => PF_PlayerData.GetUserLeaderboardPosition("RankPoints"), PlayFabAPIMethods.GetLeaderboardAroundCharacter);
+            Assert.Equal(2, PF_PlayerData.playerDisplayData.CurrentLeaderboardPosition);
+            Assert.Equal(0, PF_PlayerData.playerDisplayData.PreviousLeaderboardPosition);
         }
 
         [Fact]
