@@ -196,6 +196,9 @@ namespace Tests
             Utils.IntToTMPTextStaged(3, ref text);
             Assert.Equal("+3", text.text);
             Assert.Equal(Color.green, text.color);
+            var asset = ScriptableObject.CreateInstance<ScriptableObject>();
+            asset.name = "Rich";
+            Assert.Equal("Rich", Utils.ByteArrayToObject(Utils.ObjectToByteArray(asset)).name);
         }
 
         // ---------- the rules they rest on ----------

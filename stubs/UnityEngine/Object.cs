@@ -9,6 +9,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
+    [Serializable]
     public class Object
     {
         internal static int nextId = 1;
@@ -60,6 +61,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => Loop.FindObjects(typeof(T), false).Cast<T>().ToArray();
     }
 
+    [Serializable]
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
