@@ -82,6 +82,7 @@ namespace Host
             ram.AddComponent<PhotonView>();
             ram.AddComponent<PhotonRigidbodyView>();
             var body = ram.AddComponent<Rigidbody>();
+            body.mass = 10f;
             body.drag = 0.5f;
             body.constraints = RigidbodyConstraints.FreezeRotation;
             var solid = ram.AddComponent<BoxCollider>();
@@ -144,7 +145,11 @@ namespace Host
             dash.minManaToDash = 20f;
             if (!bot) ram.AddComponent<InputHandler>().dashCommandReceiver = dash;
             ram.AddComponent<PlayerCollisionHandler>();
-            Set(ram.AddComponent<CollisionHandler>(), "HitParticleSystem", manager.HitParticleSystem);
+            var bounce = ram.AddComponent<CollisionHandler>();
+            Set(bounce, "HitParticleSystem", manager.HitParticleSystem);
+            // A bounce (half of it, two thirds while dashing) throws the 10 kg ram back a few units; a rammed prop breaks
+            // with a quarter of it.
+            bounce.fullBounceForce = 240f;
             ram.AddComponent<PowerUpManager>().blindMask = blind;
             if (bot)
             {

@@ -304,7 +304,7 @@ namespace Host
                 part.tag = "DestroyableObject";
                 var body = part.AddComponent<Rigidbody>();
                 body.isKinematic = true;
-                body.mass = 20f;
+                body.mass = 4f;
                 height += size.y;
             }
             return prop.AddComponent<DestroyableObject>();

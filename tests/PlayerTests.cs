@@ -94,6 +94,11 @@ namespace Tests
         {
             Match(map: Map.DesertMap);
             var me = Game.Local;
+            // Running into the cactus without a dash throws the ram back a few units, onto the floor.
+            Place(me, new Vector3(3.5f, 0, 5), Vector3.right);
+            Loop.Run(1f);
+            Assert.InRange(me.transform.position.x, -2f, 3f);
+            Assert.Equal(0f, me.transform.position.y, 1);
             Place(me, new Vector3(2.2f, 0, 5), Vector3.right);
             Game.Do("hold W 1.5");
             var cactus = GameObject.Find("Cactus").GetComponentsInChildren<Rigidbody>();
