@@ -88,6 +88,8 @@ namespace Host
             var solid = ram.AddComponent<BoxCollider>();
             solid.center = new Vector3(0, 0.4f, 0);
             solid.size = new Vector3(0.8f, 0.8f, 1.2f);
+            // No grip of its own: the ram's run holds it on course, and in a slide it glides on.
+            solid.sharedMaterial = new PhysicMaterial { dynamicFriction = 0f, frictionCombine = PhysicMaterialCombine.Minimum };
             var contact = ram.AddComponent<BoxCollider>();
             contact.isTrigger = true;
             contact.center = new Vector3(0, 0.45f, 0);

@@ -143,13 +143,11 @@ namespace Tests
         {
             Match(map: Map.DesertMap);
             var me = Game.Local;
-            me.LockMovement();
-            Place(me, new Vector3(5, 0, 1.6f), Vector3.forward);
-            Loop.Run(0.2f);
-            Assert.True(me.isSliding);
-            Place(me, new Vector3(5, 0, -2f), Vector3.forward);
-            Loop.Run(0.2f);
-            Assert.False(me.isSliding);
+            Place(me, new Vector3(2.5f, 0, 1.6f), Vector3.right);
+            Game.Until(() => me.isSliding, 2, "a slide in the mud");
+            // Without its grip the ram glides on through the mud, slowing, and runs again once out of it.
+            Game.Until(() => !me.isSliding, 8, "out of the mud");
+            Assert.True(me.transform.position.x > 5.7f);
         }
 
         [Fact]
@@ -260,6 +258,8 @@ namespace Tests
             Assert.Equal(1, me.kills);
             Assert.Contains($"KillFeedKiller: {me.name}\ntext KillFeedVictim: {a.name}", Game.Screen());
             Ram(b);
+            // The rammer, held still, would glide on into b again.
+            Place(me, new Vector3(-1.5f, 0, -4), Vector3.forward);
             Loop.Run(6.2f);
             Assert.Null(b.playerCollisionHandler.LastPlayerContact);
             Fall(b);

@@ -29,8 +29,8 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = -1;
         // Skin: how near two solid boxes count as touching (triggers need a real overlap); Eps: overlap ignored when
-        // sliding; Friction: the default material's.
-        const float Skin = 0.01f, Eps = 1e-4f, Friction = 0.6f, MaxSpin = 7f;
+        // sliding.
+        const float Skin = 0.01f, Eps = 1e-4f, MaxSpin = 7f;
         static readonly int[] axisOrder = { 1, 0, 2 };
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         static readonly HashSet<int> ignoredLayers = new HashSet<int>();
@@ -144,7 +144,7 @@ namespace UnityEngine
         {
             var mine = own.Where(p => !p.c.isTrigger).ToList();
             Vector3 shift = Vector3.zero;
-            Part support = null;
+            Part support = null, feet = null;
             float pressed = 0f;
             foreach (var b in mine)
                 foreach (var o in solids)
@@ -163,7 +163,7 @@ namespace UnityEngine
                     Vector3 v = rb.velocity;
                     float into = -v[axis] * Math.Sign(push);
                     if (into > 0) { v[axis] = 0; rb.velocity = v; }
-                    if (axis == 1 && push > 0) { support = o; pressed += Math.Max(into, 0f); }
+                    if (axis == 1 && push > 0) { support = o; feet = b; pressed += Math.Max(into, 0f); }
                 }
 
             Vector3 d = rb.velocity * step;
@@ -188,7 +188,7 @@ namespace UnityEngine
                 if (hit == null) continue;
                 if (hit.rb != null && hit.rb.Dynamic) struck.Add((hitter, hit));
                 float removed = Stop(rb, hit, axis, towards);
-                if (axis == 1 && towards < 0) { support = hit; pressed += removed; }
+                if (axis == 1 && towards < 0) { support = hit; feet = hitter; pressed += removed; }
             }
 
             if (support != null && pressed > 0)
@@ -198,13 +198,20 @@ namespace UnityEngine
                 float len = slide.magnitude;
                 if (len > 1e-6f)
                 {
-                    slide *= Math.Max(0f, len - Friction * pressed) / len;
+                    slide *= Math.Max(0f, len - Friction(feet.c.sharedMaterial, support.c.sharedMaterial) * pressed) / len;
                     rb.velocity = new Vector3(sv.x + slide.x, v.y, sv.z + slide.y);
                 }
             }
             if (shift == Vector3.zero) return;
             rb.transform.position += shift;
             foreach (var p in own) p.box = p.box.Shift(shift);
+        }
+
+        // The two surfaces' friction: their average, or the lesser where either material asks for the minimum.
+        static float Friction(PhysicMaterial a, PhysicMaterial b)
+        {
+            float fa = a?.dynamicFriction ?? 0.6f, fb = b?.dynamicFriction ?? 0.6f;
+            return a?.frictionCombine == PhysicMaterialCombine.Minimum || b?.frictionCombine == PhysicMaterialCombine.Minimum ? Math.Min(fa, fb) : (fa + fb) / 2;
         }
 
         static bool Across(Box a, Box b, int axis)

@@ -55,6 +55,15 @@ namespace UnityEngine
         internal bool Dynamic => !isKinematic;
     }
 
+    public enum PhysicMaterialCombine { Average, Minimum }
+
+    // A collider's surface: how much it grips what slides on it (no material: the default, 0.6).
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction = 0.6f;
+        public PhysicMaterialCombine frictionCombine;
+    }
+
     public class Collider : Component
     {
         internal static readonly List<Collider> all = new List<Collider>();
@@ -62,6 +71,7 @@ namespace UnityEngine
 
         public bool enabled = true;
         public bool isTrigger;
+        public PhysicMaterial sharedMaterial;
         public Bounds bounds { get { var b = WorldBox(); return new Bounds((b.min + b.max) * 0.5f, b.max - b.min); } }
         public Rigidbody attachedRigidbody
         {
