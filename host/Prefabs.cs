@@ -196,6 +196,9 @@ namespace Host
             // Its colliders are tagged too: the tunnel door closes on the collider that enters it.
             controller.body = Box("Body", cart.transform, new Vector3(0, 0.3f, 0), new Vector3(1.2f, 0.8f, 1.8f), new Vector3(0, 0.4f, 0));
             controller.body.tag = "Cart";
+            // The cart's bounds on its root: the death trigger removes the object whose collider enters it.
+            var bounds = cart.AddComponent<BoxCollider>();
+            (bounds.center, bounds.size, bounds.isTrigger) = (new Vector3(0, 0.7f, 0), new Vector3(1.2f, 0.8f, 1.8f), true);
             controller.explosionForce = 6f;
             controller.explosionParticle = Add<ParticleSystem>("Explosion", cart.transform);
             var corners = new[] { new Vector3(-0.6f, 0.3f, 0.6f), new Vector3(0.6f, 0.3f, 0.6f), new Vector3(-0.6f, 0.3f, -0.6f), new Vector3(0.6f, 0.3f, -0.6f) };

@@ -63,6 +63,10 @@ namespace Tests
             Assert.True(Game.Find<Lamp>().lightObject.activeSelf);
             Game.Until(() => Game.Find<TunnelDoor>().transform.localPosition.y > 520, 2, "tunnel door open");
             Game.Until(() => Game.Find<CartController>() != null, 2, "cart");
+            // With no ram in its way the cart rolls off the floor, and the death trigger removes it.
+            foreach (var ram in Game.FindAll<PlayerManager>().Where(r => r.isBot)) Place(ram, new Vector3(-5, 0, ram.transform.position.z), Vector3.back);
+            Game.Until(() => Game.Find<CartController>() == null, 10, "the fallen cart removed");
+            Assert.DoesNotContain("[sound] ExplosionFX", Game.Printed.Substring(Game.Printed.IndexOf("LeverPull")));
         }
 
         [Fact]
