@@ -12,8 +12,9 @@ namespace Host
     /// <summary>The prefab builders, one for each prefab the game instantiates or loads by name.</summary>
     public static class Prefabs
     {
-        // The project's layers: floor colliders, rams, mud, feet, and broken pieces (13, by number in the code).
-        public const int Terrain = 8, Player = 9, Mud = 10, Foot = 11, Pieces = 13;
+        // The project's layers: floor colliders, rams, mud, feet, broken pieces (13, by number in the code) and the cannon's
+        // rocks.
+        public const int Terrain = 8, Player = 9, Mud = 10, Foot = 11, Pieces = 13, Rocks = 14;
 
         public static void Register()
         {
@@ -22,13 +23,15 @@ namespace Host
             Loop.RegisterLayer("Mud", Mud);
             Loop.RegisterLayer("Foot", Foot);
             Loop.RegisterLayer("Pieces", Pieces);
-            // The collision matrix: mud only feels rams, feet only the floor, broken pieces do not push rams.
+            // The collision matrix: mud only feels rams, feet only the floor, broken pieces do not push rams, rocks fired
+            // together do not hit each other.
             for (int layer = 0; layer < 32; layer++)
             {
                 if (layer != Player) Physics.IgnoreLayerCollision(Mud, layer);
                 if (layer != Terrain) Physics.IgnoreLayerCollision(Foot, layer);
             }
             Physics.IgnoreLayerCollision(Pieces, Player);
+            Physics.IgnoreLayerCollision(Rocks, Rocks);
 
             Loop.RegisterPrefab("Player", () => Ram(false));
             Loop.RegisterPrefab("Bot", () => Ram(true));
@@ -53,6 +56,7 @@ namespace Host
             Loop.RegisterPrefab("Rock", () =>
             {
                 var rock = Go("Rock");
+                rock.layer = Rocks;
                 rock.AddComponent<PhotonView>();
                 rock.AddComponent<Rigidbody>();
                 rock.AddComponent<SphereCollider>().radius = 0.4f;

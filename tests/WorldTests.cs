@@ -70,6 +70,22 @@ namespace Tests
         }
 
         [Fact]
+        public void RockCannon_ItsFourRocksEachLandOnTheFloor()
+        {
+            Match(map: Map.BlockMap1);
+            Game.Local.LockMovement();
+            Place(Game.Local, new Vector3(5, 0, -5), Vector3.right);
+            var explosions = new System.Collections.Generic.HashSet<Transform>();
+            Game.Until(() =>
+            {
+                explosions.UnionWith(Game.FindAll<Transform>().Where(t => t.name.StartsWith("RockExplosion")));
+                return explosions.Count == 4;
+            }, 15, "four rocks landed");
+            // Each explodes a unit above where it hit: the top of a tile.
+            Assert.All(explosions, e => Assert.Equal(1.4f, e.position.y, 1));
+        }
+
+        [Fact]
         public void Job27_OrthoCamera_TurnsOnAtTheStart_FollowsTheLocalRam_WidensWhenItFalls()
         {
             Match(map: Map.DesertMap);
