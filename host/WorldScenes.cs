@@ -114,11 +114,20 @@ namespace Host
 
         /// <summary>
         /// Blocks: a corner block stays put but sinks once a ram steps on it (the fractured crate on it bursts when its
-        /// ground is gone), the elevator, the rock cannon, and a block that shatters into cubes where it lands.
+        /// ground is gone), the elevator, the rock cannon, a block that shatters into cubes where it lands, and a step on the
+        /// east side whose spawn point is on top, with a link that takes bots down its inner edge.
         /// </summary>
         static void BlockMap1()
         {
             var tiles = Map(sinking: 8);
+
+            Box("Step", tiles[2], new Vector3(5, 0, 0), new Vector3(3, 1, 5), new Vector3(0, 0.5f, 0)).layer = Terrain;
+            tiles[2].Find("SpawnPoint1").localPosition += Vector3.up;
+            var link = Go("StepLink", tiles[2], new Vector3(3.75f, 1, 0));
+            var linkTrigger = link.AddComponent<BoxCollider>();
+            (linkTrigger.center, linkTrigger.size, linkTrigger.isTrigger) = (new Vector3(0, 0.5f, 0), new Vector3(0.5f, 1, 5), true);
+            link.AddComponent<UnityEngine.AI.OffMeshLink>().endTransform = Go("StepLinkEnd", tiles[2], new Vector3(2, 0, 0)).transform;
+            link.AddComponent<OffMeshLinkTrigger>();
 
             var crates = Go("Crates").AddComponent<DestroyableObjectsManager>();
             var crate = Go("Crate", crates.transform, new Vector3(-4.5f, 0.25f, 4.5f)).AddComponent<FracturedObject>();

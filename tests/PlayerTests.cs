@@ -158,6 +158,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Bots_TakeTheLinkDownAStepToAPlayerBelow()
+        {
+            Match(map: Map.BlockMap1);
+            var (me, bot) = (Game.Local, Bots[0]);
+            me.LockMovement();
+            Place(me, new Vector3(-3, 0, 2.3f), Vector3.forward);
+            Place(Bots[1], new Vector3(0, 0, -5), Vector3.forward);
+            Place(bot, new Vector3(5.5f, 1, 2.3f), Vector3.left);
+            bot.UnlockMovement();
+            // Heading straight for the player the bot would pass 2.2 units from the link's end; the link steers it there.
+            var end = GameObject.Find("StepLinkEnd").transform.position;
+            float nearest = float.MaxValue;
+            Game.Until(() => { nearest = Mathf.Min(nearest, Vector3.Distance(bot.transform.position, end)); return bot.transform.position.x < 1; }, 6, "the bot down the step");
+            Assert.InRange(nearest, 0f, 1.5f);
+            Assert.Equal(0f, bot.transform.position.y, 1);
+        }
+
+        [Fact]
         public void Job23_FootprintsBlobShadowAndBulletTime()
         {
             Match();
