@@ -120,8 +120,8 @@ public class PlayerManager : MonoBehaviourPun
     }
 
     /// <summary>
-    /// On the owner: during the match the ram runs forward on its own. Sliding, dashing, a lock or
-    /// a hit (currentForwardMovementFactor below 1) takes that grip away.
+    /// On the owner: during the match the ram runs forward on its own, and a locked ram stands. Sliding,
+    /// dashing or a hit (currentForwardMovementFactor below 1) takes that grip away.
     /// </summary>
     private void FixedUpdate()
     {
@@ -133,10 +133,10 @@ public class PlayerManager : MonoBehaviourPun
         facingMovementAngle = movementVector.magnitude > 0.1f ? Vector3.SignedAngle(transform.forward, movementVector, Vector3.up) : 0f;
 
         // Only on the ground: over terrain, or resting on something (such as the terrain's edge).
-        if (canMove && !isSliding && !dashCommandReceiver.isDashing && !m_Rigidbody.isKinematic && (Mathf.Abs(velocity.y) < 0.05f || IsOverTerrain)
+        if (!isSliding && !dashCommandReceiver.isDashing && !m_Rigidbody.isKinematic && (Mathf.Abs(velocity.y) < 0.05f || IsOverTerrain)
             && GameplayController.Instance.gameState == GameplayController.GameState.GameRunning)
         {
-            Vector3 run = Vector3.MoveTowards(movementVector, transform.forward * movementSpeed, acceleration * currentForwardMovementFactor * Time.fixedDeltaTime);
+            Vector3 run = Vector3.MoveTowards(movementVector, canMove ? transform.forward * movementSpeed : Vector3.zero, acceleration * currentForwardMovementFactor * Time.fixedDeltaTime);
             m_Rigidbody.velocity = new Vector3(run.x, velocity.y, run.z);
         }
     }

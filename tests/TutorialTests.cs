@@ -181,6 +181,11 @@ namespace Tests
             void Fight() { for (int i = 0; i < 10 && !Shows("button ConfirmYes"); i++) Game.Do("hold W 1", "wait 1"); }
             Fight();
             Assert.Contains("text ConfirmMessage: Do you want to try this battle again?", Game.Screen());
+            // Locked under the prompt, the ram stands where it is.
+            var at = Game.Local.transform.position;
+            Game.Do("wait 2");
+            Assert.True(Vector3.Distance(at, Game.Local.transform.position) < 0.5f);
+            Assert.DoesNotContain("fell off", Game.Printed);
             Game.Do("click ConfirmYes", "wait 1");
             var bot = Game.FindAll<PlayerManager>().Single(p => p.isBot);
             Assert.Equal(50f, bot.GetComponent<Rigidbody>().mass);
