@@ -86,7 +86,6 @@ namespace Host
             ram.AddComponent<PhotonView>();
             ram.AddComponent<PhotonRigidbodyView>();
             var body = ram.AddComponent<Rigidbody>();
-            body.mass = 10f;
             body.drag = 0.5f;
             body.constraints = RigidbodyConstraints.FreezeRotation;
             var solid = ram.AddComponent<BoxCollider>();
@@ -153,9 +152,9 @@ namespace Host
             ram.AddComponent<PlayerCollisionHandler>();
             var bounce = ram.AddComponent<CollisionHandler>();
             Set(bounce, "HitParticleSystem", manager.HitParticleSystem);
-            // A bounce (half of it, two thirds while dashing) throws the 10 kg ram back a few units; a rammed prop breaks
-            // with a quarter of it.
-            bounce.fullBounceForce = 240f;
+            // A bounce (half of it, two thirds while dashing) throws the 1 kg ram back a few units, as a rock's blast does;
+            // a rammed prop breaks with a quarter of it.
+            bounce.fullBounceForce = 24f;
             ram.AddComponent<PowerUpManager>().blindMask = blind;
             if (bot)
             {

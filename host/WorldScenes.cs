@@ -313,7 +313,7 @@ namespace Host
                 part.tag = "DestroyableObject";
                 var body = part.AddComponent<Rigidbody>();
                 body.isKinematic = true;
-                body.mass = 4f;
+                body.mass = 0.4f;
                 height += size.y;
             }
             return prop.AddComponent<DestroyableObject>();

@@ -70,7 +70,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RockCannon_ItsFourRocksEachLandOnTheFloor()
+        public void RockCannon_ItsFourRocksEachLandOnTheFloor_AndThrowANearbyRam()
         {
             Match(map: Map.BlockMap1);
             Game.Local.LockMovement();
@@ -83,6 +83,11 @@ namespace Tests
             }, 15, "four rocks landed");
             // Each explodes a unit above where it hit: the top of a tile.
             Assert.All(explosions, e => Assert.Equal(1.4f, e.position.y, 1));
+            // A rock landing 1.5 units from a ram throws it a few units away.
+            Place(Game.Local, new Vector3(0, 0, 0), Vector3.right);
+            PhotonNetwork.Instantiate("Rock", new Vector3(-1.5f, 3, 0), Quaternion.identity, 1);
+            Game.Do("wait 2");
+            Assert.InRange(Game.Local.transform.position.x, 2f, 6f);
         }
 
         [Fact]
