@@ -50,8 +50,11 @@ namespace Host
             Add<Camera>("IntroCamera").tag = "MainCamera";
             var canvas = Add<Canvas>("IntroCanvas").transform;
             var intro = Ui("IntroPanel", canvas).AddComponent<IntroPanel>();
+            // The logo waits out of sight above the 1080-high screen, the copyright out of sight to the left.
             intro.RampageLogo = (RectTransform)Image("Logo", intro.transform).transform;
+            intro.RampageLogo.pivot = new Vector2(0.5f, -6f);
             intro.Copyright = (RectTransform)Image("Copyright", intro.transform).transform;
+            intro.Copyright.anchoredPosition = new Vector2(-1200f, 0f);
             intro.ScreenCrack = Image("ScreenCrack", intro.transform).gameObject;
             intro.ScreenCrack.SetActive(false);
             intro.IntroRam = Add<Animator>("IntroRam", null, new Vector3(0, 0, 2)).gameObject;

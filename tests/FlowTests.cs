@@ -68,6 +68,8 @@ namespace Tests
             Game.Until(() => crack.activeSelf, 3, "impact");
             Assert.InRange(Time.time, 1.7f, 1.9f);
             Assert.Equal(-8.24f, intro.IntroRam.transform.localPosition.z, 2);
+            // The logo still waits out of sight above, the copyright to one side.
+            Assert.True(intro.RampageLogo.pivot.y < -5f && intro.Copyright.anchoredPosition.x < -1000f);
             Assert.Contains("[sound] RamDash\n[sound] IntroHit\n[sound] BrokenGlass", Game.Printed);
             Assert.DoesNotContain("Getting Data", Game.Screen());
 
@@ -75,6 +77,7 @@ namespace Tests
             Assert.InRange(Time.time, 6.1f, 6.4f);
             Assert.Equal(-3f, intro.IntroRam.transform.position.y, 2);
             Assert.Equal(0.5f, intro.RampageLogo.pivot.y, 2);
+            Assert.Equal(0f, intro.Copyright.anchoredPosition.x, 1);
             Assert.Equal(0f, crack.GetComponent<Image>().color.a, 2);
             Game.Until(() => logo.color.a < 1 && copyright.color.a < 1, 0.1f, "the logos fading out");
             Game.Until(() => Menu, 5, "main menu");
