@@ -276,8 +276,6 @@ namespace Tests
             Assert.Equal(1, me.kills);
             Assert.Contains($"KillFeedKiller: {me.name}\ntext KillFeedVictim: {a.name}", Game.Screen());
             Ram(b);
-            // The rammer, held still, would glide on into b again.
-            Place(me, new Vector3(-1.5f, 0, -4), Vector3.forward);
             Loop.Run(6.2f);
             Assert.Null(b.playerCollisionHandler.LastPlayerContact);
             Fall(b);
