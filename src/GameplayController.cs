@@ -178,7 +178,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             EndMatch();
         }
 
-        if (Input.GetKeyDown(KeyCode.C)) {
+        if (Input.GetKeyDown(KeyCode.C) && GameController.Instance.devModeEnabled) {
             Coin.GiveCoin(1, Coin.GatherType.Pickup);
         }
     }

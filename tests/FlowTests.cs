@@ -164,11 +164,15 @@ namespace Tests
         }
 
         [Fact]
-        public void Job8_RunningMatch_TimerCountsUp_CKeyGivesCoin_HKeyEnds()
+        public void Job8_RunningMatch_TimerCountsUp_CKeyGivesCoinInDevMode_HKeyEnds()
         {
             var gc = Game.ToMatch();
             Loop.Run(3);
             Assert.Equal("00:03", Timer);
+            Game.Do("press C");
+            Assert.Contains("text MoneyPanelText: 0", Game.Screen());
+            Assert.Equal(0, Coin.notSynchronizedAmount);
+            GameController.Instance.devModeEnabled = true;
             Game.Do("press C");
             Assert.Contains("text MoneyPanelText: 1", Game.Screen());
             Assert.Equal(1, Coin.notSynchronizedAmount);
@@ -179,7 +183,7 @@ namespace Tests
         [Fact]
         public void Job9_MatchEnd_WinnerSpot_EndScreenCountdown_StatsUploaded_NextMap()
         {
-            var gc = Game.ToMatch();
+            var gc = Game.ToMatch(devMode: true);
             Game.Local.kills = 2;
             Game.Do("press H", "wait 1");
             Assert.Contains("[sound] MatchEnded", Game.Printed);
@@ -205,7 +209,7 @@ namespace Tests
         [Fact]
         public void Job10_WatchAd_DoublesTheRoundsCoins_ThenRejoins()
         {
-            var gc = Game.ToMatch();
+            var gc = Game.ToMatch(devMode: true);
             Game.Do("press C", "press H");
             Game.Until(() => Game.Screen().Contains("button WatchAdButton"), 5, "watch-ad button");
             string room = PhotonNetwork.CurrentRoom.Name;
@@ -220,7 +224,7 @@ namespace Tests
         [Fact]
         public void Job11_GoldSync_UnsyncedCoinsReachPlayFabWithin30s()
         {
-            Game.ToMatch();
+            Game.ToMatch(devMode: true);
             Game.Do("press C", "press C");
             Assert.Equal(2, Coin.notSynchronizedAmount);
             Game.Until(() => Coin.notSynchronizedAmount == 0, 30, "gold sync");
@@ -230,7 +234,7 @@ namespace Tests
         [Fact]
         public void Job12_Leaving_EscapeAsks_YesLeavesToMenuWithGoldSynced()
         {
-            Game.ToMatch();
+            Game.ToMatch(devMode: true);
             Game.Do("press C", "press Escape");
             string screen = Game.Screen();
             Assert.Contains("text ConfirmTitle: Leaving the game", screen);

@@ -78,10 +78,10 @@ namespace Tests
             Loop.Run(1f);
         }
 
-        /// <summary>A returning player on a map, in the lobby or (running) with the match started.</summary>
-        public static GameplayController ToMatch(MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen, bool running = true)
+        /// <summary>A returning player on a map, in the lobby or (running) with the match started; dev mode gives C its coin.</summary>
+        public static GameplayController ToMatch(MatchMaker.GameMode mode = MatchMaker.GameMode.BotsOpen, bool running = true, bool devMode = false)
         {
-            ToMenu(mode);
+            ToMenu(mode, devMode);
             Do("click PlayButton");
             Until(() => GameplayController.Instance != null && GameplayController.Instance.gameState == GameplayController.GameState.InLobby, 20, "lobby");
             if (running)

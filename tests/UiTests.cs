@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void Job29_Hud_TimerCountsUp_CoinsAddUp_NameTagsAndHelloShown()
         {
-            Game.ToMatch();
+            Game.ToMatch(devMode: true);
             var hud = GameplayCanvasController.Instance;
             string screen = Game.Screen();
             Assert.Contains("text HelloText:", screen);
