@@ -1248,7 +1248,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
                 SynchronizeGold();
             }
 
-            yield return new WaitForSeconds(30f);
+            yield return new WaitForSeconds(synchronizationDelay);
         }
     }
 
