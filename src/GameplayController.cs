@@ -153,7 +153,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
                 MatchMaker.Instance.HandleMatchProperties(ref matchTimeRemaining, gameState, EndMatch);
             }
 
-            if (Input.GetKey(KeyCode.Escape) && PhotonNetwork.InRoom)
+            if (Input.GetKeyDown(KeyCode.Escape) && PhotonNetwork.InRoom)
             {
                 DialogCanvasController.Instance.RequestConfirmationPrompt(
                     "Leaving the game",

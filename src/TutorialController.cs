@@ -38,12 +38,10 @@ public class TutorialController : MonoBehaviour
     void Update()
     {
         //Quit tutorial
-        if (Input.GetKey(KeyCode.Escape) && PhotonNetwork.InRoom)
+        if (Input.GetKeyDown(KeyCode.Escape) && PhotonNetwork.InRoom)
             Singleton<DialogCanvasController>.Instance.RequestConfirmationPrompt("Leaving the game", "Are you sure you want to quit the current game?",
                 delegate (bool accepted)
                 {
-                    // The prompt is requested on every frame Escape is held, since GetKey is used
-                    // rather than GetKeyDown.
                     if (accepted)
                         LeaveTutorial();
                 }, true, "Yes", "No");
