@@ -220,7 +220,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Dash_ChargeLevelsRiseWithStaminaSpent_SpeedCapped_SlideAtMaximum()
+        public void Dash_ChargeLevelsRiseWithStaminaSpent_SpeedCapped_SlideAtMaximum_NoSlideWhenTrapped()
         {
             Match();
             var me = Game.Local;
@@ -239,6 +239,16 @@ namespace Tests
             Assert.Equal(0.3f, dash.GetChargeRatio(), 3);
             Loop.Run(1.5f);
             Assert.False(me.isSliding || dash.isDashing);
+
+            // Caught in a trap at maximum charge: the dash ends and no slide starts.
+            Place(me, new Vector3(-1.5f, 0, -7), Vector3.forward);
+            dash.currentStamina = 100;
+            Input.SetKey(KeyCode.W, true);
+            Game.Until(() => dash.GetCurrentToMaxSpeedRatio() == 1f, 3, "maximum charge");
+            PhotonNetwork.InstantiateSceneObject("TrapCollectible", me.transform.position + me.transform.forward * 3 + Vector3.up / 2, Quaternion.identity, 0);
+            Game.Until(() => !me.canMove, 2, "trapped");
+            Assert.False(me.isSliding || dash.isDashing);
+            Input.SetKey(KeyCode.W, false);
         }
 
         [Fact]

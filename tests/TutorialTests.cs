@@ -76,6 +76,8 @@ namespace Tests
             Game.Do("click " + lesson + "Ok", "wait 0.5");
             for (int i = 0; i < 4 && !Shows("button " + lesson + "EndOk"); i++) Game.Do(play);
             Assert.True(Shows("button " + lesson + "EndOk"));
+            // A dash at maximum charge when the lesson ends (and the ram respawns) does not go on as a slide.
+            Assert.False(Game.Local.isSliding || Game.Local.dashCommandReceiver.isDashing);
             Game.Do("click " + lesson + "EndOk", "wait 1");
             Assert.Equal((progress + 1).ToString(), Saved());
             Assert.True(Shows("button " + next + "Ok"));

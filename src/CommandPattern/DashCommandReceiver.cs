@@ -118,7 +118,7 @@ namespace CommandPattern
             return canDash;
          }
          // Enabling restarts the force ramp from 0 to dashForceFactor over 1 s. Disabling ends any
-         // dash and clears the charge, including the 30 set before a slide.
+         // dash, even at maximum charge (no slide starts), and clears the charge.
          set
          {
             canDash = value;
@@ -130,6 +130,7 @@ namespace CommandPattern
             }
             else
             {
+               chargeType.SetCurrentChargeType(0);
                FinishDash(false, false);
                manaSpent = 0;
             }
@@ -150,6 +151,7 @@ namespace CommandPattern
 
          OnReset += delegate
          {
+            chargeType.SetCurrentChargeType(0);
             FinishDash(false, false);
             IsInWater = false;
             currentStamina = maxStamina;
@@ -264,7 +266,7 @@ namespace CommandPattern
             if (!isDashing)
                ApplyStartDash();
 
-            if (!shouldBeDashing)
+            if (!shouldBeDashing && !PM.isSliding && !IsInWater)
                targetAnimator.SetTrigger("dash");
 
             shouldBeDashing = true;
