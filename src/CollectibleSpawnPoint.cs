@@ -59,8 +59,8 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
             if ( !IsOccupied ) 
             {
                 // Waits for players to leave the area so a pickup never appears under someone
-                // standing there.
-                yield return new WaitUntil(()=>{return playersInside.Count == 0;});
+                // standing there; players destroyed inside it (kicked, gone) leave no exit.
+                yield return new WaitUntil(()=>{ playersInside.RemoveAll(p => p == null); return playersInside.Count == 0;});
                 if ( ShouldSpawn() )
                 {
                     SpawnRandomCollectible();
@@ -92,14 +92,14 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
-    /// Coroutines from the old master are lost, so the point re-initializes and frees itself under
-    /// the new master.
+    /// Coroutines from the old master are lost, so the point frees itself and spawns again under
+    /// the new master; one that has not landed yet re-initializes.
     /// </summary>
     public override void OnMasterClientSwitched( Player newMasterClient )
     {
         if ( MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning )
         {
-            IsInitialized = false;
+            IsInitialized = isPlaced;
             Release();
         }
     }

@@ -139,6 +139,30 @@ namespace Tests
         }
 
         [Fact]
+        public void PickupPoint_WaitsForPlayersToLeave_AfterAMasterSwitch_NotForOneRemoved()
+        {
+            var gc = Match();
+            var me = Game.Local;
+            me.LockMovement();
+            var points = Game.FindAll<CollectibleSpawnPoint>();
+            Game.Until(() => points.All(p => p.IsInitialized), 5, "points landed");
+            var point = points.OrderBy(p => p.transform.position.x).Last();
+            Place(me, new Vector3(5.3f, 0, -6.3f), Vector3.forward);
+            Place(Bots[0], new Vector3(6.7f, 0, -5.1f), Vector3.forward);
+            Place(Bots[1], point.transform.position + new Vector3(2.5f, 0, 2.5f), Vector3.forward);
+            Loop.Run(0.5f);
+            var seen = Collectible.Collectibles.ToList();
+            System.Func<bool> spawned = () => Collectible.Collectibles.Except(seen).Any(c => Vector3.Distance(c.transform.position, point.transform.position) < 1.5f);
+            // This client becomes the master: the point frees itself but still waits for the bot standing in it.
+            foreach (var p in points) p.OnMasterClientSwitched(PhotonNetwork.LocalPlayer);
+            Loop.Run(25f);
+            Assert.False(spawned());
+            // The bot is removed from the room without leaving the area: the point spawns again.
+            gc.KickPlayer(Bots[1].name);
+            Game.Until(spawned, 2, "a pickup after the bot is gone");
+        }
+
+        [Fact]
         public void Job21_Mud_MakesTheRamSlide()
         {
             Match(map: Map.DesertMap);
