@@ -273,7 +273,7 @@ namespace Tests
         {
             Game.ToMenu();
             var signal = ScriptableObject.CreateInstance<SendSignal>();
-            signal.signalName = "hit";
+            signal.signalName = "struck";
             var animator = new GameObject("Animated").AddComponent<Animator>();
             animator.runtimeAnimatorController = new RuntimeAnimatorController().AddState("idle").AddState("running").AddState("hit", 1f, null, signal);
 
@@ -286,7 +286,7 @@ namespace Tests
             Assert.Equal(BTState.Success, Tick(running, 0.2f));
             Assert.Equal(BTState.Success, Tick(running, 0.2f));
 
-            var hit = new WaitForAnimatorSignal(animator, "hit", "hit");
+            var hit = new WaitForAnimatorSignal(animator, "struck", "hit");
             Assert.Equal(BTState.Continue, Tick(hit, 0.2f));
             new Trigger(animator, "hit").Tick();
             Assert.Equal(BTState.Success, Tick(hit, 0.2f));

@@ -17,13 +17,13 @@ namespace BTAI
         public WaitForAnimatorSignal(Animator animator, string name, string state, int layer = 0)
         {
             this.name = name;
-            id = Animator.StringToHash(name);
+            id = Animator.StringToHash(state);
 
-            // Registration happens only when the animator has a state with this name. Otherwise
-            // nothing is registered.
+            // Registration happens only when the animator has the given state. Otherwise nothing
+            // is registered.
             if (!animator.HasState(layer, id))
             {
-                Debug.LogError("The animator does not have state: " + name);
+                Debug.LogError("The animator does not have state: " + state);
             }
             else
             {
