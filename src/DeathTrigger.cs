@@ -55,6 +55,13 @@ public class DeathTrigger : MonoBehaviour {
         
     }
 
+    // A player whose pivot was not yet inside on entering is checked again while it stays.
+    private void OnTriggerStay(Collider other) {
+        if (other.gameObject.tag.Equals("Player")) {
+            OnTriggerEnter(other);
+        }
+    }
+
     private void DissolveObject(GameObject Object) {
         MeshRenderer[] Meshes = Object.GetComponentsInChildren<MeshRenderer>();
         foreach (MeshRenderer Mesh in Meshes) {
