@@ -175,11 +175,12 @@ public abstract class Collectible : MonoBehaviourPunCallbacks, IPunObservable
     }
 
     /// <summary>
-    /// The new master restarts the timer, so its count begins again from zero.
+    /// The new master restarts the timer, so its count begins again from zero; the tutorial map
+    /// has none.
     /// </summary>
     public override void OnMasterClientSwitched( Player newMasterClient )
     {
-        if ( PhotonNetwork.IsMasterClient )
+        if ( PhotonNetwork.IsMasterClient && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene != SceneController.GameScenes.TutorialMap )
         {
             StartCoroutine(LifeCycle());
         }
