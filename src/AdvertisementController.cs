@@ -15,7 +15,7 @@ public class AdvertisementController : Singleton<AdvertisementController>
 
     /// <summary>
     /// Callbacks are stored before Show, so a second call before the result arrives replaces the
-    /// first caller's callbacks. If no ad is ready, isShowing stays true and no callback runs.
+    /// first caller's callbacks. If no ad is ready, it ends at once as a failed one.
     /// </summary>
     public void ShowAd(bool skippable, System.Action adFinished = null, System.Action adEnded = null)
     {
@@ -41,6 +41,10 @@ public class AdvertisementController : Singleton<AdvertisementController>
             ShowOptions options = new ShowOptions() { resultCallback = this.HandleShowResult };
             Advertisement.Show(adString, options);
 
+        }
+        else
+        {
+            HandleShowResult(ShowResult.Failed);
         }
     }
 

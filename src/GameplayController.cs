@@ -1111,8 +1111,8 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
                 Coin.notSynchronizedAmount += Coin.timesCollected;
                 SynchronizeGold();
             }
-        }, ()=> {
             DialogCanvasController.Instance.RequestInfoDialog("Coins gained", "You gained " + Coin.timesCollected * 2 + " coins!", true, true);
+        }, ()=> {
             MatchMaker.Instance.RejoinTo(MatchMaker.Instance.CurrentMode);
         });
     }

@@ -210,14 +210,26 @@ namespace Tests
         public void Job10_WatchAd_DoublesTheRoundsCoins_ThenRejoins()
         {
             var gc = Game.ToMatch(devMode: true);
+            // With no ad to show, the player rejoins with the round's coins as they were.
+            UnityEngine.Advertisements.Advertisement.NoAdReady = true;
             Game.Do("press C", "press H");
             Game.Until(() => Game.Screen().Contains("button WatchAdButton"), 5, "watch-ad button");
             string room = PhotonNetwork.CurrentRoom.Name;
+            Game.Do("click WatchAdButton");
+            Game.Until(() => PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.Name != room && gc.gameState == State.InLobby, 10, "rejoined");
+            Assert.DoesNotContain("You gained", Game.Screen());
+            Assert.Equal(1, Coin.notSynchronizedAmount);
+
+            UnityEngine.Advertisements.Advertisement.NoAdReady = false;
+            Game.Until(() => gc.gameState == State.GameRunning, 30, "next match");
+            Game.Do("press C", "press H");
+            Game.Until(() => Game.Screen().Contains("button WatchAdButton"), 5, "watch-ad button");
+            room = PhotonNetwork.CurrentRoom.Name;
 
             Game.Do("click WatchAdButton");
             Game.Until(() => Game.Screen().Contains("You gained 2 coins!"), 2, "coins dialog");
             Game.Until(() => PhotonNetwork.InRoom && PhotonNetwork.CurrentRoom.Name != room && gc.gameState == State.InLobby, 10, "rejoined");
-            Assert.Equal(102, Gold());
+            Assert.Equal(103, Gold());
             Assert.Equal(0, Coin.notSynchronizedAmount);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements): every placement is ready; Show reports
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements): every placement is ready unless NoAdReady is set; Show reports
 // Loop.Report("ad", placement) and answers ShowResult.Finished through the callback on the next frame.
 using System;
 using UnityEngine.StandIn;
@@ -14,10 +14,12 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        static Advertisement() { Loop.OnReset += () => isShowing = false; }
+        static Advertisement() { Loop.OnReset += () => isShowing = NoAdReady = false; }
 
+        /// <summary>No placement is ready, as with no ad to fill it (tests).</summary>
+        public static bool NoAdReady;
         public static bool isShowing { get; private set; }
-        public static bool IsReady(string placementId) => true;
+        public static bool IsReady(string placementId) => !NoAdReady;
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
