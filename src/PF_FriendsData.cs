@@ -94,10 +94,9 @@ public static class PF_FriendsData
 
         PlayFabClientAPI.GetFriendsList(request, result => {
 
-            // Friends already held are matched on display name, not PlayFab id, so an entry
-            // already held is never refreshed, and a new friend whose display name is already in
-            // the list is skipped.
-            IEnumerable<FriendInfo> updatedFriendList = from x in result.Friends where !FriendList.Any(y => y.TitleDisplayName == x.TitleDisplayName) select x;
+            // Friends already held are matched on PlayFab id; an entry already held keeps its
+            // status and is not refreshed.
+            IEnumerable<FriendInfo> updatedFriendList = from x in result.Friends where !FriendList.Any(y => y.FriendPlayFabId == x.FriendPlayFabId) select x;
 
             foreach(FriendInfo info in updatedFriendList)
             {

@@ -44,13 +44,13 @@ namespace Tests
             data[key] = new UserDataRecord { Value = value };
         }
 
-        /// <summary>Another player's account with a name and rank points; the game's account is logged in again.</summary>
-        static string OtherPlayer(string name, int rankPoints)
+        /// <summary>Another player's account with a name (unless unnamed) and rank points; the game's account is logged in again.</summary>
+        static string OtherPlayer(string name, int rankPoints, bool named = true)
         {
             string id = null;
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = name, CreateAccount = true }, r => id = r.PlayFabId, null);
             Loop.Step();
-            PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
+            if (named) PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, null, null);
             SetStat("RankPoints", rankPoints);
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "test-device" }, null, null);
             Loop.Step();
@@ -148,6 +148,11 @@ namespace Tests
             Assert.Empty(PF_FriendsData.FriendList);
             Call(PF_FriendsData.GetFriends, PlayFabAPIMethods.GetFriendList);
             Assert.Empty(PF_FriendsData.FriendList);
+
+            // Friends with no display name are told apart by their PlayFab ids.
+            foreach (var id in new[] { OtherPlayer("Nameless1", 0, false), OtherPlayer("Nameless2", 0, false) })
+                Call(() => PF_FriendsData.AddFriend(PF_FriendsData.FriendIdType.PlayFabId, id), PlayFabAPIMethods.GetFriendList);
+            Assert.Equal(2, PF_FriendsData.FriendList.Count);
         }
 
         [Fact]
