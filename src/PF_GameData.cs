@@ -125,9 +125,8 @@ public static class PF_GameData
     {
         if (serverPrices.ContainsKey(itemType))
         {
-            // Find returns null when no price has this id, so reading value throws; 0 is returned
-            // only for an unknown item type.
-            return serverPrices[itemType].Find(x => x.id == id).value;
+            // An id with no price, like an unknown item type, gives 0.
+            return serverPrices[itemType].Find(x => x.id == id)?.value ?? 0;
         }
         return 0;
     }

@@ -163,6 +163,7 @@ namespace Tests
             Assert.Equal("Title Data Loaded", got.Last().d);
             Assert.Equal(150, PF_GameData.GetPriceOfItem("Faces", 1));
             Assert.Equal(400, PF_GameData.GetPriceOfItem("MaterialSets", 2));
+            Assert.Equal(0, PF_GameData.GetPriceOfItem("Faces", 99));
             Call(PF_GameData.GetCatalogItems, PlayFabAPIMethods.GetCatalogItems);
             Assert.Equal(250u, PF_GameData.catalogItems["chest"].VirtualCurrencyPrices["GO"]);
         }
