@@ -77,7 +77,7 @@ public class LeaderboardPanelController : PopupWindow
                 }
                 else if(scrollRect.normalizedPosition.y < 0.25f)
                 {
-                    // last panel has rank of -1 ==> it is dummy panel used for empty rank placement
+                    // lastPosition holds the last rank once a request below it came back empty.
                     if (leaderboardEntryPanels.Last.Value.position != lastPosition)
                     {
                         OnScrollbarEndReached(true, leaderboardEntryPanels.Last.Value.position);
@@ -235,6 +235,10 @@ public class LeaderboardPanelController : PopupWindow
             }
 
             Canvas.ForceUpdateCanvases();
+        }
+        else if (toBottom)
+        {
+            lastPosition = leaderboardEntryPanels.Last.Value.position;
         }
         
         if(this.gameObject.activeSelf)

@@ -207,12 +207,17 @@ namespace Tests
 
             // The rows' height, as the content's layout would give it.
             board.contentsTransform.sizeDelta = new Vector2(100, 600);
-            foreach (var (end, rows) in new[] { (1f, "2,3,4"), (1f, "1,2,3"), (0f, "4,5,6") })
+            foreach (var (end, rows) in new[] { (1f, "2,3,4"), (1f, "1,2,3"), (0f, "4,5,6"), (0f, "5,6,7") })
             {
                 board.scrollRect.verticalNormalizedPosition = end;
                 Game.Do("wait 1.2");
                 Assert.Equal(rows, Rows());
             }
+            // Past the last rank one request comes back empty, and no more are sent from there.
+            int asked = 0;
+            PF_Bridge.OnPlayfabCallbackSuccess += (d, m, s) => asked += m == PlayFabAPIMethods.GetPlayerLeaderboard ? 1 : 0;
+            Game.Do("wait 4");
+            Assert.InRange(asked, 0, 1);
         }
 
         [Fact]
