@@ -19,6 +19,8 @@ public static class PF_Bridge
     static readonly Dictionary<string, PlayFabAPIMethods> endpointMethods = new Dictionary<string, PlayFabAPIMethods>
     {
         { "GetTitleData", PlayFabAPIMethods.GetTitleData_General },
+        { "GetLeaderboard", PlayFabAPIMethods.GetPlayerLeaderboard },
+        { "GetPlayerStatistics", PlayFabAPIMethods.GetUserStatistics },
         { "ExecuteCloudScript", PlayFabAPIMethods.GetMatchRewards }
     };
 

@@ -104,7 +104,7 @@ public static class PF_PlayerData
             this.RankPoints = rp;
             this.PlayerLevel = lvl;
 
-            this.KDRatio = (float) k / (float) d;
+            this.KDRatio = (float) k / (float) Mathf.Max(d, 1);
         }
 
         public void setData(int totalXP, int lastMatchXP, int levelUpXP, int currentLevelXP)
@@ -243,7 +243,7 @@ public static class PF_PlayerData
             error =>
             {
                 Debug.LogError("Error getting user data:");
-                Debug.LogError(error.GenerateErrorReport());
+                PF_Bridge.PlayFabErrorCallback(error);
             }
         );
     }
@@ -455,7 +455,7 @@ public static class PF_PlayerData
 
     private static void OnGetLeaderboardError(PlayFabError error)
     {
-        Debug.LogError(error.ErrorMessage);
+        PF_Bridge.PlayFabErrorCallback(error);
     }
 
     public static void GetUserLeaderboardPosition(string statName, int numResults = 1)
@@ -547,7 +547,7 @@ public static class PF_PlayerData
 
     private static void OnGetUserStatisticsError(PlayFabError error)
     {   
-        Debug.LogError("Error: " + error.ErrorDetails);
+        PF_Bridge.PlayFabErrorCallback(error);
     }
 
     public static void UpdateUserStatistics(Dictionary<string, int> updates)
