@@ -71,8 +71,9 @@ public class BackgroundRam : MonoBehaviour
             Vector3 randomPos = backgroundRamPositions[Random.Range(0, backgroundRamPositions.Count)].transform.position;
             if(randomPos == LastPos)
             {
-                // continue skips the yield, so with only one position, or all at the same point,
-                // this loops forever in one frame.
+                // Picks again next frame, so one position, or all at the same point, does not
+                // hold up the frame.
+                yield return null;
                 continue;
             }
 

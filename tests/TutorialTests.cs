@@ -130,6 +130,10 @@ namespace Tests
             Assert.Equal(5f, ram.transform.position.x, 1);
             Loop.Run(8f);
             Assert.Contains(background.backgroundRamPositions, p => Mathf.Abs(p.transform.position.x - ram.transform.position.x) < 0.1f);
+            // Left with one spot it goes there and stays, and the frames go on.
+            background.backgroundRamPositions.RemoveAt(0);
+            Loop.Run(14f);
+            Assert.Equal(10f, ram.transform.position.x, 1);
         }
 
         [Fact]
