@@ -20,9 +20,8 @@ public abstract class PlantController : MonoBehaviourPun
 
     protected virtual void Awake()
     {
-        // The centre is measured in the plant's parent space, while leaf positions are in the
-        // plant's own local space.
-        plantCenter = transform.localPosition + centerOffset;
+        // The centre is in the plant's own local space, like the leaf positions.
+        plantCenter = centerOffset;
 
         startPositions = new Vector3[Leaves.Length];
 

@@ -109,7 +109,9 @@ namespace Tests
             Place(me, new Vector3(2.2f, 0, -5), Vector3.right);
             Game.Do("hold W 1.5");
             Assert.Contains("[sound] TreeHit", Game.Printed);
-            Assert.NotEqual(leaves, Game.Find<TreeController>().Leaves.Select(l => l.transform.localPosition).ToArray());
+            var moved = Game.Find<TreeController>().Leaves.Select((l, i) => l.transform.localPosition - leaves[i]).ToArray();
+            // The leaves swing the way the ram pushed (+x), wherever the tree stands.
+            Assert.All(moved, d => Assert.True(d.x > 2 * Mathf.Abs(d.z)));
         }
 
         [Fact]
