@@ -19,18 +19,26 @@ public class RockController : MonoBehaviourPunCallbacks
     private Vector3 Target;
     private bool isFreefalling;
     private bool isMovingOverTarget;
+    private UnityAction onGameEnded;
 
     private void Awake()
     {
         rigidbody = GetComponent<Rigidbody>();
         // When the game ends, the master client removes every remaining rock from the network.
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener(() =>
+        onGameEnded = () =>
         {
             if (PhotonNetwork.IsMasterClient)
             {
                 PhotonNetwork.Destroy(gameObject);
             }
-        });
+        };
+        MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener(onGameEnded);
+    }
+
+    // A rock gone before the game ends takes its listener with it.
+    private void OnDestroy()
+    {
+        MonoBehaviourPunSingleton<GameplayController>.Instance?.gameEndedEvent.RemoveListener(onGameEnded);
     }
 
     private void FixedUpdate()
@@ -107,8 +115,9 @@ public class RockController : MonoBehaviourPunCallbacks
         s.Append(transform.DOMove(target, 2.2f, false).SetEase(Ease.OutBack));
         // A random pause staggers when the rocks of one volley drop.
         s.AppendInterval(Random.Range(0f, 1.5f)); // Add delay between movements.
+        // Held kinematic through the glide and the pause; the fall is the physics' again.
+        s.AppendCallback(() => rigidbody.isKinematic = false);
         s.AppendCallback(OnMovementCompleted);
-        rigidbody.isKinematic = false;
     }
 
     private void Freefall()

@@ -76,11 +76,15 @@ namespace Tests
             Game.Local.LockMovement();
             Place(Game.Local, new Vector3(5, 0, -5), Vector3.right);
             var explosions = new System.Collections.Generic.HashSet<Transform>();
+            bool held = false;
             Game.Until(() =>
             {
                 explosions.UnionWith(Game.FindAll<Transform>().Where(t => t.name.StartsWith("RockExplosion")));
+                // Gliding over its target a rock is held kinematic, out of the physics' reach.
+                held |= Game.FindAll<RockController>().Any(r => r.transform.position.y > r.heightThreshold && r.GetComponent<Rigidbody>().isKinematic);
                 return explosions.Count == 4;
             }, 15, "four rocks landed");
+            Assert.True(held);
             // Each explodes a unit above where it hit: the top of a tile.
             Assert.All(explosions, e => Assert.Equal(1.4f, e.position.y, 1));
             // A rock landing 1.5 units from a ram throws it a few units away.
