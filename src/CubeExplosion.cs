@@ -33,7 +33,8 @@ public class CubeExplosion : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.E))
+        // A dev-mode key: E shatters every such cube again.
+        if (Input.GetKeyDown(KeyCode.E) && Singleton<GameController>.Instance.devModeEnabled)
         {
             StartCoroutine(Explode());
         }

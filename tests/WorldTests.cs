@@ -40,7 +40,8 @@ namespace Tests
             Match(map: Map.BlockMap1);
             var pool = Game.Find<CubeExplosionPool>().transform;
             Assert.Equal(27, pool.Cast<Transform>().Count(p => p.gameObject.activeSelf));
-            // With every piece out, E shatters the block again into new pieces of the same size.
+            // With every piece out, E (a dev-mode key) shatters the block again into new pieces of the same size.
+            GameController.Instance.devModeEnabled = true;
             Game.Do("press E", "wait 0.6");
             Assert.InRange(pool.childCount, 28, 54);
             Assert.All(pool.Cast<Transform>().Skip(27), p => Assert.Equal(0.5f, p.localScale.x));
