@@ -73,8 +73,7 @@ public class AudioManager : Singleton<AudioManager>
     {
         GameObject sourceObject = GameObject.Find(sourceObjectName);
 
-        // The stoppable argument is not passed on, so this overload always plays non-stoppable.
-        this.PlaySISO(soundName, volume, sourceObject);
+        this.PlaySISO(soundName, volume, sourceObject, stoppable);
     }
 
     public void PlaySISOPitched(string soundName, float pitch, float volume, GameObject source)
@@ -197,13 +196,14 @@ public class AudioManager : Singleton<AudioManager>
         }
 
         /// <summary>
-        /// Volume is set on the shared source after PlayOneShot, so it also changes every clip
-        /// still playing from it. A missing name throws here, unlike the one-argument overload.
+        /// The volume scales this one shot only.
         /// </summary>
         public override void Play(string soundName, float volume)
         {
-            audioSource.PlayOneShot(this.sounds[soundName]);
-            audioSource.volume = volume;
+            if (sounds.ContainsKey(soundName))
+            {
+                audioSource.PlayOneShot(this.sounds[soundName], volume);
+            }
         }
 
         public override void Stop()
@@ -255,9 +255,7 @@ public class AudioManager : Singleton<AudioManager>
 
             if (stoppable)
             {
-                // Stoppable sounds reuse the key, stopping the old source; the new one is only
-                // kept once the old entry is removed, otherwise the warning branch runs and the
-                // new component is left unplayed.
+                // Stoppable sounds reuse the key: the old source is stopped and removed first.
                 this.StopSound(audioSourceTag);
             }
             else
@@ -335,6 +333,8 @@ public class AudioManager : Singleton<AudioManager>
             if (audioSources.ContainsKey(soundName))
             {
                 audioSources[soundName].Stop();
+                GameObject.Destroy(audioSources[soundName]);
+                audioSources.Remove(soundName);
             }
         }
 
@@ -352,8 +352,8 @@ public class AudioManager : Singleton<AudioManager>
         }
 
         /// <summary>
-        /// Counts keys containing the name, so with "Hit" and "Hit1" stored the next key is "Hit2".
-        /// A key that only contains the name as part of a longer one also counts.
+        /// Counts keys containing the name, so with "Hit" and "Hit1" stored the next key is "Hit2";
+        /// a number still taken (an earlier one has ended) moves on to the next free one.
         /// </summary>
         private void SetKeyName(ref string name)
         {
@@ -369,6 +369,7 @@ public class AudioManager : Singleton<AudioManager>
 
             if (val > 0)
             {
+                while (audioSources.ContainsKey(name + val)) val++;
                 name = name + val.ToString();
             }
         }

@@ -340,6 +340,15 @@ namespace Tests
             Loop.Step();
             audio.PlaySISO("RamDash", 1f, ram, true);
             Assert.Equal(dashes + 2, Count("[sound] RamDash"));
+            // A stoppable sound played again on the same object replaces the one still playing.
+            audio.PlaySISO("RamDash", 1f, ram, true);
+            Assert.Equal(dashes + 3, Count("[sound] RamDash"));
+            // A numbered object sound that ended leaves a gap; the next one takes a free number and plays.
+            audio.PlaySISO("RamHit", 1f, ram);
+            audio.StopSISO("RamHit", ram.name + "1");
+            Loop.Step();
+            audio.PlaySISO("RamHit", 1f, ram);
+            Assert.Equal(4, Count("[sound] RamHit"));
             Loop.Run(1.4f);
             Assert.Empty(ram.GetComponents<AudioSource>());
         }
