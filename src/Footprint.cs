@@ -22,6 +22,10 @@ public class Footprint : MonoBehaviour
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    private void OnDestroy() {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode) {
         // Each fill makes a new list of poolSize instances; the earlier instances are not kept in
         // the list.
