@@ -26,17 +26,19 @@ public class Lamp : MonoBehaviour
     {
         DOTween.To(() => currentDeviation, x => currentDeviation = x, leftDeviation, 2f)
                .SetEase(Ease.InOutSine)
+               .SetLink(gameObject)
                .OnComplete(() => DeviateRight());
     }
 
     /// <summary>
     /// Left and right tweens chain each other on completion, so one call starts an endless
-    /// 2-second-per-leg swing.
+    /// 2-second-per-leg swing, until the lamp is destroyed.
     /// </summary>
     public void DeviateRight()
     {
         DOTween.To(() => currentDeviation, x => currentDeviation = x, rightDeviation, 2f)
                .SetEase(Ease.InOutSine)
+               .SetLink(gameObject)
                .OnComplete(() => DeviateLeft());
     }
 

@@ -268,6 +268,8 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
+        // Killed once the GameObject is destroyed.
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { t.target = gameObject; return t; }
         // Jumps to the given value now and tweens back to the current one.
         public static T From<T>(this T t) where T : Tweener { t.MakeFrom(); return t; }
     }
