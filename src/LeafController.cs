@@ -33,14 +33,13 @@ public class LeafController : MonoBehaviour
 
     private IEnumerator Explode()
     {
+        // Set first, so a second terrain hit during the Trunk delay starts no other burst.
+        hasCollided = true;
         // An object named exactly "Trunk" waits 1.5 seconds before bursting.
         if(this.gameObject.name == "Trunk"){
             yield return new WaitForSeconds(1.5f);
         }
         explosionParticleSystem.gameObject.SetActive(true);
-        // Set only once the burst starts; a second terrain hit during the Trunk delay can start
-        // another coroutine.
-        hasCollided = true;
         explosionParticleSystem.Play();
         GetComponent<MeshRenderer>().enabled = false;
 

@@ -18,6 +18,11 @@ public class PostEffect : MonoBehaviour
         material = new Material(shader);
     }
 
+    private void OnDestroy()
+    {
+        Destroy(material);
+    }
+
     /// <summary>
     /// Edge detection overrides the intensity effect entirely while it is active.
     /// </summary>
@@ -56,7 +61,9 @@ public class PostEffect : MonoBehaviour
 
     public void Begin(float value)
     {
-        // The value is scaled down by 1800, so Begin(900) starts at intensity 0.5.
+        // The value is scaled down by 1800, so Begin(900) starts at intensity 0.5. A fade still
+        // running is replaced.
+        StopAllCoroutines();
         StartCoroutine(PostEffectCR(value / 1800));
     }
 }

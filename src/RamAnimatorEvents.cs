@@ -7,7 +7,7 @@ public class RamAnimatorEvents : StateMachineBehaviour
 {
     private bool wasSoundTriggered;
     private PlayerManager owner;
-    private float currentPitch;
+    private float currentPitch = 1f;
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
@@ -27,7 +27,7 @@ public class RamAnimatorEvents : StateMachineBehaviour
             owner = animator.GetComponentInParent<PlayerManager>();
         }
         // The first step reuses the pitch picked for the previous second step, which starts at
-        // zero.
+        // the normal pitch of 1.
         Singleton<AudioManager>.Instance.PlaySISOPitched("RamStep_1", currentPitch, 0.33f, owner.gameObject);
     }
 

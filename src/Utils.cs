@@ -47,6 +47,7 @@ public static partial class Utils
         lr.SetPosition(0, start);
         lr.SetPosition(1, end);
         GameObject.Destroy(myLine, duration);
+        GameObject.Destroy(lr.material, duration);
     }
     public static byte[] ObjectToByteArray(UnityEngine.Object obj) {
         // A null object gives null instead of a serialized empty payload.
