@@ -197,20 +197,20 @@ public class AchievementGiver : MonoBehaviour
         if (scene.name == "Lobby")
         {
             // The singleton instances must already exist when the lobby scene reports loaded.
-            MonoBehaviourPunSingleton<GameplayController>.Instance.OnStatsUpdated += UpdateStats;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.RicochetKillAchieved +=
+            GameplayController.Instance.OnStatsUpdated += UpdateStats;
+            PlayerAchievementListener.Instance.RicochetKillAchieved +=
                 ricochetAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.ShitKillAchieved +=
+            PlayerAchievementListener.Instance.ShitKillAchieved +=
                 shitKillAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.HidingKillAchieved +=
+            PlayerAchievementListener.Instance.HidingKillAchieved +=
                 hidingKillAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.EscapedRiverWithLittleStaminaAchieved +=
+            PlayerAchievementListener.Instance.EscapedRiverWithLittleStaminaAchieved +=
                 riverEscapeAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.StayingInBushAchieved +=
+            PlayerAchievementListener.Instance.StayingInBushAchieved +=
                 bushHidingAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.DoubleKillOnIceAchieved +=
+            PlayerAchievementListener.Instance.DoubleKillOnIceAchieved +=
                 doubleOnIceAchievement.GrantAchievement;
-            MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.LeverHitCountAchieved +=
+            PlayerAchievementListener.Instance.LeverHitCountAchieved +=
                 leverPressingAchievement.GrantAchievement;
         }
 

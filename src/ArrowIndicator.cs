@@ -34,8 +34,8 @@ public class ArrowIndicator : MonoBehaviour
         playerUIObject = Instantiate(playerUIObjectPrefab, transform);
         playerUIObject.transform.localPosition = new Vector3(0, .185f, .75f);
 
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameStartEvent.AddListener(() => { playerUIObject.SetActive(true); });
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener(() => { playerUIObject.SetActive(false);});
+        GameplayController.Instance.gameStartEvent.AddListener(() => { playerUIObject.SetActive(true); });
+        GameplayController.Instance.gameEndedEvent.AddListener(() => { playerUIObject.SetActive(false);});
         // Shown first because GetComponentInChildren skips inactive objects. It is hidden again
         // until the game starts.
         ShowIndicator();

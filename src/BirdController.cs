@@ -55,7 +55,7 @@ public class BirdController : MonoBehaviourPunCallbacks
         {
             // Polls every frame while the game is not running. Once the delay has started, the
             // drop still happens even if the game stops meanwhile.
-            if(MonoBehaviourPunSingleton<GameplayController>.Instance.gameState != GameplayController.GameState.GameRunning)
+            if(GameplayController.Instance.gameState != GameplayController.GameState.GameRunning)
             {
                 yield return null;
 
@@ -92,12 +92,12 @@ public class BirdController : MonoBehaviourPunCallbacks
 
     private void EasterEggDraw()
     {
-        if (MonoBehaviourPunSingleton<SceneController>.Instance.activeScene == SceneController.GameScenes.DesertMap)
+        if (SceneController.Instance.activeScene == SceneController.GameScenes.DesertMap)
         {
             // BirdCrapChance is a percentage: 50 means about half of desert matches.
             if (UnityEngine.Random.Range(0, 100f) <= BirdCrapChance)
             {
-                MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener(MoveToAndCrap);
+                GameplayController.Instance.gameEndedEvent.AddListener(MoveToAndCrap);
             }
         }
     }
@@ -125,7 +125,7 @@ public class BirdController : MonoBehaviourPunCallbacks
             .Append(transform.DOLookAt(Camera.main.transform.position, 1.5f).SetEase(Ease.InOutBack))
             .AppendCallback(()=>
             {
-                Singleton<AudioManager>.Instance.Play("BirdCrapping");
+                AudioManager.Instance.Play("BirdCrapping");
                 PhotonNetwork.Instantiate("BirdPoo", transform.position, Quaternion.identity, 0);
                 birdAnimator.speed = 2;
             })

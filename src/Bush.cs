@@ -17,7 +17,7 @@ public class Bush : PlantController
             other.GetComponent<PlayerManager>().InBush = true;
             // Starts the local player's time in the bush for the "Getting lost" achievement.
             if (other.GetComponent<PlayerManager>() == PlayerManager.LocalPlayerManagerInstance)
-                MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.BushPenetrated(Time.unscaledTime);
+                PlayerAchievementListener.Instance.BushPenetrated(Time.unscaledTime);
         }
     }
 

@@ -68,7 +68,7 @@ public class CameraController : MonoBehaviourPun
     {
         if (isTerrainActive)
         {
-            if (MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.playersList.Count == 0)
+            if (GameplayController.Instance.gameModel.playersList.Count == 0)
             {
                 // With no players the camera only turns toward centerPoint and does not move.
                 MainCam.transform.LookAt(centerPoint);
@@ -124,7 +124,7 @@ public class CameraController : MonoBehaviourPun
 
     private Bounds CalculatePlayersGroupBounds()
     {
-        if (MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.playersList.Count == 0)
+        if (GameplayController.Instance.gameModel.playersList.Count == 0)
         {
             return new Bounds(Vector3.zero, Vector3.zero);
         }
@@ -177,7 +177,7 @@ public class CameraController : MonoBehaviourPun
     {
         List<Vector3> positions = new List<Vector3>();
 
-        foreach (var player in MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.playersList)
+        foreach (var player in GameplayController.Instance.gameModel.playersList)
         {
             positions.Add(player.transform.position);
             // Every listed player needs a Rigidbody.

@@ -24,7 +24,7 @@ public class CartController : MonoBehaviourPunCallbacks
     private void Start()
     {
         rigidbody = GetComponent<Rigidbody>();
-        Singleton<AudioManager>.Instance.Play("CartRiding", 0.15f);
+        AudioManager.Instance.Play("CartRiding", 0.15f);
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ public class CartController : MonoBehaviourPunCallbacks
         if ( PhotonNetwork.IsMasterClient && collision.gameObject.tag == "Player" && !exploded ) 
         {
             AddExplosionForces();
-            Singleton<AudioManager>.Instance.Play("ExplosionFX", 0.45f);
+            AudioManager.Instance.Play("ExplosionFX", 0.45f);
             VisualizeExplosion();
             // The master runs the visuals locally and sends them to everyone else, so each client
             // runs VisualizeExplosion once.

@@ -28,9 +28,9 @@ public class Coin : Collectible
 
     protected override void Payload(int playerViewID)
     {
-        if (!MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].isBot)
+        if (!GameplayController.Instance.gameModel.players[playerViewID].isBot)
         {
-            Singleton<AudioManager>.Instance.Play("GoldPick", 1.0f);
+            AudioManager.Instance.Play("GoldPick", 1.0f);
         }
 
         // Only the local player's own pickups change the counters, although the sound plays on

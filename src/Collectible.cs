@@ -37,7 +37,7 @@ public abstract class Collectible : MonoBehaviourPunCallbacks, IPunObservable
         Collectibles.Add(this);
         // Only the master runs the expiry timer, and the tutorial map has none, so pickups there
         // stay until collected.
-        if ( PhotonNetwork.IsMasterClient && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene != SceneController.GameScenes.TutorialMap )
+        if ( PhotonNetwork.IsMasterClient && SceneController.Instance.activeScene != SceneController.GameScenes.TutorialMap )
         {
             StartCoroutine(LifeCycle());
         }
@@ -180,7 +180,7 @@ public abstract class Collectible : MonoBehaviourPunCallbacks, IPunObservable
     /// </summary>
     public override void OnMasterClientSwitched( Player newMasterClient )
     {
-        if ( PhotonNetwork.IsMasterClient && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene != SceneController.GameScenes.TutorialMap )
+        if ( PhotonNetwork.IsMasterClient && SceneController.Instance.activeScene != SceneController.GameScenes.TutorialMap )
         {
             StartCoroutine(LifeCycle());
         }

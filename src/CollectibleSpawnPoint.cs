@@ -24,13 +24,13 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
 
     private void Awake() 
     {
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameStartEvent.AddListener( Initialize );
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener( Clean );
+        GameplayController.Instance.gameStartEvent.AddListener( Initialize );
+        GameplayController.Instance.gameEndedEvent.AddListener( Clean );
     }
 
     public void Initialize()
     {
-        if ( PhotonNetwork.IsMasterClient && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene != SceneController.GameScenes.TutorialMap )
+        if ( PhotonNetwork.IsMasterClient && SceneController.Instance.activeScene != SceneController.GameScenes.TutorialMap )
         {
             // The point starts out non-kinematic, so it falls until its trigger touches terrain
             // and SetInitialized fixes it in place.
@@ -49,7 +49,7 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
     private IEnumerator Spawn()
     {
         // Spawns at most one pickup per run and then exits; Release starts the next run.
-        while ( MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning )
+        while ( GameplayController.Instance.gameState == GameplayController.GameState.GameRunning )
         {
             if ( !IsInitialized )
             {
@@ -97,7 +97,7 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
     /// </summary>
     public override void OnMasterClientSwitched( Player newMasterClient )
     {
-        if ( MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning )
+        if ( GameplayController.Instance.gameState == GameplayController.GameState.GameRunning )
         {
             IsInitialized = isPlaced;
             Release();
@@ -111,7 +111,7 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
 
     private void OnTriggerEnter(Collider other)
     {
-        if ( MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning )
+        if ( GameplayController.Instance.gameState == GameplayController.GameState.GameRunning )
         {
             // The first terrain contact fixes the point's position for everyone.
             if ( other.gameObject.layer == LayerMask.NameToLayer("Terrain") )
@@ -130,7 +130,7 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
 
     private void OnTriggerExit(Collider other)
     {
-        if ( MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning )
+        if ( GameplayController.Instance.gameState == GameplayController.GameState.GameRunning )
         {
             if ( other.gameObject.tag == "Player" )
             {
@@ -165,7 +165,7 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
         IsOccupied = false;
         // Stops any running Spawn before starting a fresh one, so two never run together.
         StopAllCoroutines();
-        if ( PhotonNetwork.IsMasterClient && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene != SceneController.GameScenes.TutorialMap )
+        if ( PhotonNetwork.IsMasterClient && SceneController.Instance.activeScene != SceneController.GameScenes.TutorialMap )
         {
             StartCoroutine(Spawn());
         }

@@ -34,7 +34,7 @@ public class CollisionHandler : MonoBehaviourPun
         // applied again by every peer.
         if (photonView.IsMine || GetComponent<PlayerManager>().isBot)
         {
-            if (MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning)
+            if (GameplayController.Instance.gameState == GameplayController.GameState.GameRunning)
             {
                 // Every branch shares one 0.2 s cooldown, so a ram that touches a prop and then a
                 // tree within 0.2 s only handles the first.
@@ -154,7 +154,7 @@ public class CollisionHandler : MonoBehaviourPun
 
     private void ApplyFullBounce(Vector3 force)
     {
-        Singleton<AudioManager>.Instance.PlaySISO("RamHit", 1, null, false, 0);
+        AudioManager.Instance.PlaySISO("RamHit", 1, null, false, 0);
         GetComponent<PlayerManager>().StopAndLerpMovementBack(1);
         GetComponent<PlayerManager>().DashLock(0.65f);
         // Clears velocity first so the impulse sets the rebound alone and is not added to the

@@ -13,10 +13,10 @@ public class ControlSwapCollectible : Collectible
 
     protected override void Payload(int playerViewID)
     {
-        if (!MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].isBot)
+        if (!GameplayController.Instance.gameModel.players[playerViewID].isBot)
         {
-            Singleton<AudioManager>.Instance.Play("DebuffCollected", 1.0f);
+            AudioManager.Instance.Play("DebuffCollected", 1.0f);
         }
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].powerUpManager.Activate("ControlSwap");
+        GameplayController.Instance.gameModel.players[playerViewID].powerUpManager.Activate("ControlSwap");
     }
 }

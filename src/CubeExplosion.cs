@@ -34,7 +34,7 @@ public class CubeExplosion : MonoBehaviour
     void Update()
     {
         // A dev-mode key: E shatters every such cube again.
-        if (Input.GetKeyDown(KeyCode.E) && Singleton<GameController>.Instance.devModeEnabled)
+        if (Input.GetKeyDown(KeyCode.E) && GameController.Instance.devModeEnabled)
         {
             StartCoroutine(Explode());
         }

@@ -58,7 +58,7 @@ public class DetachedTerrainTileController : MonoBehaviour
             if (withParticles && !isDetached)
             {
                 PlayParticles();
-                Singleton<AudioManager>.Instance.Play("ExplosionFX", 0.15f);
+                AudioManager.Instance.Play("ExplosionFX", 0.15f);
             }
         });
     }
@@ -133,10 +133,10 @@ public class DetachedTerrainTileController : MonoBehaviour
     public IEnumerator Detach(Vector3 constantForce)
     {
         PlayParticles();
-        Singleton<AudioManager>.Instance.Play("EarthquakeFX", 1);
+        AudioManager.Instance.Play("EarthquakeFX", 1);
         // Waits one second of shaking before the tile breaks away.
         yield return new WaitForSeconds(1);
-        Singleton<AudioManager>.Instance.Play("TileDetachment", 1);
+        AudioManager.Instance.Play("TileDetachment", 1);
 
         var collectiblesAttachedToTile = GetComponentsInChildren<Collectible>();
         foreach (Collectible c in collectiblesAttachedToTile)

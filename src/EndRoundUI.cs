@@ -46,10 +46,10 @@ public class EndRoundUI : MonoBehaviour
         //Score window handling
 
         
-        if (MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == MatchMaker.GameMode.DeathMatch || MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == MatchMaker.GameMode.RamRoyale)
+        if (MatchMaker.Instance.CurrentMode == MatchMaker.GameMode.DeathMatch || MatchMaker.Instance.CurrentMode == MatchMaker.GameMode.RamRoyale)
         {
             // Rank points are shown only in RamRoyale; DeathMatch shows only the leaderboard.
-            if (MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == MatchMaker.GameMode.RamRoyale)
+            if (MatchMaker.Instance.CurrentMode == MatchMaker.GameMode.RamRoyale)
                 scorePanel.Show(PF_PlayerData.playerStatistics["RankPoints"]);
             else
                 scorePanel.gameObject.SetActive(false);
@@ -99,7 +99,7 @@ public class EndRoundUI : MonoBehaviour
     {
         // Expects leaderboardEntries to hold at least three entries, or as many as there are
         // players if fewer.
-        List<PlayerManager> sortedPlayers = MonoBehaviourPunSingleton<GameplayController>.Instance.GetSortedPlayers(false);
+        List<PlayerManager> sortedPlayers = GameplayController.Instance.GetSortedPlayers(false);
         int numPlayers = sortedPlayers.Count;
         int numEntries = numPlayers > 3 ? 3 : numPlayers;
         //Wait for the climax moment

@@ -18,9 +18,9 @@ public class Food : Collectible
 
     protected override void Payload(int playerViewID)
     {
-        Singleton<AudioManager>.Instance.Play("StaminaCollected", 1.0f);
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].dashCommandReceiver.currentStamina += ManaRestoredValue;
-        if ( OnFoodCollected != null && MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID] == PlayerManager.LocalPlayerManagerInstance )
+        AudioManager.Instance.Play("StaminaCollected", 1.0f);
+        GameplayController.Instance.gameModel.players[playerViewID].dashCommandReceiver.currentStamina += ManaRestoredValue;
+        if ( OnFoodCollected != null && GameplayController.Instance.gameModel.players[playerViewID] == PlayerManager.LocalPlayerManagerInstance )
         {
             OnFoodCollected.Invoke();
         }

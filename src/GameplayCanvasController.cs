@@ -47,7 +47,7 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
         });
 
         // Leaving the room (after an ad, or to rejoin) ends the end-of-round screen and its countdown.
-        MonoBehaviourPunSingleton<GameplayController>.Instance.leaveRoomEvent.AddListener(HideEndRoundUI);
+        GameplayController.Instance.leaveRoomEvent.AddListener(HideEndRoundUI);
     }
 
     public void ShowControls()
@@ -78,13 +78,13 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
         {
             if(time <= 3)
             {
-                Singleton<AudioManager>.Instance.Play("Tick", 1f);
+                AudioManager.Instance.Play("Tick", 1f);
             }
             endRoundUI.UpdateRemainingTime(time);
             time--;
             yield return new WaitForSeconds(1);
         }
-        Singleton<AudioManager>.Instance.Play("TickGo",1f);
+        AudioManager.Instance.Play("TickGo",1f);
         onContinue();
     }
 

@@ -104,11 +104,11 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         PF_Bridge.OnPlayfabCallbackSuccess += HandleCallbackSuccess;
         PF_Bridge.OnPlayfabCallbackError += HandleCallbackError;
 
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback += ManageBots;
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback += ManageBots;
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.DeathMatch].ModeEnteredCallback += ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback += ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback += ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.DeathMatch].ModeEnteredCallback += ManageBots;
 
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.DeathMatch].PlayersLeftCallback += RejoinOrLeave;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.DeathMatch].PlayersLeftCallback += RejoinOrLeave;
     }
 
     public override void OnDisable()
@@ -119,11 +119,11 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         PF_Bridge.OnPlayfabCallbackSuccess -= HandleCallbackSuccess;
         PF_Bridge.OnPlayfabCallbackError -= HandleCallbackError;
 
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback -= ManageBots;
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback -= ManageBots;
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.DeathMatch].ModeEnteredCallback -= ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.BotsOpen].ModeEnteredCallback -= ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.BotsClosed].ModeEnteredCallback -= ManageBots;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.DeathMatch].ModeEnteredCallback -= ManageBots;
 
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MatchMaker.GameMode.DeathMatch].PlayersLeftCallback -= RejoinOrLeave;
+        MatchMaker.Instance.GameModes[MatchMaker.GameMode.DeathMatch].PlayersLeftCallback -= RejoinOrLeave;
     }
 
     // Use this for initialization
@@ -640,7 +640,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             numBotsToSpawn = freeSlots;
         }
 
-        bool spawnType = MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameState.InLobby;
+        bool spawnType = GameplayController.Instance.gameState == GameState.InLobby;
 
         for(int i = 0; i < numBotsToSpawn; i++)
         {
@@ -715,7 +715,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
     public void RunGameForEveryone()
     {
-        matchTimeInSeconds = (float)MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode].GetRoomProperties()["mt"];
+        matchTimeInSeconds = (float)MatchMaker.Instance.GameModes[MatchMaker.Instance.CurrentMode].GetRoomProperties()["mt"];
         photonView.RPC("RunGame", RpcTarget.All, matchTimeInSeconds);
     }
 
@@ -1169,8 +1169,8 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
     private void SetupLobbyState(bool moveTiles)
     {
-        MonoBehaviourPunSingleton<MatchMaker>.Instance.ResetConfig();
-        matchTimeRemaining = (float)MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode].GetRoomProperties()["mt"];
+        MatchMaker.Instance.ResetConfig();
+        matchTimeRemaining = (float)MatchMaker.Instance.GameModes[MatchMaker.Instance.CurrentMode].GetRoomProperties()["mt"];
 
         DialogCanvasController.Instance.HideTransitional();
 
@@ -1214,7 +1214,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         Coin.timesCollected = 0;
         AudioManager.Instance.StopMusic();
 
-        MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.ResetValues();
+        PlayerAchievementListener.Instance.ResetValues();
         StopSynchronizingPositions();
 
         lobbySet = true;
@@ -1316,7 +1316,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     /// </summary>
     private void StartGame()
     {
-        matchTimeInSeconds = (float)MonoBehaviourPunSingleton<MatchMaker>.Instance.GameModes[MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode].GetRoomProperties()["mt"];
+        matchTimeInSeconds = (float)MatchMaker.Instance.GameModes[MatchMaker.Instance.CurrentMode].GetRoomProperties()["mt"];
         matchTimeRemaining = matchTimeInSeconds;
 
         SetGameState(GameState.TerrainMovingClose);

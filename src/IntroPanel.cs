@@ -34,7 +34,7 @@ public class IntroPanel : MonoBehaviour
                 GameObject hitSourceObject = Instantiate(HitPrefab, position, IntroRam.transform.rotation);
                 hitSourceObject.transform.localScale = Vector3.one * 2;
 
-               Singleton<AudioManager>.Instance.PlaySISO("RamDash", 1f);
+               AudioManager.Instance.PlaySISO("RamDash", 1f);
 
 
              }).Append(IntroRam.transform.DOLocalMoveZ(-8.24f, 1f).SetEase(Ease.InOutQuad).OnComplete(delegate
@@ -49,11 +49,11 @@ public class IntroPanel : MonoBehaviour
                  ScreenCrack.SetActive(true);
 
 
-               Singleton<AudioManager>.Instance.StopSISO("RamDash", string.Empty);
+               AudioManager.Instance.StopSISO("RamDash", string.Empty);
 
 
-               Singleton<AudioManager>.Instance.PlaySISO("IntroHit", 1f);
-               Singleton<AudioManager>.Instance.Play("BrokenGlass", 1f);
+               AudioManager.Instance.PlaySISO("IntroHit", 1f);
+               AudioManager.Instance.Play("BrokenGlass", 1f);
              });
 
 

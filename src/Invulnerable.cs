@@ -13,7 +13,7 @@ public class Invulnerable : Collectible
 
     protected override void Payload( int playerViewID )
     {
-        Singleton<AudioManager>.Instance.Play("PowerUpCollected", 1.0f);
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].powerUpManager.Activate("Invulnerable");
+        AudioManager.Instance.Play("PowerUpCollected", 1.0f);
+        GameplayController.Instance.gameModel.players[playerViewID].powerUpManager.Activate("Invulnerable");
     }
 }

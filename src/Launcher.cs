@@ -58,7 +58,7 @@ public class Launcher : MonoBehaviourPunCallbacks
 
         InitializeGooglePlay();
         // The login result reaches this class through HandleOnLoginSuccess.
-        MonoBehaviourPunSingleton<AuthControl>.Instance.Login(true);
+        AuthControl.Instance.Login(true);
     }
 
     public void QuitGame()
@@ -75,7 +75,7 @@ public class Launcher : MonoBehaviourPunCallbacks
     private void HandleOnLoginSuccess(string message, MessageDisplayStyle style)
     {
         // In dev mode no account is treated as new, so the new-account tutorial start is skipped.
-        if (message.Contains("NewlyCreated") && !Singleton<GameController>.Instance.devModeEnabled)
+        if (message.Contains("NewlyCreated") && !GameController.Instance.devModeEnabled)
         {
             this.isAccountNewlyCreated = true;
         }
@@ -101,7 +101,7 @@ public class Launcher : MonoBehaviourPunCallbacks
         }
         else
         {
-            Singleton<DialogCanvasController>.Instance.RequestErrorPrompt("Error Occured", "Try restarting the game", true, null);
+            DialogCanvasController.Instance.RequestErrorPrompt("Error Occured", "Try restarting the game", true, null);
         }
     }
 
@@ -144,21 +144,21 @@ public class Launcher : MonoBehaviourPunCallbacks
     {
         // isAccountNewlyCreated stays null until login success, and both the overlay and the wait
         // depend on it.
-        Singleton<DialogCanvasController>.Instance.overlapping.Show("Fetching information", () => { return isAccountNewlyCreated == null; }, true, false);
+        DialogCanvasController.Instance.overlapping.Show("Fetching information", () => { return isAccountNewlyCreated == null; }, true, false);
         yield return new WaitUntil(() => { return isAccountNewlyCreated != null; });
         if (isAccountNewlyCreated == true)
         {
             // This overlay stays until runTutorial is set, one second later.
-            Singleton<DialogCanvasController>.Instance.overlapping.Show("Creating Account", () => { return !Singleton<GameController>.Instance.runTutorial; }, true, false);
+            DialogCanvasController.Instance.overlapping.Show("Creating Account", () => { return !GameController.Instance.runTutorial; }, true, false);
             yield return new WaitForSeconds(1f);
-            Singleton<GameController>.Instance.runTutorial = true;
-            MonoBehaviourPunSingleton<MatchMaker>.Instance.enabled = true;
+            GameController.Instance.runTutorial = true;
+            MatchMaker.Instance.enabled = true;
             // Matchmaking starts right away, without waiting for user data.
-            MonoBehaviourPunSingleton<MatchMaker>.Instance.OnConnectedToMaster();
+            MatchMaker.Instance.OnConnectedToMaster();
         }
         else
         {
-            Singleton<DialogCanvasController>.Instance.overlapping.Show("Getting Data", () => { return !MonoBehaviourPunSingleton<MatchMaker>.Instance.enabled; }, true, false);
+            DialogCanvasController.Instance.overlapping.Show("Getting Data", () => { return !MatchMaker.Instance.enabled; }, true, false);
             // Returning players continue in HandleCallbackSuccess once their data has loaded.
             PF_PlayerData.GetUserData();
         }
@@ -170,14 +170,14 @@ public class Launcher : MonoBehaviourPunCallbacks
         if(method == PlayFabAPIMethods.GetUserData)
         {
             // An unfinished tutorial is resumed before matchmaking unless dev mode is on.
-            if (PF_PlayerData.tutorialProgress < TutorialController.maxLessonIndex && !Singleton<GameController>.Instance.devModeEnabled)
+            if (PF_PlayerData.tutorialProgress < TutorialController.maxLessonIndex && !GameController.Instance.devModeEnabled)
             {
                 Debug.LogError(PF_PlayerData.tutorialProgress);
-                Singleton<GameController>.Instance.runTutorial = true;
+                GameController.Instance.runTutorial = true;
             }
 
-            MonoBehaviourPunSingleton<MatchMaker>.Instance.enabled = true;
-            MonoBehaviourPunSingleton<MatchMaker>.Instance.OnConnectedToMaster();
+            MatchMaker.Instance.enabled = true;
+            MatchMaker.Instance.OnConnectedToMaster();
         }
     }
     #endregion

@@ -34,7 +34,7 @@ public class LeverController : MonoBehaviour
                     // isReady is checked again inside the RPC because each client keeps its own
                     // flag and hits can arrive close together.
                     gameObject.GetPhotonView().RPC("ChangePositionToActive", RpcTarget.All);
-                    Singleton<AudioManager>.Instance.Play("LeverPull", 0.25f);
+                    AudioManager.Instance.Play("LeverPull", 0.25f);
 
                     if (!collision.gameObject.GetComponent<PlayerManager>().isBot)
                     {

@@ -26,7 +26,7 @@ public class LobbyManager : MonoBehaviour
 
     private void Update()
     {
-        var players = MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players;
+        var players = GameplayController.Instance.gameModel.players;
         var list = new StringBuilder();
         foreach (int id in playerIds)
         {

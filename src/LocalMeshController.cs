@@ -13,7 +13,7 @@ public class LocalMeshController : MonoBehaviour
     void Awake()
     {
         // The stored index must be within ramObjects.
-        currentMeshIndex = Singleton<GameController>.Instance.currentRamIndex;
+        currentMeshIndex = GameController.Instance.currentRamIndex;
         ChangeModel(true);
     }
 
@@ -50,7 +50,7 @@ public class LocalMeshController : MonoBehaviour
         ramObjects[currentMeshIndex].SetActive(false);
         currentMeshIndex = index;
         // The choice is written back to GameController, so it outlasts this object.
-        Singleton<GameController>.Instance.currentRamIndex = index;
+        GameController.Instance.currentRamIndex = index;
         ChangeModel(false);
     }    
 

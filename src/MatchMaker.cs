@@ -54,7 +54,7 @@ public class MatchMaker : MonoBehaviourPunSingleton<MatchMaker>
     /// </summary>
     public GameMode CurrentMode
     {
-        get { return Singleton<GameController>.Instance.runTutorial ? GameMode.SinglePlayerQuickPlay : chosenMode; }
+        get { return GameController.Instance.runTutorial ? GameMode.SinglePlayerQuickPlay : chosenMode; }
         set { chosenMode = value; }
     }
 
@@ -67,7 +67,7 @@ public class MatchMaker : MonoBehaviourPunSingleton<MatchMaker>
         {
             JoinGame();
         }
-        else if (Singleton<GameController>.Instance.runTutorial)
+        else if (GameController.Instance.runTutorial)
         {
             SceneController.Instance.LoadLobby();
         }
@@ -116,7 +116,7 @@ public class MatchMaker : MonoBehaviourPunSingleton<MatchMaker>
     {
         if (PhotonNetwork.IsMasterClient)
         {
-            if (Singleton<GameController>.Instance.runTutorial)
+            if (GameController.Instance.runTutorial)
                 SceneController.Instance.LoadTutorial();
             else
                 SceneController.Instance.RequestPhotonRandomMap();

@@ -124,7 +124,7 @@ public class MoveTo : MonoBehaviour
     {
         if (showPath)
         {
-            if (path != null && path.corners.Length >= 2 && MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning)
+            if (path != null && path.corners.Length >= 2 && GameplayController.Instance.gameState == GameplayController.GameState.GameRunning)
             {
                 Gizmos.color = Color.blue;
                 Gizmos.DrawSphere(path.corners[1], 0.3f);

@@ -31,7 +31,7 @@ public static class PF_GameData
             Keys = dataRequest
         };
 
-        Singleton<DialogCanvasController>.Instance.RequestLoadingPrompt(PlayFabAPIMethods.GetTitleData_General);
+        DialogCanvasController.Instance.RequestLoadingPrompt(PlayFabAPIMethods.GetTitleData_General);
 
         // The loading prompt opened above is expected to close when the success or error callback
         // reports back.
@@ -87,7 +87,7 @@ public static class PF_GameData
 
     public static void GetCatalogItems()
     {
-        Singleton<DialogCanvasController>.Instance.RequestLoadingPrompt(PlayFabAPIMethods.GetCatalogItems);
+        DialogCanvasController.Instance.RequestLoadingPrompt(PlayFabAPIMethods.GetCatalogItems);
 
         GetCatalogItemsRequest request = new GetCatalogItemsRequest()
         {

@@ -67,7 +67,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
 
     private void OnTriggerEnter(Collider other)
     {
-        if (MonoBehaviourPunSingleton<GameplayController>.Instance.gameState == GameplayController.GameState.GameRunning)
+        if (GameplayController.Instance.gameState == GameplayController.GameState.GameRunning)
         {
             if (photonView.IsMine && other.tag == "Player" && !playerManager.dashCommandReceiver.IsInWater)
             {
@@ -97,7 +97,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
         // stops both the trigger and the returned RPC from bouncing twice.
         if (!recentlyCollidedPlayers.Contains(collidingPlayerViewID)){
 
-            PlayerManager _collidingPlayer = MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[collidingPlayerViewID];
+            PlayerManager _collidingPlayer = GameplayController.Instance.gameModel.players[collidingPlayerViewID];
             Vector3 _bounceDirection = CalculateBounceDirection(_collidingPlayer.gameObject);
             
             ControlAdditionalParameters(_collidingPlayer);
@@ -147,7 +147,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
         if (this.LastPlayerContact != null)
         {
             this.hidingContact = collidingPlayer.InBush;
-            this.shitContact = collidingPlayer.isSliding && MonoBehaviourPunSingleton<SceneController>.Instance.activeScene == SceneController.GameScenes.DesertMap;
+            this.shitContact = collidingPlayer.isSliding && SceneController.Instance.activeScene == SceneController.GameScenes.DesertMap;
         }
 
         // Only the local player's camera shakes, with a stronger shake when either side dashed at
@@ -182,7 +182,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
             _bounceForce *= collidingPlayer.dashCommandReceiver.chargeType.current.hitForceFactor;
             
             // Bots in single-player quick play are knocked back 1.7 times harder.
-            if (MonoBehaviourPunSingleton<MatchMaker>.Instance.CurrentMode == MatchMaker.GameMode.SinglePlayerQuickPlay && playerManager.isBot)
+            if (MatchMaker.Instance.CurrentMode == MatchMaker.GameMode.SinglePlayerQuickPlay && playerManager.isBot)
             {
                 _bounceForce *= 1.7f;
             }

@@ -294,7 +294,7 @@ public class PlayerManager : MonoBehaviourPun
         {
             if (this == LocalPlayerManagerInstance)
             {
-                Singleton<DialogCanvasController>.Instance.overlapping.Show("Respawning in " + secondsLeft, () => this != null && playerState == PlayerState.isDead, false, false);
+                DialogCanvasController.Instance.overlapping.Show("Respawning in " + secondsLeft, () => this != null && playerState == PlayerState.isDead, false, false);
             }
             yield return new WaitForSeconds(1f);
         }
@@ -321,7 +321,7 @@ public class PlayerManager : MonoBehaviourPun
 
         if (killer != null && !killer.isBot)
         {
-            PhotonView achievements = MonoBehaviourPunSingleton<PlayerAchievementListener>.Instance.photonView;
+            PhotonView achievements = PlayerAchievementListener.Instance.photonView;
             if (playerCollisionHandler.ricochetedContact)
                 achievements.RPC("RicochetKill", killer.photonView.Owner);
             if (playerCollisionHandler.shitContact)
@@ -502,7 +502,7 @@ public class PlayerManager : MonoBehaviourPun
     [PunRPC]
     private void PlaySound(string soundName, float volume, string sourceObjectName, bool stoppable)
     {
-        Singleton<AudioManager>.Instance.PlaySISO(soundName, volume, sourceObjectName, stoppable);
+        AudioManager.Instance.PlaySISO(soundName, volume, sourceObjectName, stoppable);
     }
 
     /// <summary>

@@ -13,10 +13,10 @@ public class QuickTurningCollectible : Collectible
 
     protected override void Payload(int playerViewID)
     {
-        if (!MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].isBot)
+        if (!GameplayController.Instance.gameModel.players[playerViewID].isBot)
         {
-            Singleton<AudioManager>.Instance.Play("PowerUpCollected", 1.0f);
+            AudioManager.Instance.Play("PowerUpCollected", 1.0f);
         }
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].powerUpManager.Activate("QuickTurning");
+        GameplayController.Instance.gameModel.players[playerViewID].powerUpManager.Activate("QuickTurning");
     }
 }

@@ -17,7 +17,7 @@ public class RamAnimatorEvents : StateMachineBehaviour
     public override void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
     {
         // Outside gameplay no sounds are played and the behaviour removes itself.
-        if(MonoBehaviourPunSingleton<GameplayController>.Instance == null)
+        if(GameplayController.Instance == null)
         {
             Destroy(this);
             return;
@@ -28,7 +28,7 @@ public class RamAnimatorEvents : StateMachineBehaviour
         }
         // The first step reuses the pitch picked for the previous second step, which starts at
         // the normal pitch of 1.
-        Singleton<AudioManager>.Instance.PlaySISOPitched("RamStep_1", currentPitch, 0.33f, owner.gameObject);
+        AudioManager.Instance.PlaySISOPitched("RamStep_1", currentPitch, 0.33f, owner.gameObject);
     }
 
     override public void OnStateUpdate(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
@@ -40,7 +40,7 @@ public class RamAnimatorEvents : StateMachineBehaviour
         {
             // The pitch rises with runSpeed; at runSpeed 1 it falls between 0.75 and 0.85.
             currentPitch = Random.Range(0.35f, 0.45f) + animator.GetFloat("runSpeed") / 2.5f;
-            Singleton<AudioManager>.Instance.PlaySISOPitched("RamStep_2", currentPitch, 0.33f, owner.gameObject);
+            AudioManager.Instance.PlaySISOPitched("RamStep_2", currentPitch, 0.33f, owner.gameObject);
             wasSoundTriggered = true;
         }
         else if (normalized < 0.55f)

@@ -42,7 +42,7 @@ public class RockCannon : MonoBehaviour
     [PunRPC]
     private void Recharge()
     {
-        Singleton<AudioManager>.Instance.Play("LeverPull", .4f);
+        AudioManager.Instance.Play("LeverPull", .4f);
         CanShoot = false;
         SpawnPoint.SetActive(false);
         ManageTriggerCharging();

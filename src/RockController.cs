@@ -32,13 +32,13 @@ public class RockController : MonoBehaviourPunCallbacks
                 PhotonNetwork.Destroy(gameObject);
             }
         };
-        MonoBehaviourPunSingleton<GameplayController>.Instance.gameEndedEvent.AddListener(onGameEnded);
+        GameplayController.Instance.gameEndedEvent.AddListener(onGameEnded);
     }
 
     // A rock gone before the game ends takes its listener with it.
     private void OnDestroy()
     {
-        MonoBehaviourPunSingleton<GameplayController>.Instance?.gameEndedEvent.RemoveListener(onGameEnded);
+        GameplayController.Instance?.gameEndedEvent.RemoveListener(onGameEnded);
     }
 
     private void FixedUpdate()
@@ -73,7 +73,7 @@ public class RockController : MonoBehaviourPunCallbacks
         if (GetComponent<PhotonView>().IsMine)
         {
             PhotonNetwork.Instantiate("RockExplosion", transform.position + Vector3.up, Quaternion.identity, 1);
-            Singleton<AudioManager>.Instance.Play("TileDetachment", 1f);
+            AudioManager.Instance.Play("TileDetachment", 1f);
             AddExplosionForces();
 
             PhotonNetwork.Destroy(gameObject);

@@ -17,11 +17,11 @@ public class TrapCollectible : Collectible
 
     protected override void Payload(int playerViewID)
     {
-        if (!MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID].isBot)
+        if (!GameplayController.Instance.gameModel.players[playerViewID].isBot)
         {
-            Singleton<AudioManager>.Instance.Play("Trapped", 1.0f);
+            AudioManager.Instance.Play("Trapped", 1.0f);
         }
-        PlayerManager player = MonoBehaviourPunSingleton<GameplayController>.Instance.gameModel.players[playerViewID];
+        PlayerManager player = GameplayController.Instance.gameModel.players[playerViewID];
         player.powerUpManager.Activate("TrapDebuff");
         // Clears velocity and movement state so the player stops dead instead of sliding through
         // the trap.

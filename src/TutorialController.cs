@@ -25,21 +25,21 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     void Start()
     {
-        MonoBehaviourPunSingleton<GameplayController>.Instance.SpawnLocalPlayer();
+        GameplayController.Instance.SpawnLocalPlayer();
         PlayerManager.LocalPlayerManagerInstance.MoveToSpawnPoint(true, 0);
 
         SetupTutorial();
 
         FindObjectOfType<OrthoCamCenterController>().targets.Add(topCameraTarget);
-        Singleton<GameplayCanvasController>.Instance.timer.GetComponent<RectTransform>().pivot = timerTextPosition.pivot;
-        Singleton<GameplayCanvasController>.Instance.timer.GetComponent<RectTransform>().position = timerTextPosition.position;
+        GameplayCanvasController.Instance.timer.GetComponent<RectTransform>().pivot = timerTextPosition.pivot;
+        GameplayCanvasController.Instance.timer.GetComponent<RectTransform>().position = timerTextPosition.position;
     }
 
     void Update()
     {
         //Quit tutorial
         if (Input.GetKeyDown(KeyCode.Escape) && PhotonNetwork.InRoom)
-            Singleton<DialogCanvasController>.Instance.RequestConfirmationPrompt("Leaving the game", "Are you sure you want to quit the current game?",
+            DialogCanvasController.Instance.RequestConfirmationPrompt("Leaving the game", "Are you sure you want to quit the current game?",
                 delegate (bool accepted)
                 {
                     if (accepted)
@@ -58,9 +58,9 @@ public class TutorialController : MonoBehaviour
 
         InputHandler.Instance.isUnlocked = false;
 
-        MonoBehaviourPunSingleton<GameplayController>.Instance.RunGameForEveryone();
+        GameplayController.Instance.RunGameForEveryone();
 
-        Singleton<GameplayCanvasController>.Instance.HideTimer();
+        GameplayCanvasController.Instance.HideTimer();
 
         for(int i = 0; i < lessons.Length; i++)
         {
@@ -146,9 +146,9 @@ public class TutorialController : MonoBehaviour
 
         Destroy(PlayerManager.LocalPlayerInstance);
 
-        Singleton<GameController>.Instance.runTutorial = false;
+        GameController.Instance.runTutorial = false;
 
-        MonoBehaviourPunSingleton<GameplayController>.Instance.LeaveRoom();
+        GameplayController.Instance.LeaveRoom();
     }
 
     private void RestartCurrentLesson()
@@ -160,9 +160,9 @@ public class TutorialController : MonoBehaviour
     {
         // This is set before the player confirms, so it stays false even when the prompt is
         // declined.
-        Singleton<GameController>.Instance.runTutorial = false;
+        GameController.Instance.runTutorial = false;
 
-        Singleton<DialogCanvasController>.Instance.RequestConfirmationPrompt("Skip tutorial", "Are you sure you want to skip the tutorial?",
+        DialogCanvasController.Instance.RequestConfirmationPrompt("Skip tutorial", "Are you sure you want to skip the tutorial?",
             HandleSkippingTutorialAnswer, true, "Yes", "No");
     }
 

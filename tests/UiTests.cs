@@ -158,7 +158,7 @@ namespace Tests
         public void TimerString_WholeMinutesAndSeconds(float seconds, string shown)
         {
             Game.Start(true);
-            Assert.Equal(shown, Singleton<GameController>.Instance.FloatToTimeString(seconds));
+            Assert.Equal(shown, GameController.Instance.FloatToTimeString(seconds));
         }
 
         [Fact]
@@ -358,7 +358,7 @@ namespace Tests
         {
             Game.ToMenu();
             var audio = AudioManager.Instance;
-            Singleton<GameController>.Instance.gameSettings.IsMusicOn = false;
+            GameController.Instance.gameSettings.IsMusicOn = false;
             audio.PlayMusic("DesertMap", 0.7f);
             var music = audio.GetComponents<AudioSource>().Single(s => s.clip != null && s.clip.name == "DesertMap");
             Assert.True(music.isPlaying);

@@ -145,7 +145,7 @@ namespace CommandPattern
       private void Awake()
       {
          chargeType = new ChargeTypeHolder();
-         manaBar = Singleton<GameplayCanvasController>.Instance.manaBar;
+         manaBar = GameplayCanvasController.Instance.manaBar;
          // Must come before the currentStamina writes below, because that setter reads PM.
          PM = GetComponent<PlayerManager>();
 
@@ -395,13 +395,13 @@ namespace CommandPattern
       [PunRPC]
       void PlayDashSound()
       {
-         Singleton<AudioManager>.Instance.PlaySISO("RamDash", .25f, gameObject, true);
+         AudioManager.Instance.PlaySISO("RamDash", .25f, gameObject, true);
       }
 
       [PunRPC]
       void StopDashSound()
       {
-         Singleton<AudioManager>.Instance.StopSISO("RamDash", name);
+         AudioManager.Instance.StopSISO("RamDash", name);
       }
 
 

@@ -130,7 +130,7 @@ namespace CommandPattern
             return;
 
          // No input is handled outside GameRunning.
-         if (MonoBehaviourPunSingleton<GameplayController>.Instance.gameState != GameplayController.GameState.GameRunning)
+         if (GameplayController.Instance.gameState != GameplayController.GameState.GameRunning)
             return;
 
          HandleInput();
@@ -141,7 +141,7 @@ namespace CommandPattern
 
          // Respawn on R works only in dev mode. It is checked before the lock, so it works while
          // locked.
-         if (Input.GetKeyDown(KeyCode.R) && Singleton<GameController>.Instance.devModeEnabled)
+         if (Input.GetKeyDown(KeyCode.R) && GameController.Instance.devModeEnabled)
             buttonR.Execute();
 
          if (!isUnlocked)
