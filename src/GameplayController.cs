@@ -21,7 +21,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     public float gameStartedTimeStamp;
     private GameState masterState;
 
-    public byte maxPlayersPerRoom = (byte)4;
+    public byte maxPlayersPerRoom = 4;
 
     public static UnityEvent playerListUpdatedEvent;
 
@@ -70,7 +70,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     private Coroutine lostFocusCR;
 
     private bool IsAssigningSpawnpoints = false;
-    private List<PhotonView> ViewIDsToAssign = new List<PhotonView>();
+    private List<PhotonView> viewsToAssign = new List<PhotonView>();
 
     private float onLostFocusTimeToLeave = 6f;
 
@@ -209,8 +209,8 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         if (!focus && !AdvertisementController.Instance.IsShowing() && !PhotonNetwork.OfflineMode) {
             Debug.LogError("OnApplicationFocus: " + focus);
 
-            var r = GameObject.Find("RamChat");
-            if (!r.GetComponent<RamChat>().MessageInputField.isFocused) {
+            var ramChatObject = GameObject.Find("RamChat");
+            if (!ramChatObject.GetComponent<RamChat>().MessageInputField.isFocused) {
                 lostFocusCR = StartCoroutine(WaitAndLeave(onLostFocusTimeToLeave));
             }
         }
@@ -440,9 +440,9 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
             if (relaxed)
             {
-                if (!ViewIDsToAssign.Contains(view))
+                if (!viewsToAssign.Contains(view))
                 {
-                    ViewIDsToAssign.Add(view);
+                    viewsToAssign.Add(view);
 
                     view.RPC("SetVisibility", RpcTarget.All, false);
 
@@ -478,12 +478,12 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
         if (parentToSpawnPoint) yield return new WaitForSeconds(0.5f);
 
-        for (int i = 0; i < ViewIDsToAssign.Count; i++)
+        for (int i = 0; i < viewsToAssign.Count; i++)
         {
             parentToSpawnPoint = gameState == GameState.GameRunning ? false : true;
 
             int randomSpawnPointIndex = GetRandomSpawnPoint();
-            PhotonView processedView = ViewIDsToAssign[i];
+            PhotonView processedView = viewsToAssign[i];
 
             if (processedView == null) continue;
 
@@ -503,7 +503,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             yield return new WaitForSeconds(0.35f);
         }
 
-        ViewIDsToAssign.Clear();
+        viewsToAssign.Clear();
 
         IsAssigningSpawnpoints = false;
     }
@@ -640,11 +640,11 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             numBotsToSpawn = freeSlots;
         }
 
-        bool spawnType = GameplayController.Instance.gameState == GameState.InLobby;
+        bool parentToSpawnPoint = GameplayController.Instance.gameState == GameState.InLobby;
 
         for(int i = 0; i < numBotsToSpawn; i++)
         {
-            AddBot(spawnType, -1);
+            AddBot(parentToSpawnPoint, -1);
             yield return new WaitForSeconds(0.25f);
         }
     }
@@ -671,9 +671,9 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         SetCollisionHandlingCoroutines();
     }
 
-    public void DeathmatchStateChanged(bool change)
+    public void DeathmatchStateChanged(bool isDeathmatch)
     {
-        photonView.RPC("PropagateDeathmatchToggle", RpcTarget.All, change);
+        photonView.RPC("PropagateDeathmatchToggle", RpcTarget.All, isDeathmatch);
     }
 
     [PunRPC]
@@ -689,9 +689,9 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
     private void CheckAllReady()
     {
-        foreach (PlayerManager IC in gameModel.playersList)
+        foreach (PlayerManager player in gameModel.playersList)
         {
-            if (!IC.readyToPlay)
+            if (!player.readyToPlay)
             {
                 return;
             }
@@ -896,7 +896,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             Coin.GiveCoin(5 * (gameModel.players.Count - GetLocalPlayerPosition() - 1), Coin.GatherType.Other);
         }
 
-        GameplayCanvasController.Instance.ShowEndRoundUI(GetBestPlayerName(), GetLocalPlayerPosition(), 10, LoadNextScene, ShowAd);
+        GameplayCanvasController.Instance.ShowEndRoundUI(GetBestPlayerName(), GetLocalPlayerPosition(), timeOnEndRound, LoadNextScene, ShowAd);
         GameplayCanvasController.Instance.HideBottomUi();
 
         PF_PlayerData.UpdateUserStatistics(GetUserMatchStatistics());
@@ -978,28 +978,22 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
 
     private string GetBestPlayerName()
     {
-        List<PlayerManager> bestPlayers = GetSortedPlayers();
-
-        return bestPlayers[0].name;
+        return GetSortedPlayers()[0].name;
     }
 
     public PlayerManager GetPlayerInPosition(int position)
     {
-        var sortedPlayers = GetSortedPlayers();
-
-        return sortedPlayers[position];
+        return GetSortedPlayers()[position];
     }
 
     public PlayerManager GetLastAlivePlayer()
     {
-        var query = gameModel.playersList.OrderByDescending(p => p.DeathTime);
-        return query.First(); 
+        return gameModel.playersList.OrderByDescending(p => p.DeathTime).First();
     }
 
     private int GetLocalPlayerPosition()
     {
-        List<PlayerManager> players = GetSortedPlayers();
-        return players.FindIndex(x => x == PlayerManager.LocalPlayerManagerInstance);
+        return GetSortedPlayers().FindIndex(x => x == PlayerManager.LocalPlayerManagerInstance);
     }
 
     private PlayerManager GetWinner()
@@ -1013,7 +1007,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
         return GetLastAlivePlayer();
     }
 
-    public List<PlayerManager> GetSortedPlayers(bool withBots = false)
+    public List<PlayerManager> GetSortedPlayers(bool includeBots = false)
     {
         var players = gameModel.playersList;
         if (isDeathmatch)
@@ -1025,7 +1019,7 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
             players = players.OrderByDescending(p => p.DeathTime).ToList();
         }
         
-        if (!withBots)
+        if (!includeBots)
         {
             for (int i = players.Count - 1; i >= 0; i--)
             {
@@ -1082,8 +1076,8 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     private void triggerUpdateRanksEvent() {
         if (PhotonNetwork.IsMasterClient) {
             var eventcode = (byte)10; //arbitrary event
-            var re = new RaiseEventOptions() { Flags = new WebFlags(WebFlags.HttpForwardConst), Receivers = ReceiverGroup.All };
-            PhotonNetwork.RaiseEvent(eventcode, null, re, new SendOptions());
+            var raiseEventOptions = new RaiseEventOptions() { Flags = new WebFlags(WebFlags.HttpForwardConst), Receivers = ReceiverGroup.All };
+            PhotonNetwork.RaiseEvent(eventcode, null, raiseEventOptions, new SendOptions());
         }
     }
 
@@ -1343,8 +1337,8 @@ public class GameplayController : MonoBehaviourPunSingleton<GameplayController>,
     }
 
     public void DestroyMe() {
-        var r = GameObject.Find("RamChat");
-        r.GetComponent<RamChat>().SetToDefault();
+        var ramChatObject = GameObject.Find("RamChat");
+        ramChatObject.GetComponent<RamChat>().SetToDefault();
 
         if (PlayerManager.LocalPlayerInstance != null) {
             Destroy(PlayerManager.LocalPlayerInstance);
