@@ -88,8 +88,8 @@ public abstract class Collectible : MonoBehaviourPunCallbacks, IPunObservable
         }
         else
         {
-            PhotonView playerPresence = player.GetComponent<PhotonView>();
-            photonView.RPC( "SendPayload", playerPresence.Owner, player.photonView.ViewID );
+            PhotonView playerView = player.GetComponent<PhotonView>();
+            photonView.RPC( "SendPayload", playerView.Owner, player.photonView.ViewID );
         }
     }
 

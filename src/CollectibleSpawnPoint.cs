@@ -72,18 +72,17 @@ public class CollectibleSpawnPoint : MonoBehaviourPunCallbacks
 
     private void SpawnRandomCollectible()
     {
-        string name = AvailableCollectibles[Random.Range(0, AvailableCollectibles.Count)];            
-        SpawnCollectible(name);
+        SpawnCollectible(AvailableCollectibles[Random.Range(0, AvailableCollectibles.Count)]);
     }
 
-    public void SpawnCollectible( string name )
+    public void SpawnCollectible( string prefabName )
     {
-        GameObject go = SpawnObject(name, transform.position, Quaternion.identity);
+        GameObject collectible = SpawnObject(prefabName, transform.position, Quaternion.identity);
         // Marks the point occupied even if instantiation returned null.
         photonView.RPC("Occupy", RpcTarget.All);
-        if ( go != null )
+        if ( collectible != null )
         {
-            go.GetComponent<Collectible>().OnCollectibleCollected.AddListener(() =>
+            collectible.GetComponent<Collectible>().OnCollectibleCollected.AddListener(() =>
             {
                 // When the pickup is destroyed, every client hears that this point is free.
                 photonView.RPC("Release", RpcTarget.AllViaServer);

@@ -90,15 +90,15 @@ public class CollisionHandler : MonoBehaviourPun
         if (dashCommandReceiver.isDashing || GetComponent<PlayerManager>().isDashLocked)
         {
             Instantiate(HitParticleSystem, collision.contacts[0].point, transform.rotation);
-            PhotonView object_Photonview = collision.gameObject.GetPhotonView();
+            PhotonView propPhotonView = collision.gameObject.GetPhotonView();
             // A fractured prop may keep its PhotonView on the parent instead of the hit child.
-            if (object_Photonview == null)
+            if (propPhotonView == null)
             {
-                object_Photonview = collision.gameObject.transform.parent.gameObject.GetPhotonView();
+                propPhotonView = collision.gameObject.transform.parent.gameObject.GetPhotonView();
             }
             // The break force is a quarter of the full bounce force; with the default 1200 that is
             // 300.
-            object_Photonview.RPC("Destroy", RpcTarget.All, new object[] { fullBounceForce / 4, collision.contacts[0].point });
+            propPhotonView.RPC("Destroy", RpcTarget.All, new object[] { fullBounceForce / 4, collision.contacts[0].point });
         }
         else
         {

@@ -62,13 +62,13 @@ public class DeathTrigger : MonoBehaviour {
         }
     }
 
-    private void DissolveObject(GameObject Object) {
-        MeshRenderer[] Meshes = Object.GetComponentsInChildren<MeshRenderer>();
-        foreach (MeshRenderer Mesh in Meshes) {
+    private void DissolveObject(GameObject tile) {
+        MeshRenderer[] meshRenderers = tile.GetComponentsInChildren<MeshRenderer>();
+        foreach (MeshRenderer meshRenderer in meshRenderers) {
             // Every child mesh gets its own dissolve component.
-            DissolveObject Component = Mesh.gameObject.AddComponent<DissolveObject>();
-            Component.MaterialToSwitch = DissolveMat;
-            Component.meshRenderer = Mesh;
+            DissolveObject dissolve = meshRenderer.gameObject.AddComponent<DissolveObject>();
+            dissolve.MaterialToSwitch = DissolveMat;
+            dissolve.meshRenderer = meshRenderer;
         }
     }
 }

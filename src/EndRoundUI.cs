@@ -103,7 +103,6 @@ public class EndRoundUI : MonoBehaviour
         int numPlayers = sortedPlayers.Count;
         int numEntries = numPlayers > 3 ? 3 : numPlayers;
         //Wait for the climax moment
-        float currentRunningTime = Time.time;
         yield return new WaitForSeconds(2f);
 
         //Show the leaderboard entries

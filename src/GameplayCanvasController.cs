@@ -183,22 +183,22 @@ public class GameplayCanvasController : Singleton<GameplayCanvasController>
     }
 
     /// <summary>
-    /// Creates a name tag that follows Target and links it to the player's PlayerManager.
+    /// Creates a name tag that follows target and links it to the player's PlayerManager.
     /// </summary>
-    public void SetPlayerCanvas(GameObject Target)
+    public void SetPlayerCanvas(GameObject target)
     {
-        GameObject playerCanvasCl = Instantiate(playerCanvasPrefab);
-        PlayerCanvas pCanvas = playerCanvasCl.GetComponent<PlayerCanvas>();
-        pCanvas.Target = Target;
-        playerCanvasCl.transform.SetParent(playerCanvasContainer.transform);
+        GameObject playerCanvasObject = Instantiate(playerCanvasPrefab);
+        PlayerCanvas playerCanvas = playerCanvasObject.GetComponent<PlayerCanvas>();
+        playerCanvas.Target = target;
+        playerCanvasObject.transform.SetParent(playerCanvasContainer.transform);
 
         // The local player's own tag leaves the name hidden; only other players' names are shown.
-        if (Target != PlayerManager.LocalPlayerInstance)
+        if (target != PlayerManager.LocalPlayerInstance)
         {
-            pCanvas.PlayerName.gameObject.SetActive(true);
-            pCanvas.PlayerName.text = Target.name;
+            playerCanvas.PlayerName.gameObject.SetActive(true);
+            playerCanvas.PlayerName.text = target.name;
         }
 
-        Target.GetComponent<PlayerManager>().PlayerCanvas = pCanvas;
+        target.GetComponent<PlayerManager>().PlayerCanvas = playerCanvas;
     }
 }

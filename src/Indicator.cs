@@ -16,7 +16,7 @@ public class Indicator : MonoBehaviour
 
         // Grows toward maxSize only once the marker is more than 3 units from its parent; within
         // that radius the size is held at the 0.6 base.
-        if (Vector3.Distance(transform.parent.transform.position, transform.position) > 3f)
+        if (Vector3.Distance(transform.parent.position, transform.position) > 3f)
         {
             projector.orthographicSize = Mathf.Lerp(projector.orthographicSize, maxSize, Time.deltaTime);
         }

@@ -41,8 +41,8 @@ public class MoveTo : MonoBehaviour
             NavMeshHit hitPoint;
             // Snaps the target onto the navmesh within 1 unit. A target further off the mesh skips
             // recalculation and the old path stays.
-            bool pathExists = NavMesh.SamplePosition(target.position, out hitPoint, 1f, NavMesh.AllAreas);
-            if (pathExists)
+            bool targetOnNavMesh = NavMesh.SamplePosition(target.position, out hitPoint, 1f, NavMesh.AllAreas);
+            if (targetOnNavMesh)
             {
 
                 //Finding path to player - base result
@@ -162,15 +162,15 @@ public class MoveTo : MonoBehaviour
     {
         // Positive when the target lies to the left of forward, negative when it lies to the
         // right.
-        float controllerSteeringPivot = Vector3.SignedAngle(target - transform.position, transform.forward, transform.up);
+        float angleToTarget = Vector3.SignedAngle(target - transform.position, transform.forward, transform.up);
 
         // A 10° dead zone each side keeps the agent from alternating left and right commands.
-        if (controllerSteeringPivot > 10)
+        if (angleToTarget > 10)
         {
             rotateLeft.Execute();
         }
 
-        else if (controllerSteeringPivot < -10)
+        else if (angleToTarget < -10)
         {
             rotateRight.Execute();
         }

@@ -10,7 +10,7 @@ public class PickupTutorial : Lesson
     public List<CollectibleSpawnPoint> collectibleSpawnPoints;
 
     private PlayerManager bot;
-    private int collectedCoinsCount = 0;
+    private int spawnedCoinsCount = 0;
 
     public override void SetupLesson()
     {
@@ -23,10 +23,10 @@ public class PickupTutorial : Lesson
 
     private void HandleCoinCollection()
     {
-        if (collectedCoinsCount < collectibleSpawnPoints.Count)
+        if (spawnedCoinsCount < collectibleSpawnPoints.Count)
         {
-            collectibleSpawnPoints[collectedCoinsCount].SpawnCollectible("Coin");
-            collectedCoinsCount++;
+            collectibleSpawnPoints[spawnedCoinsCount].SpawnCollectible("Coin");
+            spawnedCoinsCount++;
         }
         else
         {

@@ -172,8 +172,7 @@ public class PlayerCollisionHandler : MonoBehaviourPun
             var _collisionNormal = Vector3.Normalize(this.transform.position - otherPlayer.transform.position);
             // Reflecting the negated normal across itself gives the normal back, so the bounce
             // points straight away from the rammer.
-            var _bounceDirection = Vector3.Reflect(-_collisionNormal, _collisionNormal).normalized;
-            return _bounceDirection;
+            return Vector3.Reflect(-_collisionNormal, _collisionNormal).normalized;
         }
 
         private Vector3 CalculateBounceForce(Vector3 bounceDirection, PlayerManager collidingPlayer)

@@ -10,15 +10,15 @@ namespace BTAI
         private Animator animator = null;
         private int id = 0;
         private bool value = false;
-        private string triggerName = null;
+        private string parameterName = null;
 
         public SetBool(Animator animator, string name, bool value) : base()
         {
-            // The id drives the animator call. triggerName keeps the raw name only for ToString.
+            // The id drives the animator call. parameterName keeps the raw name only for ToString.
             id = Animator.StringToHash(name);
             this.animator = animator;
             this.value = value;
-            triggerName = name;
+            parameterName = name;
         }
 
         public override BTState Tick()
@@ -31,7 +31,7 @@ namespace BTAI
 
         public override string ToString()
         {
-            return "SetBool : " + triggerName + " = " + value.ToString();
+            return "SetBool : " + parameterName + " = " + value.ToString();
         }
     }
 }

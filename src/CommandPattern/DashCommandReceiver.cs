@@ -251,8 +251,8 @@ namespace CommandPattern
       {
          // The multiplier is ln(offset + ratio × e). With offset 1.9, no charge gives 0.64 and
          // half charge gives ln 3.26 ≈ 1.18. An offset below 1 pushes backward at low charge.
-         Vector3 forceDirection = target.transform.forward * currentDashForceFactor * Mathf.Log(accelerationOffset + ((manaSpent / maxStamina) * 2.7182818285f));
-         target.AddForce(forceDirection, ForceMode.Acceleration);
+         Vector3 force = target.transform.forward * currentDashForceFactor * Mathf.Log(accelerationOffset + ((manaSpent / maxStamina) * 2.7182818285f));
+         target.AddForce(force, ForceMode.Acceleration);
       }
 
       /// <summary>
@@ -373,14 +373,14 @@ namespace CommandPattern
       /// Runs on every client. Stopping only the emission lets live particles fade out.
       /// </summary>
       [PunRPC]
-      void setPS(bool isRunning)
+      void setPS(bool dashing)
       {
-         if (isRunning && !isInWater)
+         if (dashing && !isInWater)
          {
             bubbleParticle.Stop(false, ParticleSystemStopBehavior.StopEmitting);
             dustParticle.Play();
          }
-         else if (isRunning && isInWater)
+         else if (dashing && isInWater)
          {
             bubbleParticle.Play();
             dustParticle.Stop(false, ParticleSystemStopBehavior.StopEmitting);
