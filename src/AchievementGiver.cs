@@ -413,12 +413,12 @@ public class AchievementGiver : MonoBehaviour
     /// The dictionary check makes granting idempotent per session, even when several handlers or
     /// events report the same name; an unknown name throws.
     /// </summary>
-    public void GrantAchievement(string name, Sprite texture, string description)
+    public void GrantAchievement(string name, Sprite sprite, string description)
     {
         if (!achievementOwnershipDictionary[name])
         {
             PF_PlayerData.GrantAchievement(name);
-            DialogCanvasController.Instance.RequestSmallAchievementView(name, texture, description, achievementDisplayTime);
+            DialogCanvasController.Instance.RequestSmallAchievementView(name, sprite, description, achievementDisplayTime);
             AudioManager.Instance.Play("AchievementGranted", 1f);
             // Marked locally straight after the request, without waiting for the server reply.
             achievementOwnershipDictionary[name] = true;

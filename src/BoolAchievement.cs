@@ -13,10 +13,10 @@ public class BoolAchievement : Achievement
     /// <summary>
     /// Subscribes to updates; the handler is removed again once the achievement is granted.
     /// </summary>
-    public void SetProperty(AchievementProperty<bool> nameChangeProperty)
+    public void SetProperty(AchievementProperty<bool> property)
     {
-        property = nameChangeProperty;
-        property.PropertyUpdatedEvent += CheckForCondition;
+        this.property = property;
+        this.property.PropertyUpdatedEvent += CheckForCondition;
     }
 
     public void CheckForCondition()

@@ -94,11 +94,11 @@ public class DialogCanvasController : Singleton<DialogCanvasController>
         loadingPrompt.Show();
     }
 
-    public void RequestSmallAchievementView(string name, Sprite texture, string description, float displayTime)
+    public void RequestSmallAchievementView(string name, Sprite sprite, string description, float displayTime)
     {
         achievementName.text = name;
         achievementDescription.text = description;
-        achievementImage.sprite = texture;
+        achievementImage.sprite = sprite;
         achievementView.Show();
         achievementView.HideAfterDelay(displayTime);
     }

@@ -13,7 +13,7 @@ public class ExperienceBarController : MonoBehaviour
     public ParticleSystem levelUpParticleSystem;
     public Image displaySlider;
 
-    private Text experienceText;
+    private Text levelText;
     private UnityAction onSliderEndReachedCallback;
     private UnityAction onFinalDestinationReachedCallback;
 
@@ -24,22 +24,22 @@ public class ExperienceBarController : MonoBehaviour
 
     void Start()
     {
-        experienceText = GetComponentInChildren<Text>();
+        levelText = GetComponentInChildren<Text>();
     }
 
     /// <summary>
-    /// experienceText may still be null if Activate runs before Start, so it is looked up here too.
+    /// levelText may still be null if Activate runs before Start, so it is looked up here too.
     /// </summary>
     public void Activate(int experienceToAdd, UnityAction onSliderEndReachedCallback, UnityAction onFinalDestinationReachedCallback)
     {
-        if (experienceText == null)
+        if (levelText == null)
         {
-            experienceText = GetComponentInChildren<Text>();
+            levelText = GetComponentInChildren<Text>();
         }
 
         // Starts the bar at the current level's progress, e.g. 30 of 120 experience gives 0.25.
         displaySlider.fillAmount = (float) PF_PlayerData.playerDisplayData.CurrentLevelExperience / (float) PF_PlayerData.playerDisplayData.ExperienceNeededToLevelUp;
-        experienceText.text = PF_PlayerData.playerDisplayData.PlayerLevel.ToString();
+        levelText.text = PF_PlayerData.playerDisplayData.PlayerLevel.ToString();
 
         this.experienceToAdd = experienceToAdd;
 
@@ -92,7 +92,7 @@ public class ExperienceBarController : MonoBehaviour
     private void OnSliderEndReached()
     {
         onSliderEndReachedCallback?.Invoke();
-        experienceText.text = PF_PlayerData.playerDisplayData.PlayerLevel.ToString();
+        levelText.text = PF_PlayerData.playerDisplayData.PlayerLevel.ToString();
     }
 
     private void OnFinalDestinationReached()

@@ -87,11 +87,11 @@ public class LeaderboardPanelController : PopupWindow
         }
     }
 
-    protected virtual void OnScrollbarEndReached(bool bottom, int lastPosition)
+    protected virtual void OnScrollbarEndReached(bool bottom, int startingPosition)
     {
         if (ReachedScrollerEnd != null)
         {
-            ReachedScrollerEnd(bottom, lastPosition);
+            ReachedScrollerEnd(bottom, startingPosition);
             // Set only when a listener exists.
             sentRequest = true;
         }
@@ -186,8 +186,8 @@ public class LeaderboardPanelController : PopupWindow
         }
 
         // Clamped to half the content height either way so the view stays inside the content.
-        var normalizedCenterOffset = Mathf.Clamp(-contentsTransform.sizeDelta.y / 2 + offsetFromCenteredRank, -contentsTransform.sizeDelta.y / 2, contentsTransform.sizeDelta.y / 2);
-        contentsTransform.anchoredPosition = new Vector2(0, normalizedCenterOffset);
+        var centeredContentY = Mathf.Clamp(-contentsTransform.sizeDelta.y / 2 + offsetFromCenteredRank, -contentsTransform.sizeDelta.y / 2, contentsTransform.sizeDelta.y / 2);
+        contentsTransform.anchoredPosition = new Vector2(0, centeredContentY);
 
         Canvas.ForceUpdateCanvases();
 
@@ -225,9 +225,9 @@ public class LeaderboardPanelController : PopupWindow
             {
                 // Ending and restarting a drag resets ScrollRect's drag state after the content
                 // moved under it.
-                PointerEventData p = new PointerEventData(EventSystem.current);
-                ExecuteEvents.Execute(scrollRect.gameObject, p, ExecuteEvents.endDragHandler);
-                ExecuteEvents.Execute(scrollRect.gameObject, p, ExecuteEvents.beginDragHandler);
+                PointerEventData pointerData = new PointerEventData(EventSystem.current);
+                ExecuteEvents.Execute(scrollRect.gameObject, pointerData, ExecuteEvents.endDragHandler);
+                ExecuteEvents.Execute(scrollRect.gameObject, pointerData, ExecuteEvents.beginDragHandler);
             }
             else
             {
@@ -314,23 +314,23 @@ public class LeaderboardPanelController : PopupWindow
         return entry.GetComponent<LeaderboardEntry>();
     }
 
-    private string GetName(string name)
+    private string GetName(string displayName)
     {
         // A name no longer than the trailer gives null for both parts.
-        if (name != null && name.Length > PF_PlayerData.playerNameTrailerSize)
+        if (displayName != null && displayName.Length > PF_PlayerData.playerNameTrailerSize)
         {
             // With a trailer size of 4, "Alice1234" yields "Alice".
-            return name.Substring(0, name.Length - PF_PlayerData.playerNameTrailerSize);
+            return displayName.Substring(0, displayName.Length - PF_PlayerData.playerNameTrailerSize);
         }
 
         return null;
     }
 
-    private string GetTrailer(string name)
+    private string GetTrailer(string displayName)
     {
-        if (name != null && name.Length > PF_PlayerData.playerNameTrailerSize)
+        if (displayName != null && displayName.Length > PF_PlayerData.playerNameTrailerSize)
         {
-            return name.Substring(name.Length - PF_PlayerData.playerNameTrailerSize, PF_PlayerData.playerNameTrailerSize);
+            return displayName.Substring(displayName.Length - PF_PlayerData.playerNameTrailerSize, PF_PlayerData.playerNameTrailerSize);
         }
 
         return null;

@@ -64,8 +64,7 @@ public class MainMenuAgent : MonoBehaviour
 
     IEnumerator AgentWalk()
     {
-        bool done = false;
-        while(!done)
+        while(true)
         {
             this.agent.destination = RandomNavmeshLocation(UnityEngine.Random.Range(7f, 11f));
             yield return new WaitForSeconds(DirectionSwitchDelay);

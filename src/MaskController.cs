@@ -26,7 +26,7 @@ public class MaskController : MonoBehaviour
         this.SetMask(false);
     }
 
-    private void SetMask(bool enabled)
+    private void SetMask(bool enable)
     {
         // Requires a parent with a PhotonView; remote players' masks never animate.
         if(!transform.parent.GetComponent<PhotonView>().IsMine)
@@ -40,13 +40,13 @@ public class MaskController : MonoBehaviour
             return; 
         }
 
-        maskShapeChange = StartCoroutine(SetMaskCR(enabled));
+        maskShapeChange = StartCoroutine(SetMaskCR(enable));
     }
 
-    IEnumerator SetMaskCR(bool enabled)
+    IEnumerator SetMaskCR(bool enable)
     {
         float currentScaleValue = 0f;
-        if (enabled)
+        if (enable)
         {
             // Steps of 0.2 per frame from 0 reach about 3.0 in 16 frames.
             while(currentScaleValue <= 3f)

@@ -35,9 +35,9 @@ public static class PF_FriendsData
     
 
     //Allows other scripts to generate a list of friend objects and subscribe to their status updates
-    public static event FriendListSorted onFriendStatusChanged;
+    public static event FriendStatusChanged onFriendStatusChanged;
 
-    public delegate void FriendListSorted();
+    public delegate void FriendStatusChanged();
 
     //Event for any listening classes when the status of the player changes, so they can update their visuals to likewise
     public static UnityEvent onCurrentStatusChange = new UnityEvent();
@@ -96,9 +96,9 @@ public static class PF_FriendsData
 
             // Friends already held are matched on PlayFab id; an entry already held keeps its
             // status and is not refreshed.
-            IEnumerable<FriendInfo> updatedFriendList = from x in result.Friends where !FriendList.Any(y => y.FriendPlayFabId == x.FriendPlayFabId) select x;
+            IEnumerable<FriendInfo> newFriends = from x in result.Friends where !FriendList.Any(y => y.FriendPlayFabId == x.FriendPlayFabId) select x;
 
-            foreach(FriendInfo info in updatedFriendList)
+            foreach(FriendInfo info in newFriends)
             {
                 // Every new entry starts as "Offline" so that Tags[0] always exists for the status
                 // sort.
@@ -126,9 +126,9 @@ public static class PF_FriendsData
         }, DisplayPlayFabError);
     }
 
-    private static void DisplayPlayFabError(PlayFabError obj)
+    private static void DisplayPlayFabError(PlayFabError error)
     {
-        Debug.LogError(obj.ErrorMessage);
+        Debug.LogError(error.ErrorMessage);
     }
 
     private static void DisplayFriends()

@@ -22,13 +22,13 @@ public static class PF_GameData
 
     public static void GetTitleData()
     {
-        var dataRequest = new List<string>()
+        var keys = new List<string>()
         {
             "Prices"
         };
         var request = new GetTitleDataRequest()
         {
-            Keys = dataRequest
+            Keys = keys
         };
 
         DialogCanvasController.Instance.RequestLoadingPrompt(PlayFabAPIMethods.GetTitleData_General);
@@ -49,14 +49,12 @@ public static class PF_GameData
 
         Debug.Log(json);
 
-        ServerColorsHelper test = JsonUtility.FromJson<ServerColorsHelper>(json);
         Debug.Log(JsonUtility.FromJson<ServerColorsHelper>(json));
     }
 
     static void OnGetTitleDataSuccess(GetTitleDataResult result)
     {
-        ServerPricesHelper pricesHelper;
-        pricesHelper = new ServerPricesHelper();
+        ServerPricesHelper pricesHelper = new ServerPricesHelper();
         // pricesHelper starts non-null, so if the key is missing or the JSON fails, the empty
         // helper is passed on.
         ExtractJsonTitleData<ServerPricesHelper>(result.Data, "Prices", ref pricesHelper);

@@ -97,14 +97,14 @@ public static class PF_PlayerData
 
         public float KDRatio;
         
-        public void setStatistics(int k, int d, int lvl, int rp)
+        public void setStatistics(int kills, int deaths, int level, int rankPoints)
         {
-            this.Kills = k;
-            this.Deaths = d;
-            this.RankPoints = rp;
-            this.PlayerLevel = lvl;
+            this.Kills = kills;
+            this.Deaths = deaths;
+            this.RankPoints = rankPoints;
+            this.PlayerLevel = level;
 
-            this.KDRatio = (float) k / (float) Mathf.Max(d, 1);
+            this.KDRatio = (float) kills / (float) Mathf.Max(deaths, 1);
         }
 
         public void setData(int totalXP, int lastMatchXP, int levelUpXP, int currentLevelXP)
@@ -305,8 +305,7 @@ public static class PF_PlayerData
 
     static List<string> extractColors(string colorsString)
     {
-        List<string> colorList = colorsString.Split(',').ToList();
-        return colorList;
+        return colorsString.Split(',').ToList();
     }
 
     public static bool isColorOwnedByPlayer(string name)
@@ -712,10 +711,10 @@ public static class PF_PlayerData
         {
             tutorialProgress = finishedLessonIndex;
 
-            var request = new Dictionary<string, string>();
-            request.Add("tutorialProgress", tutorialProgress.ToString());
+            var data = new Dictionary<string, string>();
+            data.Add("tutorialProgress", tutorialProgress.ToString());
 
-            SetUserData(request);
+            SetUserData(data);
         }
     }
 
