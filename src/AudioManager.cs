@@ -133,11 +133,11 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     void RegisterButtonClicks()
     {
-        Button[] buttons = FindObjectsOfType<UnityEngine.UI.Button>();
+        Button[] buttons = FindObjectsOfType<Button>();
 
         foreach (Button button in buttons)
         {
-            if (button.transform.gameObject.name.Contains("SideButton"))
+            if (button.gameObject.name.Contains("SideButton"))
             {
                 continue;
             }
@@ -147,12 +147,12 @@ public class AudioManager : Singleton<AudioManager>
         }
     }
 
-    public void UnregisterButton(UnityEngine.UI.Button button)
+    public void UnregisterButton(Button button)
     {
         button.onClick.RemoveListener(PlayButtonClickSound);
     }
 
-    public void RegisterButton(UnityEngine.UI.Button button)
+    public void RegisterButton(Button button)
     {
         button.onClick.AddListener(PlayButtonClickSound);
     }
@@ -328,13 +328,13 @@ public class AudioManager : Singleton<AudioManager>
             }
         }
 
-        public void StopSound(string soundName)
+        public void StopSound(string key)
         {
-            if (audioSources.ContainsKey(soundName))
+            if (audioSources.ContainsKey(key))
             {
-                audioSources[soundName].Stop();
-                GameObject.Destroy(audioSources[soundName]);
-                audioSources.Remove(soundName);
+                audioSources[key].Stop();
+                GameObject.Destroy(audioSources[key]);
+                audioSources.Remove(key);
             }
         }
 
@@ -358,19 +358,19 @@ public class AudioManager : Singleton<AudioManager>
         private void SetKeyName(ref string name)
         {
             //	Key with same name is already stored in dict so,replace manually
-            uint val = 0;
+            uint suffix = 0;
             foreach (string key in audioSources.Keys)
             {
                 if (key.Contains(name))
                 {
-                    val++;
+                    suffix++;
                 }
             }
 
-            if (val > 0)
+            if (suffix > 0)
             {
-                while (audioSources.ContainsKey(name + val)) val++;
-                name = name + val.ToString();
+                while (audioSources.ContainsKey(name + suffix)) suffix++;
+                name = name + suffix.ToString();
             }
         }
     }

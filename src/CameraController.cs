@@ -81,7 +81,6 @@ public class CameraController : MonoBehaviourPun
 
                 SetRotation(targetPosition);
 
-                Vector3 boundsSize = playersBounds.size;
                 float currentDistanceRatio = GetPlayersDistanceRatio(playersBounds);
 
                 // Lerp clamps the ratio to 0..1, so a spread larger than the field never goes past
@@ -98,15 +97,12 @@ public class CameraController : MonoBehaviourPun
 
     private float GetPlayersDistanceRatio(Bounds playersGroupBounds)
     {
-        float currentDistanceRatio;
-        Bounds boundsCultivated = playersGroupBounds;
+        Bounds aspectAdjustedBounds = playersGroupBounds;
         // Width is divided and depth multiplied by the aspect. At 16:9 (1.78), a 10 by 10 spread
         // counts as 5.6 wide and 17.8 deep.
-        boundsCultivated.size = new Vector3(boundsCultivated.size.x / Camera.main.aspect, boundsCultivated.size.y, boundsCultivated.size.z * Camera.main.aspect);
+        aspectAdjustedBounds.size = new Vector3(aspectAdjustedBounds.size.x / Camera.main.aspect, aspectAdjustedBounds.size.y, aspectAdjustedBounds.size.z * Camera.main.aspect);
         // A ratio of half-diagonals, so a group spanning the whole field gives about 1.
-        currentDistanceRatio = boundsCultivated.extents.magnitude / playingFieldBounds.extents.magnitude;
-
-        return currentDistanceRatio;
+        return aspectAdjustedBounds.extents.magnitude / playingFieldBounds.extents.magnitude;
     }
 
     private void SetRotation(Vector3 targetPosition)

@@ -69,19 +69,19 @@ public class CartController : MonoBehaviourPunCallbacks
     /// </summary>
     public void AddExplosionForces()
     {
-        Collider[] explosions = Physics.OverlapSphere( this.transform.position, 2.0f );
+        Collider[] collidersInRange = Physics.OverlapSphere( this.transform.position, 2.0f );
         List<GameObject> AffectedPlayers = new List<GameObject>();
 
-        foreach(Collider col in explosions)
+        foreach(Collider col in collidersInRange)
         {
-            PhotonView photonView = col.GetComponent<PhotonView>();
+            PhotonView playerView = col.GetComponent<PhotonView>();
             // A player with several colliders shows up more than once in the overlap, so the list
             // makes each player receive exactly one force RPC.
-            if( col.gameObject.tag == "Player" && photonView != null && !AffectedPlayers.Contains(col.gameObject) )
+            if( col.gameObject.tag == "Player" && playerView != null && !AffectedPlayers.Contains(col.gameObject) )
             {
                 AffectedPlayers.Add( col.gameObject );
              
-                photonView.RPC( "AddExplosionForce", RpcTarget.All, explosionForce, this.transform.position );
+                playerView.RPC( "AddExplosionForce", RpcTarget.All, explosionForce, this.transform.position );
             }
         }
     }
@@ -103,11 +103,11 @@ public class CartController : MonoBehaviourPunCallbacks
             model.GetComponent<BoxCollider>().enabled = true;
             // The impulse grows with distance from the centre; a wheel 0.5 units out with
             // explosionForce 10 gets an impulse of 5.
-            Vector3 explosFrcAcc = (model.transform.position - this.transform.position)*explosionForce;
-            model.GetComponent<Rigidbody>().AddForce( explosFrcAcc, ForceMode.Impulse );
+            Vector3 impulse = (model.transform.position - this.transform.position)*explosionForce;
+            model.GetComponent<Rigidbody>().AddForce( impulse, ForceMode.Impulse );
             // One coroutine starts per wheel and each one shrinks every wheel, so each wheel gets
             // as many scale tweens as there are wheels.
-            StartCoroutine(RemoveWheel(2.0f, 2.0f));
+            StartCoroutine(RemoveWheels(2.0f, 2.0f));
         }
         
         this.rigidbody.isKinematic = true;
@@ -135,7 +135,7 @@ public class CartController : MonoBehaviourPunCallbacks
         PhotonNetwork.Destroy(gameObject);
     }
 
-    private IEnumerator RemoveWheel(float delay, float duration)
+    private IEnumerator RemoveWheels(float delay, float duration)
     {
         yield return new WaitForSeconds(delay);
 

@@ -62,8 +62,7 @@ public class CartSpawner : MonoBehaviourPun, IOnEventCallback
         {
             object[] data = (object[])photonEvent.CustomData;
             GameObject cart = Instantiate( cartPrefab, (Vector3)data[0], (Quaternion)data[1] );
-            PhotonView photonView = cart.GetComponent<PhotonView>();
-            photonView.ViewID = (int)data[2];
+            cart.GetComponent<PhotonView>().ViewID = (int)data[2];
         }
     }
 }

@@ -17,7 +17,7 @@ public class CubeExplosion : MonoBehaviour
     public float explosionUpward = 0.4f;
 
     Color pieceColor;
-    bool hasColided = false;
+    bool hasExploded = false;
     bool hasCollided = false;
 
 
@@ -42,9 +42,9 @@ public class CubeExplosion : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        // hasColided is set when Explode starts, so a later tile hit does not start a second
+        // hasExploded is set when Explode starts, so a later tile hit does not start a second
         // explosion.
-        if (collision.gameObject.tag == "TerrainTile" && !hasColided)
+        if (collision.gameObject.tag == "TerrainTile" && !hasExploded)
         {
             StartCoroutine(Explode());
         }
@@ -52,7 +52,7 @@ public class CubeExplosion : MonoBehaviour
 
     public IEnumerator Explode()
     {
-        hasColided = true;
+        hasExploded = true;
         for (int x = 0; x < cubesInRow; x++)
         {
             for (int y = 0; y < cubesInRow; y++)

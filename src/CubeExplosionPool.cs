@@ -45,7 +45,7 @@ public class CubeExplosionPool : MonoBehaviour
         piece.SetActive(false);
         piece.AddComponent<Rigidbody>();
         // Gives pieces the same layer that broken props are moved to.
-        piece.gameObject.layer = 13;
+        piece.layer = 13;
         piece.AddComponent<DestroyWithScaleChange>();
         piece.transform.parent = transform;
         return piece;

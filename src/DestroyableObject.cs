@@ -24,7 +24,7 @@ public class DestroyableObject : MonoBehaviour
                 {
                     child.GetComponent<Rigidbody>().isKinematic = false;
                     child.GetComponent<Rigidbody>().AddExplosionForce(force, explosionCentre, 10, 1, ForceMode.Impulse);
-                    StartCoroutine(ScalingDelayer(5f, child.transform));
+                    StartCoroutine(ScalingDelayer(5f, child));
                     // Broken pieces go to layer 13, the same layer as pooled explosion pieces.
                     child.gameObject.layer = 13;
                 }

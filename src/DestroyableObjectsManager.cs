@@ -31,9 +31,8 @@ public class DestroyableObjectsManager : MonoBehaviour
             for (int i = DestroyableObjects.Count - 1; i >= 0; i--)
             {
                 RaycastHit hit;
-                bool succeeded = Physics.Raycast(DestroyableObjects[i].transform.position, Vector3.down, out hit);
                 // If the ray hits nothing, the object stays in the list and is checked again.
-                if (succeeded && hit.transform.root.gameObject.tag != "Terrain")
+                if (Physics.Raycast(DestroyableObjects[i].transform.position, Vector3.down, out hit) && hit.transform.root.gameObject.tag != "Terrain")
                 {
                     DestroyableObjects[i].Explode(DestroyableObjects[i].transform.position, OnDetachExplosionForce);
                     DestroyableObjects.RemoveAt(i);

@@ -73,7 +73,7 @@ public class DetachedTerrainTileController : MonoBehaviour
     {
         if (particles != null)
         {
-            foreach (Transform t in particles.transform)
+            foreach (Transform t in particles)
             {
                 t.GetComponent<ParticleSystem>().Play();
             }
@@ -125,12 +125,12 @@ public class DetachedTerrainTileController : MonoBehaviour
     }
 
     [PunRPC]
-    public void StartDetach(Vector3 constantForce)
+    public void StartDetach(Vector3 velocity)
     {
-        StartCoroutine(Detach(constantForce));
+        StartCoroutine(Detach(velocity));
     }
 
-    public IEnumerator Detach(Vector3 constantForce)
+    public IEnumerator Detach(Vector3 velocity)
     {
         PlayParticles();
         AudioManager.Instance.Play("EarthquakeFX", 1);
@@ -142,17 +142,15 @@ public class DetachedTerrainTileController : MonoBehaviour
         foreach (Collectible c in collectiblesAttachedToTile)
             c.Kill();
 
-        constantVelocity = constantForce;
+        constantVelocity = velocity;
         isDetached = true;
         shouldMoveVertical = false;
     }
 
     void OnDrawGizmos()
     {
-        Vector3 E;
-
         var meshCenter = GetComponent<Renderer>().bounds.center;
-        E = new Vector3(meshCenter.x, 0, meshCenter.z);
-        Gizmos.DrawLine(transform.position, E);
+        Vector3 groundPoint = new Vector3(meshCenter.x, 0, meshCenter.z);
+        Gizmos.DrawLine(transform.position, groundPoint);
     }
 }

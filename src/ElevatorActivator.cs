@@ -7,7 +7,7 @@ using Photon.Pun;
 /// </summary>
 public class ElevatorActivator : MonoBehaviour
 {
-    int numTrigs;
+    int playersOnPad;
     public UnityEvent onActivated = new UnityEvent();
     public UnityEvent onDeactivated = new UnityEvent();
 
@@ -16,7 +16,7 @@ public class ElevatorActivator : MonoBehaviour
         if (other.gameObject.tag == "Player" && PhotonNetwork.IsMasterClient)
         {
             // Counts overlapping players, so the pad only deactivates when the last one leaves.
-            numTrigs++;
+            playersOnPad++;
             if (onActivated != null)
             {
                 onActivated.Invoke();
@@ -28,9 +28,9 @@ public class ElevatorActivator : MonoBehaviour
     {
         if (other.gameObject.tag == "Player" && PhotonNetwork.IsMasterClient)
         {
-            numTrigs--;
+            playersOnPad--;
             // Fires only on the step down to zero.
-            if (numTrigs == 0 && onDeactivated != null)
+            if (playersOnPad == 0 && onDeactivated != null)
             {
                 onDeactivated.Invoke();
             }
@@ -38,6 +38,6 @@ public class ElevatorActivator : MonoBehaviour
     }
     public bool IsActivated()
     {
-        return numTrigs > 0;
+        return playersOnPad > 0;
     }
 }

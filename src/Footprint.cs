@@ -43,14 +43,14 @@ public class Footprint : MonoBehaviour
     /// Walks up the parents until one has an Animator; with none on the chain it ends on a null
     /// parent.
     /// </summary>
-    private Animator FindAnimator(Transform transform)
+    private Animator FindAnimator(Transform current)
     {
-        if (transform.GetComponent<Animator>() != null)
+        if (current.GetComponent<Animator>() != null)
         {
-            return transform.GetComponent<Animator>();
+            return current.GetComponent<Animator>();
         }
 
-        return FindAnimator(transform.parent);
+        return FindAnimator(current.parent);
     }
 
     void OnTriggerEnter(Collider other)

@@ -47,8 +47,7 @@ public class Lamp : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        Vector3 newRotation = new Vector3(currentDeviation, -90f, 0f);
-        transform.localEulerAngles = newRotation;
+        transform.localEulerAngles = new Vector3(currentDeviation, -90f, 0f);
     }
 
     public void LightOn()

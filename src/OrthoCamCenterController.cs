@@ -114,8 +114,6 @@ public class OrthoCamCenterController : MonoBehaviour
             averagePos /= numTargets;
         }
 
-        float cameraHeighOffset = averagePos.y;
-
         if (PlayerManager.LocalPlayerManagerInstance.playerState != PlayerManager.PlayerState.isDead)
         {
             // The result stays 40% of the way from the local player, or from the field centre once

@@ -83,8 +83,7 @@ public abstract class PlantController : MonoBehaviourPun
 
     private Vector3 GetDirection(Vector3 from, Vector3 to)
     {
-        Vector3 direction = (to - from).normalized;
-        return direction;
+        return (to - from).normalized;
     }
 
     private Vector3[] GetRandomDisplacements(int quantity, float range)

@@ -22,10 +22,10 @@ public class RockCannon : MonoBehaviour
 
     private bool CanShoot = true;
 
-    private void OnTriggerEnter(Collider collision)
+    private void OnTriggerEnter(Collider other)
     {
         // Only the master client fires, so each shot happens once for the whole room.
-        if (collision.gameObject.tag == "Player" && CanShoot && PhotonNetwork.IsMasterClient)
+        if (other.gameObject.tag == "Player" && CanShoot && PhotonNetwork.IsMasterClient)
         {
             Shoot();
         }

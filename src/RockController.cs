@@ -87,11 +87,11 @@ public class RockController : MonoBehaviourPunCallbacks
         var processed = new System.Collections.Generic.List<PhotonView>();
         for (int i = 0; i < cols.Length; i++)
         {
-            var photonView = cols[i].GetComponent<PhotonView>();
-            if (cols[i].gameObject.tag == "Player" && photonView != null && !processed.Contains(photonView))
+            var playerView = cols[i].GetComponent<PhotonView>();
+            if (cols[i].gameObject.tag == "Player" && playerView != null && !processed.Contains(playerView))
             {
-                photonView.RPC("AddExplosionForce", RpcTarget.All, explosionForce, transform.position);
-                processed.Add(photonView);
+                playerView.RPC("AddExplosionForce", RpcTarget.All, explosionForce, transform.position);
+                processed.Add(playerView);
             }
         }
     }

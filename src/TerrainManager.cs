@@ -197,7 +197,7 @@ public class TerrainManager : MonoBehaviourPunCallbacks
     {
         if (PhotonNetwork.IsMasterClient)
         {
-            base.photonView.RPC("ContinueDestruction", newMasterClient, secondsToNextCrack);
+            photonView.RPC("ContinueDestruction", newMasterClient, secondsToNextCrack);
         }
     }
 

@@ -30,13 +30,13 @@ public class TileParticleController : MonoBehaviour
     /// Climbs the parents to the first object with a Rigidbody; with none in the chain it recurses
     /// into a null parent and throws.
     /// </summary>
-    private GameObject GetParentTile(Transform transform)
+    private GameObject GetParentTile(Transform current)
     {
-        if (transform.GetComponent<Rigidbody>() != null)
+        if (current.GetComponent<Rigidbody>() != null)
         {
-            return transform.gameObject;
+            return current.gameObject;
         }
 
-        return GetParentTile(transform.parent);
+        return GetParentTile(current.parent);
     }
 }

@@ -12,11 +12,10 @@ public static partial class Utils
     /// </summary>
     public static Vector3 RandomVectorInBox(float range, float offset = 0)
     {
-        Vector3 vector = new Vector3(
+        return new Vector3(
             UnityEngine.Random.Range(offset, range + offset),
             UnityEngine.Random.Range(offset, range + offset),
             UnityEngine.Random.Range(offset, range + offset));
-        return vector;
     }
 
     /// <summary>
@@ -66,8 +65,7 @@ public static partial class Utils
         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binForm = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
         memStream.Write(arrBytes, 0, arrBytes.Length);
         memStream.Seek(0, System.IO.SeekOrigin.Begin);
-        UnityEngine.Object obj = (UnityEngine.Object) binForm.Deserialize(memStream);
-        return obj;
+        return (UnityEngine.Object) binForm.Deserialize(memStream);
     }
     /// <summary>
     /// The result is always exactly length characters. For example, ("abc", 5) gives "abc  " and
@@ -129,13 +127,13 @@ public static partial class Utils
         else TMPtext.color = Color.grey;
         TMPtext.text += number;
     }
-    public static void SetButtonState(ref UnityEngine.UI.Button but, bool interactable) {
-        but.interactable = interactable;
+    public static void SetButtonState(ref UnityEngine.UI.Button button, bool interactable) {
+        button.interactable = interactable;
         // The image color is set directly too, so the look matches the new state straight away.
         if(interactable) {
-            but.image.color = but.colors.normalColor;
+            button.image.color = button.colors.normalColor;
         } else {
-            but.image.color = but.colors.disabledColor;
+            button.image.color = button.colors.disabledColor;
         }
     }
 
